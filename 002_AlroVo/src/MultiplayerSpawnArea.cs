@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using UnityEngine;
+using ObmeLorEngine.Core.Enums;
+using ObmeLorEngine.Core.Managers;
+using ObmeLorEngine.Core.Spawner;
+
+public class MultiplayerSpawnArea : SpawningArea
+{
+	public MultiplayerSpawnArea(List<ISpawnPoint> spawnPoints) : base(spawnPoints)
+	{
+
+	}
+
+	public override void Update(float time)
+	{
+		// No threat check here; threat gating happens in MultiplayerSpawner.
+		if(IsSpawning && time > _lastSpawnTime + SpawnRate)
+		{
+			_lastSpawnTime = time;
+			MultiplayerSpawner.Instance.Spawn();
+		}
+	}
+}
