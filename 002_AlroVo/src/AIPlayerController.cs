@@ -1,4 +1,4 @@
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

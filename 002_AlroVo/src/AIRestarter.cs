@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 
 /// <summary>
 /// Test harness: turns off dialogs, then restarts the match on game over or moves on to the next

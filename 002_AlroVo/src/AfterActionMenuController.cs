@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using ObmeLorEngine.Core.Enums;
-using ObmeLorEngine.ObmeLorNetwork;
+using SkyVuEngine.Core.Enums;
+using SkyVuEngine.SkyVuNetwork;
 
 public class AfterActionMenuController : IButtonListener
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 using UnityEngine;
 
 public class AttackTowerController : BaseTowerController

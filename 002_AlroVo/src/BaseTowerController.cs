@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLor.Common;
-using ObmeLorEngine.Core.Enums;
-using ObmeLorEngine.ObmeLorNetwork.Client.Models;
+using SkyVu.Common;
+using SkyVuEngine.Core.Enums;
+using SkyVuEngine.SkyVuNetwork.Client.Models;
 using UnityEngine;
 
 /// <summary>

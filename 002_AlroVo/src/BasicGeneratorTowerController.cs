@@ -1,4 +1,4 @@
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 using UnityEngine;
 
 public class BasicGeneratorTowerController : GeneratorTowerController

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using ObmeLorEngine.ObmeLorNetwork.Client.Managers;
-using ObmeLor.Common.Enums;
+using SkyVuEngine.SkyVuNetwork.Client.Managers;
+using SkyVu.Common.Enums;
 
 /// <summary>
 /// Base for boss enemies. Health starts at _maxHealth, which may be overridden by a network item

@@ -1,6 +1,6 @@
 using UnityEngine;
-using ObmeLorEngine.ObmeLorNetwork.Client;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.SkyVuNetwork.Client;
+using SkyVuEngine.Core.Enums;
 using ExitGames.Client.Photon;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
-using ObmeLorEngine.ObmeLorNetwork.Client;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.SkyVuNetwork.Client;
+using SkyVuEngine.Core.Enums;
 using ExitGames.Client.Photon;
 
 public class CampaignMenuController : IButtonListener

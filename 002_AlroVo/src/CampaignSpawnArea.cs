@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ObmeLorEngine.Core.Enums;
-using ObmeLorEngine.Core.Managers;
-using ObmeLorEngine.Core.Spawner;
+using SkyVuEngine.Core.Enums;
+using SkyVuEngine.Core.Managers;
+using SkyVuEngine.Core.Spawner;
 
 public class CampaignSpawnArea : SpawningArea
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLorEngine.Core.Spawner;
+using SkyVuEngine.Core.Spawner;
 using UnityEngine;
 
 public class EnemySpawner : MonoBehaviour

@@ -103,11 +103,11 @@ public class FortressTowerController : BaseTowerController
     {
         if (DataManager.Instance.GameItemDictionary.ContainsKey(_labelId))
         {
-            ObmeLorEngine.ObmeLorNetwork.Client.Managers.ItemsManager.GameItem gameItem = DataManager.Instance.GameItemDictionary[_labelId];
+            SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager.GameItem gameItem = DataManager.Instance.GameItemDictionary[_labelId];
 
             foreach (var attribute in gameItem.Attributes)
             {
-                float? result = ObmeLor.Common.Parsers.ParseFloat(attribute.Value);
+                float? result = SkyVu.Common.Parsers.ParseFloat(attribute.Value);
 
                 if (result != null)
                 {
@@ -175,7 +175,7 @@ public class FortressTowerController : BaseTowerController
 
         foreach (string valueString in valueStrings)
         {
-            float? result = ObmeLor.Common.Parsers.ParseFloat(valueString);
+            float? result = SkyVu.Common.Parsers.ParseFloat(valueString);
 
             if (result != null)
             {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using ObmeLorEngine.Core.Enums;
-using ObmeLorEngine.Core.Console;
+using SkyVuEngine.Core.Enums;
+using SkyVuEngine.Core.Console;
 
 //Controls the buttons at the bottom of the screen
 public class GameHUDMenuController : IButtonListener

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SkyVuEngine.Core.Enums;
 using SkyVuEngine.SkyVuNetwork.Client;
-using AssemblyCSharp;
+using AlroVo;
 using SkyVu.Common;
 
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 
 public class Lane : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLorEngine.ObmeLorNetwork.Client;
+using SkyVuEngine.SkyVuNetwork.Client;
 using UnityEngine;
 
 public class Level : MonoBehaviour

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using ObmeLor.Common;
-using ObmeLorEngine.ObmeLorNetwork.Client.Managers;
+using SkyVu.Common;
+using SkyVuEngine.SkyVuNetwork.Client.Managers;
 using UnityEngine;
 
 public class SpawnData : MonoBehaviour

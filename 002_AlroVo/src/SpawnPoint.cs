@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLorEngine.Core.Spawner;
+using SkyVuEngine.Core.Spawner;
 using UnityEngine;
 
 public class SpawnPoint : MonoBehaviour, ISpawnPoint
@@ -32,7 +32,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 
 		// In networked or AI matches nothing is pre-queued; the enemy comes from
 		// Queue(GameObject).
-		if(FortressGameManager.Instance.CurrentGameType != ObmeLorEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
+		if(FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
 		{
 			Queue();
 		}
@@ -45,7 +45,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
         {
             _lane = LaneManager.Instance.GetLaneByName(_laneName);
         }
-		if(FortressGameManager.Instance.CurrentGameType != ObmeLorEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
+		if(FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
 		{
 			// Only solo matches track threat; the queued enemy must be set or this throws.
 			EnemySpawner.Instance.CurrentThreat += _queuedEnemy.GetComponent<SpawnData>().Threat;
@@ -77,7 +77,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 
 				if(_queuedEnemy.tag == "BlueBeary")
 				{
-					if(FortressGameManager.Instance.CurrentGameMode == ObmeLorEngine.Core.Enums.GameMode.MultiModeloVsModelo)
+					if(FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.MultiModeloVsModelo)
 					{
 						if(_laneName.Contains("Player1"))
 						{
@@ -105,7 +105,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 				{
 					// Outside AI matches every mode syncs except versus, where only player 2 does;
 					// in AI matches only Player2 points sync.
-					sync = FortressGameManager.Instance.CurrentGameMode != ObmeLorEngine.Core.Enums.GameMode.MultiModeloVsModelo || FortressGameManager.Instance.MyNumber == 2;
+					sync = FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.MultiModeloVsModelo || FortressGameManager.Instance.MyNumber == 2;
 				}
 				else
 				{
@@ -144,7 +144,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 				}
 			}
 			// Solo matches pick the next enemy right after each spawn.
-			if(FortressGameManager.Instance.CurrentGameType != ObmeLorEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
+			if(FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer && !FortressGameManager.Instance.IsMultiplayerAIMatch)
 			{
 				Queue();
 			}

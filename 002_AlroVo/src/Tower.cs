@@ -1,8 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ObmeLor.Common;
-using ObmeLorEngine.ObmeLorNetwork.Client.Managers;
+using SkyVu.Common;
+using SkyVuEngine.SkyVuNetwork.Client.Managers;
 
 [Serializable]
 public class Tower

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 
 /// <summary>
 /// Burning bomb variant: drops fire every _dropInterval seconds while walking and damages anything

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;
-using ObmeLorEngine.Core.Enums;
+using SkyVuEngine.Core.Enums;
 
 /// <summary>
 /// Tower whose every shot rolls separately for stun, double damage, epic lightning, slow-rare or
