@@ -45,11 +45,6 @@ namespace UnityEngine
             if (method != null) Invoke(target, method, args);
         }
 
-        internal static bool Has(MonoBehaviour target, string name)
-        {
-            return Find(target.GetType(), name, 0) != null;
-        }
-
         /// <summary>SendMessage: calls the method on every script of the object; true if one had it.</summary>
         internal static bool Send(GameObject go, string name, object value)
         {

@@ -25,9 +25,17 @@ namespace UnityEngine
         internal static string PendingLevel;
         internal static AsyncOperation PendingLevelOperation;
 
-        /// <summary>Empties the scene and forgets pending work (between tests).</summary>
+        /// <summary>
+        /// Empties the scene (its objects count as destroyed, without messages, so references kept
+        /// by scripts compare equal to null) and forgets pending work.
+        /// </summary>
         internal static void Reset()
         {
+            foreach (GameObject go in Objects)
+            {
+                foreach (Component component in go._components) component._destroyed = true;
+                go._destroyed = true;
+            }
             Objects.Clear();
             Coroutines.Clear();
             _pendingDestroys.Clear();
