@@ -28,9 +28,7 @@ namespace UnityEngine
 
         public Animation animation { get { return _gameObject.animation; } }
 
-        public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }
-
-        public Camera camera { get { return _gameObject.camera; } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
 
@@ -39,8 +37,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
 

@@ -26,8 +26,6 @@ namespace UnityEngine
         [NonSerialized] string _tag = "Untagged";
         [NonSerialized] int _layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool isAsset)
@@ -94,15 +92,13 @@ namespace UnityEngine
 
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
-        public Camera camera { get { return GetComponent<Camera>(); } }
-
         /// <summary>Adds a component; on a live object its Awake runs at once, then OnEnable.</summary>
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             Component component = (Component)Activator.CreateInstance(componentType, true);
             component._gameObject = this;
@@ -150,21 +146,17 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The components of the type on this object and its children, on active objects only.</summary>
         public T[] GetComponentsInChildren<T>()
         {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
             List<T> result = new List<T>();
-            CollectInChildren(this, typeof(T), includeInactive, result);
+            CollectInChildren(this, typeof(T), result);
             return result.ToArray();
         }
 
-        static void CollectInChildren<T>(GameObject go, Type type, bool includeInactive, List<T> result)
+        static void CollectInChildren<T>(GameObject go, Type type, List<T> result)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             foreach (Component component in go._components)
             {
                 if (!component._destroyed && type.IsInstanceOfType(component))
@@ -174,7 +166,7 @@ namespace UnityEngine
             }
             foreach (Transform child in go._transform._children)
             {
-                CollectInChildren(child.gameObject, type, includeInactive, result);
+                CollectInChildren(child.gameObject, type, result);
             }
         }
 
@@ -189,7 +181,7 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
@@ -203,7 +195,7 @@ namespace UnityEngine
             SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             for (Transform t = _transform; (object)t != null; t = t.parent)

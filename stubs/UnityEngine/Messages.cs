@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        static readonly Dictionary<string, MethodInfo> _cache = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> _cache = new Dictionary<(Type, string, int), MethodInfo>();
 
         /// <summary>The method of this name on the most derived type that has one, fewest parameters first.</summary>
         internal static MethodInfo Find(Type type, string name)
@@ -21,7 +21,7 @@ namespace UnityEngine
         /// <summary>The method of this name taking exactly parameterCount parameters (-1: none or one).</summary>
         internal static MethodInfo Find(Type type, string name, int parameterCount)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + parameterCount;
+            (Type, string, int) key = (type, name, parameterCount);
             MethodInfo found;
             if (_cache.TryGetValue(key, out found)) return found;
             for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)

@@ -20,40 +20,21 @@ namespace UnityEngine
             m_Height = height;
         }
 
+        /// <summary>The left edge; setting it moves the rectangle, keeping its width.</summary>
         public float x
         {
             get { return m_XMin; }
             set { m_XMin = value; }
         }
 
-        public float y
-        {
-            get { return m_YMin; }
-            set { m_YMin = value; }
-        }
+        public float y { get { return m_YMin; } }
 
-        public float xMin
-        {
-            get { return m_XMin; }
-            set { float oldxmax = xMax; m_XMin = value; m_Width = oldxmax - m_XMin; }
-        }
+        public float xMin { get { return m_XMin; } }
 
-        public float yMin
-        {
-            get { return m_YMin; }
-            set { float oldymax = yMax; m_YMin = value; m_Height = oldymax - m_YMin; }
-        }
+        public float yMin { get { return m_YMin; } }
 
-        public float xMax
-        {
-            get { return m_Width + m_XMin; }
-            set { m_Width = value - m_XMin; }
-        }
+        public float xMax { get { return m_Width + m_XMin; } }
 
-        public float yMax
-        {
-            get { return m_Height + m_YMin; }
-            set { m_Height = value - m_YMin; }
-        }
+        public float yMax { get { return m_Height + m_YMin; } }
     }
 }

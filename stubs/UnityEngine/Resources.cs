@@ -81,8 +81,6 @@ namespace UnityEngine
         }
 
         public string text { get { return System.Text.Encoding.UTF8.GetString(_bytes); } }
-
-        public byte[] bytes { get { return _bytes; } }
     }
 
     /// <summary>A bundle of assets downloaded at run time; none are made here, so it holds nothing.</summary>

@@ -1,15 +1,14 @@
 // Stand-in for the Unity engine: Transform, the position, rotation, scale and parent of a GameObject.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     /// <summary>
     /// Local position, rotation and scale relative to the parent; world values are worked out through
-    /// the parent chain. Enumerating a Transform gives its children.
+    /// the parent chain.
     /// </summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Vector3 _localPosition = Vector3.zero;
         [NonSerialized] internal Quaternion _localRotation = Quaternion.identity;
@@ -23,12 +22,6 @@ namespace UnityEngine
         {
             get { return _localPosition; }
             set { _localPosition = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return _localRotation; }
-            set { _localRotation = value; }
         }
 
         public Vector3 localScale
@@ -150,10 +143,5 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string name) { return Find(name); }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(_children).GetEnumerator();
-        }
     }
 }
