@@ -106,14 +106,7 @@ namespace UnityEngine
                 if (after.Contains(go)) continue;
                 foreach (Component component in go._components.ToArray())
                 {
-                    MonoBehaviour behaviour = component as MonoBehaviour;
-                    if ((object)behaviour == null) continue;
-                    if (behaviour._onEnableSent)
-                    {
-                        behaviour._onEnableSent = false;
-                        Messages.Call(behaviour, "OnDisable");
-                    }
-                    behaviour.StopAllCoroutines();
+                    Disable(component as MonoBehaviour);
                 }
             }
             foreach (GameObject go in after)
@@ -209,6 +202,7 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Stops the script's coroutines and sends OnDisable if it had OnEnable.</summary>
         static void Disable(MonoBehaviour behaviour)
         {
             if ((object)behaviour == null) return;
