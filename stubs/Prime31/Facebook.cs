@@ -1,0 +1,21 @@
+// Stand-in for Prime31's Facebook class: the Graph API client (requests to Facebook's web service).
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Facebook's Graph API. There is no network here: each request is logged and gets no answer.
+/// </summary>
+public class Facebook
+{
+    public static readonly Facebook instance = new Facebook();
+
+    public void getAppAccessToken(string appId, string appSecret, Action<string> completionHandler)
+    {
+        Debug.Log("Facebook.getAppAccessToken");
+    }
+
+    public void postImage(byte[] image, string message, Action<string, object> completionHandler)
+    {
+        Debug.Log("Facebook.postImage: " + message);
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for 2D Toolkit's tk2dBaseSprite: a sprite renderer's state (collection, sprite id, colour); it draws nothing.
+using UnityEngine;
+
+/// <summary>
+/// A sprite drawn from a sprite collection: which sprite (spriteId) and its tint (color).
+/// </summary>
+public class tk2dBaseSprite : MonoBehaviour
+{
+    /// <summary>The collection the sprite ids index.</summary>
+    public tk2dSpriteCollectionData collection;
+
+    [SerializeField]
+    private int _spriteId;
+
+    [SerializeField]
+    private Color _color = Color.white;
+
+    public int spriteId
+    {
+        get { return _spriteId; }
+        set { _spriteId = value; }
+    }
+
+    public Color color
+    {
+        get { return _color; }
+        set { _color = value; }
+    }
+
+    /// <summary>The id of the sprite of that name in this sprite's collection (0 if it has none).</summary>
+    public int GetSpriteIdByName(string name)
+    {
+        return collection != null ? collection.GetSpriteIdByName(name) : 0;
+    }
+}
