@@ -38,6 +38,8 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }

@@ -150,6 +150,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every component of the type on this object.</summary>
+        public T[] GetComponents<T>()
+        {
+            List<T> result = new List<T>();
+            foreach (Component component in _components)
+            {
+                if (!component._destroyed && component is T)
+                {
+                    result.Add((T)(object)component);
+                }
+            }
+            return result.ToArray();
+        }
+
         public T[] GetComponentsInChildren<T>()
         {
             return GetComponentsInChildren<T>(false);

@@ -55,6 +55,11 @@ public class tk2dAnimatedSprite : tk2dSprite
         Play(GetClipIdByName(name), 0);
     }
 
+    public void Play(int id)
+    {
+        Play(id, 0);
+    }
+
     public void PlayFromFrame(int frame)
     {
         Play(clipId, frame);

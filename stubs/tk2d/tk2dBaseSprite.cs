@@ -15,6 +15,16 @@ public class tk2dBaseSprite : MonoBehaviour
     [SerializeField]
     private Color _color = Color.white;
 
+    [SerializeField]
+    private Vector3 _scale = new Vector3(1, 1, 1);
+
+    /// <summary>The sprite's own scale (apart from its transform's).</summary>
+    public Vector3 scale
+    {
+        get { return _scale; }
+        set { _scale = value; }
+    }
+
     public int spriteId
     {
         get { return _spriteId; }
