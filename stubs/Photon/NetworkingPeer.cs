@@ -480,10 +480,10 @@ public class NetworkingPeer
         }
     }
 
-    /// <summary>Queues a server reply for the next frame (the PhotonHandler object is made when missing).</summary>
+    /// <summary>Queues a server reply for the next frame (the PhotonHandler object is made when the scene lacks it).</summary>
     private void Queue(Action reply)
     {
-        if (_handler == null)
+        if (_handler == null || GameObject.Find(_handler.name) != _handler.gameObject)
             _handler = Photon.PhotonHandler.Create();
         _incoming.Add(reply);
     }
