@@ -325,6 +325,58 @@ public class NetworkingPeer
     }
     #endregion
 
+    #region Other clients (the server's side, played by tests)
+    /// <summary>A room made by another client, who is its first player.</summary>
+    internal PhotonPlayer CreateRemoteRoom(string roomName, string creatorName, Hashtable customRoomProperties, string[] propsToListInLobby, int maxPlayers)
+    {
+        Room created = new Room(roomName, true, true, maxPlayers, customRoomProperties, propsToListInLobby);
+        _rooms.Add(roomName, created);
+        return JoinRemotePlayer(roomName, creatorName);
+    }
+
+    /// <summary>Another client joins the room; if this client is in it, OnPhotonPlayerConnected reaches it.</summary>
+    internal PhotonPlayer JoinRemotePlayer(string roomName, string playerName)
+    {
+        Room target = _rooms[roomName];
+        PhotonPlayer joined = new PhotonPlayer(false, ++target.lastActorNumber, playerName);
+        target.players.Add(joined);
+        if (currentRoom == target)
+            Queue(delegate { SendMonoMessage("OnPhotonPlayerConnected", joined); });
+        return joined;
+    }
+
+    /// <summary>Another client leaves its room; if this client is in it, OnPhotonPlayerDisconnected reaches it.</summary>
+    internal void LeaveRemotePlayer(PhotonPlayer player)
+    {
+        foreach (Room serverRoom in new List<Room>(_rooms.Values))
+        {
+            if (!serverRoom.players.Remove(player))
+                continue;
+            if (serverRoom.players.Count == 0)
+                _rooms.Remove(serverRoom.name);
+            if (currentRoom == serverRoom)
+                Queue(delegate { SendMonoMessage("OnPhotonPlayerDisconnected", player); });
+        }
+    }
+
+    /// <summary>A new client and an empty server: no rooms, no pending replies, no views or instantiated objects.</summary>
+    internal void Reset()
+    {
+        _rooms.Clear();
+        _incoming.Clear();
+        _photonViews.Clear();
+        instantiatedObjects.Clear();
+        _isFetchingFriends = false;
+        _lastViewSubId = 0;
+        State = PeerState.PeerCreated;
+        offline = false;
+        currentRoom = null;
+        localPlayer = new PhotonPlayer(true, -1, string.Empty);
+        PhotonNetwork.Friends = null;
+        PhotonNetwork.isMessageQueueRunning = true;
+    }
+    #endregion
+
     #region Instantiation and views
     internal GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, object[] data)
     {
