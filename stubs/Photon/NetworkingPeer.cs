@@ -49,17 +49,22 @@ public class NetworkingPeer
     /// <summary>On the master server: joins the lobby (and gets the room list) if autoJoinLobby.</summary>
     private void ArriveOnMaster()
     {
-        if (PhotonNetwork.autoJoinLobby)
+        BackOnMaster();
+        if (State == PeerState.JoinedLobby)
         {
-            State = PeerState.JoinedLobby;
             SendMonoMessage("OnJoinedLobby");
             SendMonoMessage("OnReceivedRoomListUpdate");
         }
         else
         {
-            State = PeerState.ConnectedToMaster;
             SendMonoMessage("OnConnectedToMaster");
         }
+    }
+
+    /// <summary>Back on the master server (in the lobby if autoJoinLobby), without messages: where a failed join leaves the client.</summary>
+    private void BackOnMaster()
+    {
+        State = PhotonNetwork.autoJoinLobby ? PeerState.JoinedLobby : PeerState.ConnectedToMaster;
     }
 
     internal void Disconnect()
@@ -143,7 +148,7 @@ public class NetworkingPeer
             string name = string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName;
             if (_rooms.ContainsKey(name))
             {
-                ArriveOnMaster();
+                BackOnMaster();
                 SendMonoMessage("OnPhotonCreateRoomFailed");
                 return;
             }
@@ -170,7 +175,7 @@ public class NetworkingPeer
             Room found;
             if (!_rooms.TryGetValue(roomName ?? string.Empty, out found) || !CanJoin(found))
             {
-                ArriveOnMaster();
+                BackOnMaster();
                 SendMonoMessage("OnPhotonJoinRoomFailed");
                 return;
             }
@@ -203,7 +208,7 @@ public class NetworkingPeer
                 SendMonoMessage("OnJoinedRoom");
                 return;
             }
-            ArriveOnMaster();
+            BackOnMaster();
             SendMonoMessage("OnPhotonRandomJoinFailed");
         });
         return true;
@@ -334,6 +339,13 @@ public class NetworkingPeer
         return JoinRemotePlayer(roomName, creatorName);
     }
 
+    /// <summary>A client in the lobby is sent the changed room list.</summary>
+    private void RoomListChanged()
+    {
+        if (State == PeerState.JoinedLobby)
+            Queue(delegate { SendMonoMessage("OnReceivedRoomListUpdate"); });
+    }
+
     /// <summary>Another client joins the room; if this client is in it, OnPhotonPlayerConnected reaches it.</summary>
     internal PhotonPlayer JoinRemotePlayer(string roomName, string playerName)
     {
@@ -342,6 +354,7 @@ public class NetworkingPeer
         target.players.Add(joined);
         if (currentRoom == target)
             Queue(delegate { SendMonoMessage("OnPhotonPlayerConnected", joined); });
+        RoomListChanged();
         return joined;
     }
 
@@ -356,6 +369,7 @@ public class NetworkingPeer
                 _rooms.Remove(serverRoom.name);
             if (currentRoom == serverRoom)
                 Queue(delegate { SendMonoMessage("OnPhotonPlayerDisconnected", player); });
+            RoomListChanged();
         }
     }
 
