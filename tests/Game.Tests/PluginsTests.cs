@@ -1,25 +1,14 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The engine stand-in and the plugins keep static state (scene, clock, Photon client): tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 /// <summary>The game's own uses of the plugins Unity projects carry as source (Photon, tk2d, Prime31, Flurry, W3i).</summary>
-public class PluginsTests
+public class PluginsTests : FrameLoopTest
 {
     public PluginsTests()
     {
-        Player.Reset();
         Photon.StandIn.Server.Reset();
-    }
-
-    /// <summary>Sets a [SerializeField] as the prefab would.</summary>
-    static void SetField(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
     }
 
     [Fact]
@@ -32,9 +21,9 @@ public class PluginsTests
         health.AddComponent<MeshRenderer>();
         tk2dSprite healthSprite = health.AddComponent<tk2dSprite>();
         TowerHealthBarController controller = bar.AddComponent<TowerHealthBarController>();
-        SetField(controller, "_healthTransform", health.transform);
-        SetField(controller, "_healthSprite", healthSprite);
-        SetField(controller, "_maxToMinColors", new List<Color> { new Color(0f, 1f, 0f, 1f), new Color(1f, 1f, 0f, 1f), Color.red });
+        Inspector.Set(controller, "_healthTransform", health.transform);
+        Inspector.Set(controller, "_healthSprite", healthSprite);
+        Inspector.Set(controller, "_maxToMinColors", new List<Color> { new Color(0f, 1f, 0f, 1f), new Color(1f, 1f, 0f, 1f), Color.red });
         Assert.False(frame.enabled);
 
         controller.SetHealth(20f, 100f);
@@ -46,6 +35,5 @@ public class PluginsTests
 
         Player.RunFrames(300);
         Assert.False(frame.enabled);
-        Assert.Empty(Player.Exceptions);
     }
 }
