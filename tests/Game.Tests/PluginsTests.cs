@@ -36,4 +36,40 @@ public class PluginsTests : FrameLoopTest
         Player.RunFrames(300);
         Assert.False(frame.enabled);
     }
+
+    [Fact]
+    public void CustomGameButtonPlaysItsMapClipAndShortensLongNames()
+    {
+        GameObject button = new GameObject("GameButton");
+        tk2dSpriteAnimation library = button.AddComponent<tk2dSpriteAnimation>();
+        library.clips = new[]
+        {
+            new tk2dSpriteAnimationClip { name = "Field", frames = new[] { new tk2dSpriteAnimationFrame { spriteId = 1 } } },
+            new tk2dSpriteAnimationClip { name = "Canyon", frames = new[] { new tk2dSpriteAnimationFrame { spriteId = 2 } } },
+            new tk2dSpriteAnimationClip { name = "Jungle", frames = new[] { new tk2dSpriteAnimationFrame { spriteId = 3 } } }
+        };
+        tk2dAnimatedSprite levelSprite = button.AddComponent<tk2dAnimatedSprite>();
+        levelSprite.anim = library;
+        TextMesh front = new GameObject("Front").AddComponent<TextMesh>();
+        MeshRenderer lockRenderer = new GameObject("Lock").AddComponent<MeshRenderer>();
+        MultiplayerGameButton gameButton = button.AddComponent<MultiplayerGameButton>();
+        Inspector.Set(gameButton, "_levelAnimatedSprite", levelSprite);
+        Inspector.Set(gameButton, "_backgroundSprite", button.AddComponent<tk2dSprite>());
+        Inspector.Set(gameButton, "_gameNameTextMeshes", new List<TextMesh> { front });
+        Inspector.Set(gameButton, "_lockRenderer", lockRenderer);
+
+        gameButton.Populate("LongGamerTag", MatchMakingMap.Canyon, true, "secret");
+        Player.RunFrame();
+
+        Assert.Equal("Canyon", levelSprite.CurrentClip.name);
+        Assert.Equal(2, levelSprite.spriteId);
+        Assert.Equal("LongGamer...", front.text);
+        Assert.Equal("LongGamerTag", gameButton.GameName);
+        Assert.True(gameButton.IsLocked);
+
+        gameButton.Populate("Open", MatchMakingMap.Jungle, false, null);
+        Assert.Equal("Jungle", levelSprite.CurrentClip.name);
+        Assert.Equal("Open", front.text);
+        Assert.False(gameButton.IsLocked);
+    }
 }
