@@ -146,6 +146,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every component of the type on this object.</summary>
+        public T[] GetComponents<T>()
+        {
+            List<T> result = new List<T>();
+            foreach (Component component in _components)
+            {
+                if (!component._destroyed && component is T)
+                {
+                    result.Add((T)(object)component);
+                }
+            }
+            return result.ToArray();
+        }
+
         /// <summary>The components of the type on this object and its children, on active objects only.</summary>
         public T[] GetComponentsInChildren<T>()
         {
