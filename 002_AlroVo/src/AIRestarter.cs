@@ -34,7 +34,7 @@ public class AIRestarter : MonoBehaviour
             // started more than once before the scene changes.
             if (LevelManager.Instance.GameOver)
             {
-                if (FortressGameManager.Instance.CurrentGameType != GameType.MultiplayerBattleNetworked)
+                if (FortressGameManager.Instance.CurrentGameType != GameType.Multiplayer)
                 {
                     Application.LoadLevel("AITestScene");
                 }

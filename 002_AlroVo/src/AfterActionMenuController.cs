@@ -667,7 +667,7 @@ public class AfterActionMenuController : IButtonListener
 
         // Party matches hold the experience count until MultiplayerMenuCanDoLevelCount is set from
         // outside. Until then the next button stays disabled.
-        if (FortressGameManager.Instance.CurrentGameType == GameType.MultiplayerParty)
+        if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
         {
             while (!MultiplayerMenuCanDoLevelCount)
             {
@@ -805,8 +805,8 @@ public class AfterActionMenuController : IButtonListener
     private void ForwardButton()
     {
         MatchMaking.Instance.LeaveRoom();
-        FortressGameManager.Instance.CurrentGameType = GameType.Single;
-        FortressGameManager.Instance.CurrentGameMode = GameMode.Singleplayer;
+        FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
+        FortressGameManager.Instance.CurrentGameMode = GameMode.Campaign;
         FortressGameManager.Instance.IsMultiplayerAIMatch = false;
         // Game state is reset to single-player before the next scene loads, whichever mode the
         // match was.

@@ -146,7 +146,7 @@ public class AttackTowerController : BaseTowerController
 
 				// Projectiles go right with a +40 offset except for player 2 in versus mode, which
 				// fires left.
-				if(FortressGameManager.Instance.CurrentGameMode != GameMode.MultiModeloVsModelo || _tile.name.Contains("Player1"))
+				if(FortressGameManager.Instance.CurrentGameMode != GameMode.Multiplayer || _tile.name.Contains("Player1"))
 				{
 					reverse = false;
 					rotation = 0;

@@ -625,7 +625,7 @@ public class BaseTowerController : MonoBehaviour
             {
                 this._sprite.Play(this._idleClip);
             }
-            if (FortressGameManager.Instance.CurrentGameMode != GameMode.Training || this._tile.name.Contains("Player1"))
+            if (FortressGameManager.Instance.CurrentGameMode != GameMode.Multiplayer || this._tile.name.Contains("Player1"))
             {
                 Debug.DrawRay(base.transform.position, new Vector3(this._range, 0f, 0f), Color.red, 0f);
             }
@@ -650,7 +650,7 @@ public class BaseTowerController : MonoBehaviour
             if (num < 10f)
             {
                 float x = enemyComponent.transform.position.x;
-                if (FortressGameManager.Instance.CurrentGameMode == GameMode.Training)
+                if (FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer)
                 {
                     if (this._tile.name.Contains("Player1"))
                     {

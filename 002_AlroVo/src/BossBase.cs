@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using SkyVuEngine.SkyVuNetwork.Client.Managers;
+using ItemsManager = SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 using SkyVu.Common.Enums;
 
 /// <summary>
@@ -59,8 +59,8 @@ public class BossBase : MonoBehaviour
             ItemsManager.GameItem go = DataManager.Instance.GameItemDictionary[_labelId];
             foreach (ItemsManager.GameItem.GameItemAttribute attribute in go.Attributes)
             {
-                GameItemAttributeTypes gat = (GameItemAttributeTypes)attribute.GameItemAttributeType;
-                if (gat == GameItemAttributeTypes.MaxHealth)
+                ItemsManager.GameItemAttributeType gat = (ItemsManager.GameItemAttributeType)attribute.GameItemAttributeType;
+                if (gat == ItemsManager.GameItemAttributeType.MaxHealth)
                 {
                     int value = (int)attribute.Value.Value;
                     _maxHealth = value;

@@ -30,8 +30,8 @@ public class CampaignMenuController : IButtonListener
 		// before its own action runs.
 		PhotonNetwork.Disconnect();
 		PhotonNetwork.offlineMode = true;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.CampaignMode;
-		FortressGameManager.Instance.CurrentGameType = GameType.SinglePlayer;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.Campaign;
+		FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
 		
         if (button.gameObject.name.Contains("ChooseLevelButton"))
         {

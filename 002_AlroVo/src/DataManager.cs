@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SkyVu.Common;
 using SkyVuEngine.Core.Data;
 using SkyVuEngine.SkyVuNetwork.Client.Entities;
-using SkyVuEngine.SkyVuNetwork.Client.Managers;
+using ItemsManager = SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 using UnityEngine;
 
 public class DataManager : MonoBehaviour

@@ -134,21 +134,21 @@ public class GameModesMenuController : PopupMenuController
 				// Leaving offline mode is required before Photon can connect for matchmaking.
 				PhotonNetwork.offlineMode = false;
 				FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.Multiplayer;
-				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Conquest;
+				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Multiplayer;
 			}
 			
 			else if (modeName.Contains("MasterDefender"))
 			{
 				PhotonNetwork.offlineMode = false;
 				FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.Multiplayer;
-				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Conquest;
+				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Multiplayer;
 			}
 
 			else if (modeName.Contains("GrandGatherer"))
 			{
 				PhotonNetwork.offlineMode = false;
 				FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.Multiplayer;	
-				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Conquest;
+				FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.Multiplayer;
 			}
 			
 			GameObject waitingPrefab = Instantiate (Resources.Load ("MultiplayerWaitDropDown")) as GameObject;

@@ -153,7 +153,7 @@ public class GameOverMenuController : PopupMenuController
 		yield return new WaitForEndOfFrame();
 
 		FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.Default;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.None;
 		GameOptions.Instance.ResetTimeScale(true);
 
 		TutorialManager.ResetTutorial();
@@ -170,7 +170,7 @@ public class GameOverMenuController : PopupMenuController
 		yield return new WaitForSeconds(0.06f);
 		
 		FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.Default;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.None;
 		GameOptions.Instance.ResetTimeScale(true);
 		
 		TutorialManager.ResetTutorial();

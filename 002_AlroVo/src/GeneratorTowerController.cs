@@ -70,7 +70,7 @@ public class GeneratorTowerController : BaseTowerController
 		    {
                 // In multiplayer only player 1 decides grabs and sends them over RPC, so both
                 // clients grab the same enemy.
-                if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.MULTIPLAYER || FortressGameManager.Instance.MyNumber == 1)
+                if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer || FortressGameManager.Instance.MyNumber == 1)
                 {
                     GameObject enemy = GetEnemyInRange();
 
@@ -78,7 +78,7 @@ public class GeneratorTowerController : BaseTowerController
 
                     if (enemy != null && FortressGameManager.Instance.GetBossComponent(enemy.name) == null)
                     {
-                        if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.MULTIPLAYER)
+                        if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.Multiplayer)
                         {
                             RPCManager.Instance.GeneratorGrabHuggable(this.name, enemy.name);
                         }
@@ -122,13 +122,13 @@ public class GeneratorTowerController : BaseTowerController
         // The checks run again after the wait because things may have changed in the meantime.
         if (_huggedHuggable == null && !_isBehind && other != null && other.gameObject.layer == LayerMask.NameToLayer(_enemyLayer) && !_isStunned && _monkey == null)
         {
-            if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.MULTIPLAYER || FortressGameManager.Instance.MyNumber == 1)
+            if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer || FortressGameManager.Instance.MyNumber == 1)
             {
                 // See if we don't need to override this for bosses
 
                 if (FortressGameManager.Instance.GetBossComponent(other.name) == null)
                 {
-                    if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.MULTIPLAYER)
+                    if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.Multiplayer)
                     {
                         RPCManager.Instance.GeneratorGrabHuggable(this.name, other.gameObject.name);
                     }
@@ -318,7 +318,7 @@ public class GeneratorTowerController : BaseTowerController
 
         // In cooperative play only the client that owns the tile hears the sound; in other modes
         // everyone hears it.
-        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.COOPERATIVE ||
+        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer ||
             (_tile.name.Contains("Player1") && FortressGameManager.Instance.MyNumber == 1) ||
             (_tile.name.Contains("Player2") && FortressGameManager.Instance.MyNumber == 2))
 
@@ -338,7 +338,7 @@ public class GeneratorTowerController : BaseTowerController
         CoinScript coinScript = coin.GetComponent<CoinScript>();
 
         // Coins count for this player in solo play or when this client owns the tower.
-        if (FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.SOLO || _myNumber == FortressGameManager.Instance.MyNumber)
+        if (FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.Campaign || _myNumber == FortressGameManager.Instance.MyNumber)
         {
             coinScript.IsMine = true;
         }
@@ -350,7 +350,7 @@ public class GeneratorTowerController : BaseTowerController
         // The coin amount is truncated to an int, so 7.9 gives 7.
         coin.GetComponent<CoinScript>().CollectionAmount = (int)_towerSpecial1;
 
-        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.COOPERATIVE ||
+        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer ||
             (_tile.name.Contains("Player1") && FortressGameManager.Instance.MyNumber == 1) ||
             (_tile.name.Contains("Player2") && FortressGameManager.Instance.MyNumber == 2))
         {

@@ -52,7 +52,7 @@ public class GrahamHeroController : HeroBase {
 			
 			// special case for 2P games
 			// ensure this user can't opperate the other player's lanes
-			if(FortressGameManager.Instance.CurrentGameType != GameType.Remote_2P ||
+			if(FortressGameManager.Instance.CurrentGameType != GameType.Multiplayer ||
 			   (tile.name.Contains("Player1") && FortressGameManager.Instance.MyNumber == 1) ||
 			   (tile.name.Contains("Player2") && FortressGameManager.Instance.MyNumber == 2)) {
 				
@@ -100,7 +100,7 @@ public class GrahamHeroController : HeroBase {
 			object[] values = new object[] {
 				_towerPrefab.name + Time.time + "(" + tile.name + ")", 
 				tile.name, 
-				FortressGameManager.Instance.CurrentGameMode != GameMode.Player2AI || tile.name.Contains("Player1") ? "EnemyLeft" : "EnemyRight", 
+				FortressGameManager.Instance.CurrentGameMode != GameMode.Multiplayer || tile.name.Contains("Player1") ? "EnemyLeft" : "EnemyRight", 
 				PhotonNetwork.time + 0.5f,
 				_weaponTalents
 			};

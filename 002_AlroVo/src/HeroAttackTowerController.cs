@@ -58,7 +58,7 @@ public class HeroAttackTowerController : AttackTowerController
             RaycastHit hit;
 
             // Make direction based on which player owns
-            if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.COOPERATIVE || _tile.name.Contains("Player1"))
+            if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer || _tile.name.Contains("Player1"))
             {
                 // shoot center
                 if (Physics.Raycast(transform.position + new Vector3(_rangeOffset, 0, 0), new Vector3(1, 0, 0), out hit, _range, layerMask))

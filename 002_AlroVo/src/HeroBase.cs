@@ -168,7 +168,7 @@ public class HeroBase : MonoBehaviour {
 	/// "EnemyRight".
 	/// </summary>
 	public string EnemyLayer {
-		get { return (FortressGameManager.Instance.CurrentGameMode != GameMode.Player2AI || FortressGameManager.Instance.MyNumber == 1) ? "EnemyLeft" : "EnemyRight"; }
+		get { return (FortressGameManager.Instance.CurrentGameMode != GameMode.Multiplayer || FortressGameManager.Instance.MyNumber == 1) ? "EnemyLeft" : "EnemyRight"; }
 	}
 	
 	public float Damage {
@@ -265,7 +265,7 @@ public class HeroBase : MonoBehaviour {
 				float? floatAtt = Parsers.ParseFloat(att.Value);
 				
 				if(floatAtt.HasValue) {
-					switch(att.GameItemAttributeType) {
+					switch((GameItemAttributeType)att.GameItemAttributeType) {
 					case GameItemAttributeType.Damage:
 						_weapon1Damage = (float)floatAtt;
 						break;
@@ -306,7 +306,7 @@ public class HeroBase : MonoBehaviour {
 				float? floatAtt = Parsers.ParseFloat(att.Value);
 				
 				if(floatAtt.HasValue) {
-					switch(att.GameItemAttributeType) {
+					switch((GameItemAttributeType)att.GameItemAttributeType) {
 					case GameItemAttributeType.Damage:
 						_weapon2Damage = (float)floatAtt;
 						break;
@@ -531,7 +531,7 @@ public class HeroBase : MonoBehaviour {
 		// set hero layer based on hero number
 		gameObject.layer = LayerMask.NameToLayer("Hero"+HeroNumber);
 
-		if(FortressGameManager.Instance.CurrentGameMode == GameMode.LocalMultiplayer) {
+		if(FortressGameManager.Instance.CurrentGameMode == GameMode.Campaign) {
 			// wait until the level manager and current level are set before checking if we can start
 			while(LevelManager.Instance.CurrentLevel == null || LevelManager.Instance.CurrentLevel.WaitingToBegin) {
 				yield return null;
@@ -547,9 +547,9 @@ public class HeroBase : MonoBehaviour {
 
 			// determine the offset for this hero's recharge HUD element
 			int rechargeOffset = -30;
-			// Only player 2 in AI matches gets the mirrored offset and the "Recharge2" HUD;
+			// Only player 2 on the two-sided board gets the mirrored offset and the "Recharge2" HUD;
 			// everyone else uses the serialized prefab at -30.
-			if(FortressGameManager.Instance.CurrentGameMode == GameMode.Player2AI || FortressGameManager.Instance.IsMultiplayerAIMatch) {
+			if(FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer || FortressGameManager.Instance.IsMultiplayerAIMatch) {
 				if(_heroNumber == 2) {
 					rechargeOffset = 30;
 					_rechargeHUD = Resources.Load("Recharge2") as GameObject;
@@ -581,7 +581,7 @@ public class HeroBase : MonoBehaviour {
 	}
 	
 	protected virtual void Update() {
-		if(FortressGameManager.Instance.CurrentGameMode == GameMode.LocalMultiplayer) {
+		if(FortressGameManager.Instance.CurrentGameMode == GameMode.Campaign) {
 			if(DialogManager.Instance.IsRunningDialog) {
 				if(_heroActive) {
 					// A running dialog deactivates the hero once; it is not reactivated here.
@@ -758,7 +758,7 @@ public class HeroBase : MonoBehaviour {
 	protected void PlayAnimation(string clip) {
 		// In remote two-player games the local hero's animation is sent through RPCManager instead
 		// of played directly on this sprite.
-		if (FortressGameManager.Instance.CurrentGameType == GameType.Remote_2P && _heroNumber == FortressGameManager.Instance.MyNumber) {
+		if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer && _heroNumber == FortressGameManager.Instance.MyNumber) {
 			RPCManager.Instance.PlayHeroAnimation(gameObject.name, clip);
 		}
 		else {

@@ -20,7 +20,7 @@ public class HeroGeneratorTowerController : BaseTowerController
         base.Start();
 
         // In multiplayer only the tile owner's client makes coins, so they are not made twice.
-        if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.MULTIPLAYER || (FortressGameManager.Instance.MyNumber == 1 && _tile.name.Contains("Player1")) ||
+        if (FortressGameManager.Instance.CurrentGameType != SkyVuEngine.Core.Enums.GameType.Multiplayer || (FortressGameManager.Instance.MyNumber == 1 && _tile.name.Contains("Player1")) ||
             FortressGameManager.Instance.MyNumber == 2 && _tile.name.Contains("Player2"))
         {
             StartCoroutine(CollectEconomy());
@@ -86,7 +86,7 @@ public class HeroGeneratorTowerController : BaseTowerController
 
         CoinScript coinScript = coin.GetComponent<CoinScript>();
 
-        if (FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.SOLO || _myNumber == FortressGameManager.Instance.MyNumber)
+        if (FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.Campaign || _myNumber == FortressGameManager.Instance.MyNumber)
         {
             coinScript.IsMine = true;
         }
@@ -97,7 +97,7 @@ public class HeroGeneratorTowerController : BaseTowerController
 
         coin.GetComponent<CoinScript>().CollectionAmount = (int)_towerSpecial1;
 
-        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.COOPERATIVE ||
+        if (FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer ||
             (_tile.name.Contains("Player1") && FortressGameManager.Instance.MyNumber == 1) ||
             (_tile.name.Contains("Player2") && FortressGameManager.Instance.MyNumber == 2))
         {

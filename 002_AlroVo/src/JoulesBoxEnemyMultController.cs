@@ -348,7 +348,7 @@ public class JoulesBoxEnemyMultController : MonoBehaviour
     {
         foreach (GUIEnemyButton enemyButton in _enemyGUIButtonControllers)
         {
-            if (FortressGameManager.Instance.CurrentGameType != GameType.Ranked)
+            if (FortressGameManager.Instance.CurrentGameType != GameType.Multiplayer)
             {
                 // Outside ranked games the base cost is used as is. In ranked games it is scaled
                 // by the shared cost scale and truncated, so 15 × 1.5 gives 22.

@@ -75,7 +75,7 @@ public class Lane : MonoBehaviour
             lanes = FortressGameManager.Instance.Player2Lanes;
             StartCoroutine(SetLaneWhenActive(lanes));
         }
-		if(FortressGameManager.Instance.CurrentGameType == GameType.Multi_Player_Versus && _isPlayer2){
+		if(FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer && _isPlayer2){
 			lanes = FortressGameManager.Instance.Player2Lanes;
 		}
 		StartCoroutine(SetLaneWhenActive(lanes));
@@ -101,7 +101,7 @@ public class Lane : MonoBehaviour
         string playerPrefix = string.Empty;
         // The player prefix is used only in versus or AI matches. Otherwise the name is just
         // "Beginning" plus the lane number.
-        if (FortressGameManager.Instance.CurrentGameType == GameType.Multi_Player_Versus || FortressGameManager.Instance.IsMultiplayerAIMatch)
+        if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer || FortressGameManager.Instance.IsMultiplayerAIMatch)
             playerPrefix = (!_isPlayer2) ? "Player1" : "Player2";
 
         string tileName = playerPrefix + "Beginning" + _number;

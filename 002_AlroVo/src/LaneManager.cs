@@ -36,7 +36,7 @@ public class LaneManager : MonoBehaviour
     {
         // In solo mode every lane is looked up among Player1's lanes, whatever the name.
         if (FortressGameManager.Instance.CurrentGameMode == 
-            SkyVuEngine.Core.Enums.GameMode.Solo ||
+            SkyVuEngine.Core.Enums.GameMode.Campaign ||
             name.Contains("Player1"))
         {
             if (Player1Lanes != null)

@@ -81,7 +81,7 @@ public class LoadingManager : MonoBehaviour
         FortressGameManager.Instance.IsReady = true;
         // In a player-versus-player match with other than two players in the room, the game is
         // frozen and the disconnect popup is shown.
-        if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.PvP && PhotonNetwork.room.playerCount != 2)
+        if (FortressGameManager.Instance.CurrentGameType == SkyVuEngine.Core.Enums.GameType.Multiplayer && PhotonNetwork.room.playerCount != 2)
         {
             Time.timeScale = 0.0f;
 

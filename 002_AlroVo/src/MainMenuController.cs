@@ -317,7 +317,7 @@ public class MainMenuController : IButtonListener
   private void StartCampaign()
   {
     FortressGameManager.Instance.CurrentGameMode = GameMode.Campaign;
-    FortressGameManager.Instance.CurrentGameType = GameType.Normal;
+    FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
 
     if (DataManager.Instance.LevelProgress [0] == 0) 
     {

@@ -252,7 +252,7 @@ public class MonkeyController : MonoBehaviour
 	{
 		// Online, every client runs the death through the RPC, so tower links and touch handlers
 		// are cleared everywhere.
-		if(FortressGameManager.Instance.CurrentGameMode != GameMode.Online)
+		if(FortressGameManager.Instance.CurrentGameMode != GameMode.Multiplayer)
 		{
 			if (_targetedTower != null)
 			{

@@ -48,8 +48,8 @@ public class MultiplayerMenuController : IButtonListener
 		// a destroyed menu is not called back.
 		MatchMaking.Instance.OnRoomComplete += new Action(RoomComplete);
 		MatchMaking.Instance.MatchmakingDisconnectFromPhoton += new Action(LostConnectionToPhoton);
-		FortressGameManager.Instance.CurrentGameType = GameType.Versus;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.Online;
+		FortressGameManager.Instance.CurrentGameType = GameType.Multiplayer;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
 		
 		// The hero menu is opened straight away over this menu, at z = -3.
 		GameObject preGameHeroMenu = Instantiate(Resources.Load("PreGameHeroMenu")) as GameObject;
@@ -132,7 +132,7 @@ public class MultiplayerMenuController : IButtonListener
 			{
 				FortressGameManager.Instance.IsMultiplayerAIMatch = true;
 				FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
-				FortressGameManager.Instance.CurrentGameMode = GameMode.Online;
+				FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
 				Application.LoadLevel(SceneNames.MultiplayerAI.ToString());
 			}
 			else
@@ -154,8 +154,8 @@ public class MultiplayerMenuController : IButtonListener
 				
 				MatchMaking.Instance.StartSkillMatching(DataManager.Instance.PlayerRank, mapSelection);
 				FortressGameManager.Instance.IsMultiplayerAIMatch = false;
-				FortressGameManager.Instance.CurrentGameType = GameType.Versus;
-				FortressGameManager.Instance.CurrentGameMode = GameMode.Online;
+				FortressGameManager.Instance.CurrentGameType = GameType.Multiplayer;
+				FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
 			}
 			
 			GameObject quickmatchMenu = Instantiate(Resources.Load("MultiplayerWaitDropDown")) as GameObject;
@@ -361,8 +361,8 @@ public class MultiplayerMenuController : IButtonListener
 	private void RoomComplete()
 	{
 		FortressGameManager.Instance.GameState = GameState.VersusMenu;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.Online;
-		FortressGameManager.Instance.CurrentGameType = GameType.Versus;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
+		FortressGameManager.Instance.CurrentGameType = GameType.Multiplayer;
 	}
 	
 	private void LostConnectionToPhoton()

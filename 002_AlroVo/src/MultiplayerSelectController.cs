@@ -121,7 +121,7 @@ public class MultiplayerSelectController : IButtonListener
 
 		FortressGameManager.Instance.IsMultiplayerAIMatch = false;
 		FortressGameManager.Instance.CurrentGameType = GameType.Multiplayer;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.FortressHealthAIResurrect;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
 		
 		// Not parented, because this menu is destroyed right after and the wait popup must survive
 		// it.

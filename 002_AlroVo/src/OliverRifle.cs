@@ -88,7 +88,7 @@ public class OliverRifle : HeroBase
         if (_heroActive && _currentAmmo > 0)
         {
             //offset for rts version
-            if (FortressGameManager.Instance.CurrentGameMode == GameMode.RealTimeStrategy)
+            if (FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer)
             {
                 // Real-time strategy mode shifts the touch point 1.1 along z before the ray is
                 // built.
@@ -230,7 +230,7 @@ public class OliverRifle : HeroBase
                 //send damage across to other players 
                 if (enemy.CurrentHealth > damage)
                 {
-                    if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+                    if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
                     {
                         RPCManager.Instance.DamageEnemy(enemy.name, damage);
                     }
@@ -242,7 +242,7 @@ public class OliverRifle : HeroBase
                 else
                 {
                     //if we are going to die send network instruction to sync client state
-                    if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+                    if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
                     {
                         RPCManager.Instance.HeadshotEnemy(enemy.name);
                     }
@@ -319,7 +319,7 @@ public class OliverRifle : HeroBase
         }
 
         //oliver animation
-        if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+        if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
         {
             RPCManager.Instance.PlayHeroAnimation(name, _attackClip2);
         }

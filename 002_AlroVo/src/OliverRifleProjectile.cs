@@ -41,7 +41,7 @@ public class OliverRifleProjectile : MonoBehaviour
         {
             // Online, only the owner destroys the networked object; other clients wait for the
             // owner's destroy to arrive.
-            if (PhotonNetwork.connected && FortressGameManager.Instance.CurrentGameType == GameType.Network)
+            if (PhotonNetwork.connected && FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
             {
                 if (_photonView.isMine)
                 {

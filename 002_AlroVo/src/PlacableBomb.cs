@@ -96,7 +96,7 @@ public class PlacableBomb : BaseTowerController
     {
        // In battle, only the client owning the tile's side spawns the premium bomb, so it is
        // created once over the network.
-       if(FortressGameManager.Instance.CurrentGameType ==  SkyVuEngine.Core.Enums.GameType.Battle)
+       if(FortressGameManager.Instance.CurrentGameType ==  SkyVuEngine.Core.Enums.GameType.Multiplayer)
        {
             if(FortressGameManager.Instance.MyNumber == 1 && _tile.name.Contains("Player2"))
                 return;
@@ -114,7 +114,7 @@ public class PlacableBomb : BaseTowerController
         // network clock.
         object[] data = new object[] { (go.name + Time.time + "(" +_tile.name+ ")"), 
             _tile.name, 
-            FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Adventure || _tile.name.Contains("Player1") ? "EnemyLeft" : "EnemyRight", 
+            FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer || _tile.name.Contains("Player1") ? "EnemyLeft" : "EnemyRight", 
             PhotonNetwork.time + 0.5,
             new int[5] , 
             false

@@ -277,8 +277,8 @@ public class PreGameHeroMenuController : IButtonListener
         }
         else if (button.name.Contains("MenuButton"))
         {
-            FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.Test;
-            FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.FreePlay;
+            FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.None;
+            FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.None;
             Application.LoadLevel("IntroScene");
         }   
         else if (button.name.Contains("MapButton"))
@@ -341,8 +341,8 @@ public class PreGameHeroMenuController : IButtonListener
         yield return new WaitForEndOfFrame();
         // Resets mode and type to the free-play defaults before leaving, as the MenuButton path
         // does.
-        FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.Test;
-        FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.FreePlay;
+        FortressGameManager.Instance.CurrentGameType = SkyVuEngine.Core.Enums.GameType.None;
+        FortressGameManager.Instance.CurrentGameMode = SkyVuEngine.Core.Enums.GameMode.None;
         GameOptions.Instance.ResetTimeScale(true);
         TutorialManager.ResetTutorial();
         TutorialManager.DestroyInstance();

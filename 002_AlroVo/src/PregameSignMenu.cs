@@ -223,7 +223,7 @@ public class PregameSignMenu : IButtonListener
 			LoadingMenuController.Instance.Enable();
 		}
 		
-		if(FortressGameManager.Instance.CurrentGameType == GameType.MULTI_PLAYER)
+		if(FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 		{
 			// Leaves the multiplayer session before returning to the single-player map.
 			RPCManager.Instance.DisconnectPlayer();
@@ -235,8 +235,8 @@ public class PregameSignMenu : IButtonListener
 	{
 		// Waits until the end of the frame before resetting game state and loading the map scene.
 		yield return new WaitForEndOfFrame();
-		FortressGameManager.Instance.CurrentGameType = GameType.SINGLE_PLAYER;
-		FortressGameManager.Instance.CurrentGameMode = GameMode.STANDARD;
+		FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
+		FortressGameManager.Instance.CurrentGameMode = GameMode.None;
 		GameOptions.Instance.ResetTimeScale(true);
 		
 		TutorialManager.ResetTutorial();

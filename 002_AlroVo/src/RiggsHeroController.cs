@@ -54,7 +54,7 @@ public class RiggsHeroController : HeroBase
             _enemy = null;
 
             //offset for network version
-            if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+            if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
             {
                 point += new Vector3(0, 0, 1.1f);
             }
@@ -345,7 +345,7 @@ public class RiggsHeroController : HeroBase
                 //send damage across to other players 
                 if (enemy.CurrentHealth > Damage)
                 {
-                    if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+                    if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
                     {
                         RPCManager.Instance.DamageEnemy(enemy.name, Damage);
                     }
@@ -378,7 +378,7 @@ public class RiggsHeroController : HeroBase
                 else
                 {
                     //if we are going to die send network instruction to sync client state
-                    if (FortressGameManager.Instance.CurrentGameType == GameType.Network)
+                    if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
                     {
                         RPCManager.Instance.HeadshotEnemy(enemy.name);
                     }

@@ -64,7 +64,7 @@ public class SexyTowerController : BaseTowerController
             Vector3 direction = new Vector3(1, 0, 0);
             // In the left multiplayer mode Player2's tiles face the other way, so the rays are
             // cast in negative x.
-            if (FortressGameManager.Instance.CurrentGameMode == GameMode.MULTI_LEFT && _tile.name.Contains("Player2"))
+            if (FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer && _tile.name.Contains("Player2"))
             {
                 direction = new Vector3(-1, 0, 0);
             }
@@ -164,7 +164,7 @@ public class SexyTowerController : BaseTowerController
             Vector3[] path = new Vector3[2];
             // The first waypoint lies 50 units past the tower toward the opponent; its sign
             // follows the same Player2 rule as the raycast.
-            path[0] = this.transform.position + new Vector3((FortressGameManager.Instance.CurrentGameMode == GameMode.MULTI_LEFT && _tile.name.Contains("Player2")) ? -50 : 50, 0, 0);
+            path[0] = this.transform.position + new Vector3((FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer && _tile.name.Contains("Player2")) ? -50 : 50, 0, 0);
             path[1] = _tile.CurrentLane.End;
 
             // The lured enemy is moved into the tower's lane and continues on to that lane's end

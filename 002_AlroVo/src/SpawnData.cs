@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SkyVu.Common;
-using SkyVuEngine.SkyVuNetwork.Client.Managers;
+using ItemsManager = SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 using UnityEngine;
 
 public class SpawnData : MonoBehaviour

@@ -77,7 +77,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 
 				if(_queuedEnemy.tag == "BlueBeary")
 				{
-					if(FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.MultiModeloVsModelo)
+					if(FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.Multiplayer)
 					{
 						if(_laneName.Contains("Player1"))
 						{
@@ -105,7 +105,7 @@ public class SpawnPoint : MonoBehaviour, ISpawnPoint
 				{
 					// Outside AI matches every mode syncs except versus, where only player 2 does;
 					// in AI matches only Player2 points sync.
-					sync = FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.MultiModeloVsModelo || FortressGameManager.Instance.MyNumber == 2;
+					sync = FortressGameManager.Instance.CurrentGameMode != SkyVuEngine.Core.Enums.GameMode.Multiplayer || FortressGameManager.Instance.MyNumber == 2;
 				}
 				else
 				{

@@ -56,7 +56,7 @@ public class Tile : MonoBehaviour
 	private IEnumerator WaitForLanes()
 	{
 		// Local versus only waits for player 1 lanes; every other mode waits for both players.
-		if (FortressGameManager.Instance.CurrentGameMode == GameMode.LocalVersus)
+		if (FortressGameManager.Instance.CurrentGameMode == GameMode.Campaign)
 		{
 			while (!LaneManager.Instance.Player1LanesSet)
 			{
@@ -101,7 +101,7 @@ public class Tile : MonoBehaviour
 
 		// In online and multiplayer AI matches, players may place only on tiles whose name marks
 		// their own side.
-		if (FortressGameManager.Instance.CurrentGameType == GameType.Online || FortressGameManager.Instance.IsMultiplayerAIMatch)
+		if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer || FortressGameManager.Instance.IsMultiplayerAIMatch)
 		{
 			if (name.Contains("Player1") && FortressGameManager.Instance.MyNumber != 1)
 			{

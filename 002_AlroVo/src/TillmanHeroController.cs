@@ -124,7 +124,7 @@ public class TillmanHeroController : HeroBase
 		{
 			// In online versus play the touch point is moved 1.1 units along z before the ray is
 			// cast.
-			if (FortressGameManager.Instance.CurrentGameType == GameType.OnlineVersus)
+			if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 				point += new Vector3(0, 0, 1.1f);
 			Ray ray = new Ray(point + new Vector3(0.0f, 0.0f, 10.0f), new Vector3(0.0f, 0.0f, -1.0f));
 			RaycastHit hit;
@@ -133,7 +133,7 @@ public class TillmanHeroController : HeroBase
 			{
 				// In Control The Point, a tile hit only counts if the tile's name contains this
 				// hero's player number, so a hero cannot fire at the other player's tiles.
-				if (FortressGameManager.Instance.CurrentGameMode == GameMode.ControlThePoint && hit.collider.gameObject.layer == LayerMask.NameToLayer("Tile") && !hit.collider.name.Contains("Player" + _heroNumber))
+				if (FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer && hit.collider.gameObject.layer == LayerMask.NameToLayer("Tile") && !hit.collider.name.Contains("Player" + _heroNumber))
 				{
 					return ;
 				}
@@ -232,7 +232,7 @@ public class TillmanHeroController : HeroBase
 		}
 		
 		_sprite.Play(_attackClip2);
-		if (FortressGameManager.Instance.CurrentGameType == GameType.OnlineVersus)
+		if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 			RPCManager.Instance.PlayHeroAnimation(name, _attackClip2);
 		_currentAmmo--;
 		
@@ -257,7 +257,7 @@ public class TillmanHeroController : HeroBase
 			if (enemy == null || enemy.gameObject == null) continue;
 			if (LayerMask.NameToLayer(EnemyLayer) == enemy.gameObject.layer)
 			{				
-				if (FortressGameManager.Instance.CurrentGameType == GameType.OnlineVersus)
+				if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 				{
 					// An enemy whose health is at or below Damage is burned rather than damaged,
 					// and only burned enemies pay the bounty.

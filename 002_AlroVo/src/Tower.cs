@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using SkyVu.Common;
-using SkyVuEngine.SkyVuNetwork.Client.Managers;
+using ItemsManager = SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 
 [Serializable]
 public class Tower

@@ -35,7 +35,7 @@ public class VikingFuneralController : TurtleBombController {
 			yield return null;
 		
 		// In Arena, Player2 drops land on the mirrored side; the flip runs once, before the loop.
-		if (FortressGameManager.Instance.CurrentGameMode == GameMode.Arena && _tile.name.Contains("Player2"))
+		if (FortressGameManager.Instance.CurrentGameMode == GameMode.Multiplayer && _tile.name.Contains("Player2"))
 		{
 			_dropOffset.x *= -1;
 		}

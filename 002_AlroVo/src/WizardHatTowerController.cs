@@ -206,7 +206,7 @@ public class WizardHatTowerController : AttackTowerController {
 		{
 			// Single player applies damage at once; otherwise damage is sent by RPC with a start
 			// time half a second ahead so all clients sync.
-			if (FortressGameManager.Instance.CurrentGameType == GameType.Single)
+			if (FortressGameManager.Instance.CurrentGameType == GameType.Campaign)
 			{
 				Object lightningPrefab = Resources.Load("Level1000000Lightning");
 				GameObject lightning = Instantiate(lightningPrefab) as GameObject;

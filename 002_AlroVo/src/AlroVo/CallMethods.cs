@@ -18,7 +18,7 @@ namespace AlroVo
             Action<string> failureCallback)
         {
             var proxy = SkyVuNetworkProxy.Instance;
-            var serviceType = Services.BUDDY_REQUEST;
+            var serviceType = Services.BuddyRequest;
 
             var buddyRequestEntity = new UserEntity();
             buddyRequestEntity.UserId = userId;
@@ -47,7 +47,7 @@ namespace AlroVo
             Action<string> failureCallback)
         {
             var proxy = SkyVuNetworkProxy.Instance;
-            var serviceType = Services.BUDDY;
+            var serviceType = Services.Buddy;
 
             // this is an update / set status... not a get.
             var buddyRequestEntity = new BuddyRequestEntity();
@@ -77,7 +77,7 @@ namespace AlroVo
             Action<String> failureCallback)
         {
             var proxy = SkyVuNetworkProxy.Instance;
-            var serviceType = Services.NEWSFEED;
+            var serviceType = Services.NewsFeed;
 
             var newsFeedEntity = new NewsFeedEntity();
             newsFeedEntity.NewsFeedId = newsFeedId;
