@@ -1,5 +1,6 @@
 // Stand-in for the maker's engine library (SkyVuEngine.Core.Console): the debug console's command registry.
 using System.Collections.Generic;
+using SkyVuEngine.Core.Managers;
 
 namespace SkyVuEngine.Core.Console
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SkyVuEngine.Core.Helpers;
 
 namespace SkyVuEngine.Core.Data
 {
@@ -13,12 +14,6 @@ namespace SkyVuEngine.Core.Data
 	/// </summary>
 	public class LocalPersistantData
 	{
-		private static readonly JsonSerializer _serializer = JsonSerializer.Create(new JsonSerializerSettings
-		{
-			// Collections in the file replace the components' defaults instead of adding to them.
-			ObjectCreationHandling = ObjectCreationHandling.Replace
-		});
-
 		public LocalPersistantData()
 		{
 			DataComponents = new List<DataComponent>();
@@ -41,7 +36,7 @@ namespace SkyVuEngine.Core.Data
 			JArray components = new JArray();
 			foreach (DataComponent component in DataComponents)
 			{
-				components.Add(JObject.FromObject(component, _serializer));
+				components.Add(JObject.FromObject(component, Json.Serializer));
 			}
 
 			JObject file = new JObject();
@@ -75,7 +70,7 @@ namespace SkyVuEngine.Core.Data
 			{
 				using (JsonReader reader = components[i].CreateReader())
 				{
-					_serializer.Populate(reader, DataComponents[i]);
+					Json.Serializer.Populate(reader, DataComponents[i]);
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 // Stand-in for the maker's engine library (SkyVuEngine.Core.Spawner): the spawning strategies of the current level.
 using System.Collections.Generic;
+using SkyVuEngine.Core.Managers;
 
 namespace SkyVuEngine.Core.Spawner
 {

@@ -1,5 +1,6 @@
 // Stand-in for the maker's network client library (SkyVuEngine.SkyVuNetwork.Client.IO): an object carried as JSON.
 using Newtonsoft.Json;
+using SkyVuEngine.Core.Helpers;
 
 namespace SkyVuEngine.SkyVuNetwork.Client.IO
 {
@@ -11,7 +12,7 @@ namespace SkyVuEngine.SkyVuNetwork.Client.IO
 	{
 		public string Serialize()
 		{
-			return JsonConvert.SerializeObject(this);
+			return JsonConvert.SerializeObject(this, Json.Settings);
 		}
 
 		/// <summary>
@@ -27,7 +28,7 @@ namespace SkyVuEngine.SkyVuNetwork.Client.IO
 
 			try
 			{
-				JsonConvert.PopulateObject(json, this);
+				JsonConvert.PopulateObject(json, this, Json.Settings);
 				return true;
 			}
 			catch (JsonException)

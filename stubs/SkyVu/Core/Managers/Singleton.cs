@@ -1,5 +1,5 @@
-// Stand-in for the maker's engine library (SkyVuEngine.Core): one shared instance of a plain class.
-namespace SkyVuEngine.Core
+// Stand-in for the maker's engine library (SkyVuEngine.Core.Managers): one shared instance of a plain class.
+namespace SkyVuEngine.Core.Managers
 {
 	/// <summary>
 	/// Instance is made on first use and kept for the life of the program.
