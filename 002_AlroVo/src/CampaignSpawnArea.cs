@@ -32,7 +32,7 @@ public class CampaignSpawnArea : SpawningArea
 			{
 				if(x == numberToSpawn)
 				{
-					SpawnFromRandomPoint();
+					SpawnFromRandomPoint(false);
 				}
 				else
 				{

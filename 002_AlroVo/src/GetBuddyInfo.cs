@@ -30,7 +30,7 @@ public class GetBuddyInfo
 
     public void getBuddyRequestList()
     {
-        _callMethods.GetBuddyRequests(FortressGameManager.Instance.UserManager.CurrentUser.UserId, printUserRequests);
+        _callMethods.GetBuddyRequests(FortressGameManager.Instance.UserManager.CurrentUser.UserId, printUserRequests, null);
     }
 
     public void CreateBuddyRequest(string requestedName)
@@ -49,7 +49,7 @@ public class GetBuddyInfo
     {
         _callMethods.CreateBuddy(id, FortressGameManager.Instance.UserManager.CurrentUser.UserId,
             Games.FountainShop,
-            printString);
+            printString, null);
     }
 
     private void printUserRequests(List<BuddyRequestEntity> requests)

@@ -60,7 +60,7 @@ public class LevelCommands : MonoBehaviour {
 			}
 
 			if (CampaignManager.Instance != null) {
-				CampaignManager.Instance.LoadAndStartLevel(level);
+				CampaignManager.Instance.LoadAndStartLevel(level, false, false);
 				// Reports CurrentCampaign.CurrentLevel read after the load call, so it shows
 				// whatever the manager holds at that point.
 				return "Loaded level " + CampaignManager.Instance.CurrentCampaign + "." + CampaignManager.Instance.CurrentLevel + ".";
@@ -83,12 +83,12 @@ public class LevelCommands : MonoBehaviour {
 		    int currentLevel = CampaignManager.Instance.CurrentLevel;
 		    if (CampaignManager.Instance.CurrentLevel == 1)
 		    {
-		        CampaignManager.Instance.LoadAndStartCurrentLevel();
+		        CampaignManager.Instance.LoadAndStartCurrentLevel(false, false);
 		    }
 		    else
 		    {
 		        --currentLevel;
-		        CampaignManager.Instance.LoadAndStartLevel(currentLevel);
+		        CampaignManager.Instance.LoadAndStartLevel(currentLevel, false, false);
 		    }
 		    
 		    return "Loaded level " + CampaignManager.Instance.CurrentCampaign + "." + CampaignManager.Instance.CurrentLevel + ".";
@@ -100,7 +100,7 @@ public class LevelCommands : MonoBehaviour {
 
 	private string NextLevel(string[] options) {
 		if (CampaignManager.Instance != null) {
-			CampaignManager.Instance.LoadAndStartNextLevel();
+			CampaignManager.Instance.LoadAndStartNextLevel(false);
 			return "Loaded level " + CampaignManager.Instance.CurrentCampaign + "." + CampaignManager.Instance.CurrentLevel + ".";
 		}
 		else {

@@ -330,7 +330,7 @@ public class TreadmilController : BaseTowerController
 
         // In single-player the coin is always this player's; in multiplayer it goes by the Player1
         // or Player2 in the name matching MyNumber.
-        if (FortressGameManager.Instance.CurrentGameMode == GameMode.Campaign ||
+        if (FortressGameManager.Instance.CurrentGameMode == SkyVuEngine.Core.Enums.GameMode.Campaign ||
             (name.Contains("Player2") && FortressGameManager.Instance.MyNumber == 2))
         {
             coinScript.IsMine = true;
