@@ -123,7 +123,7 @@ namespace SkyVuEngine.Core.Data
 			{
 				string[] parts = entry.Split(':');
 				TowerName towerName;
-				if (parts.Length != 2 || !Enum.TryParse(parts[0], out towerName) || !SavedUpgradeData.ContainsKey(towerName))
+				if (parts.Length != 2 || !Enum.TryParse(parts[0], out towerName))
 				{
 					continue;
 				}
