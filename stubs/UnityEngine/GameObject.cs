@@ -195,7 +195,7 @@ namespace UnityEngine
             SendMessage(methodName, null, options);
         }
 
-        void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Messages.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
             {
