@@ -542,7 +542,7 @@ public class BaseTowerController : MonoBehaviour
         // Player 1 is the side whose enemies are on "EnemyLeft". Every other value, including a
         // null layer, counts as player 2.
         this._myNumber = ((!(this._enemyLayer == "EnemyLeft")) ? 2 : 1);
-        if (this._towerName != TowerName.Basic)
+        if (this._towerName != TowerName.NONE)
         {
             Tower tower;
             TowerInfo.Instance.GetTower(this._towerName.ToString(), out tower);

@@ -94,7 +94,7 @@ public class CoinScript : MonoBehaviour
                     LevelManager.Instance.IncreaseEconomy(this.CollectionAmount);
                     LevelManager.Instance.JouleBoxGlow();
                 }
-                if (TutorialManager.Instance.Tutorial == Tutorial.AttackTower && TutorialManager.Instance.TutorialState == TutorialState.Start)
+                if (TutorialManager.Instance.Tutorial == Tutorial.AttackTower && TutorialManager.Instance.TutorialState == TutorialState.None)
                 {
                     base.StartCoroutine(TutorialManager.Instance.NextTutorialState());
                 }

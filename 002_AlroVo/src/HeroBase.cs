@@ -444,7 +444,7 @@ public class HeroBase : MonoBehaviour {
 		List<int> savedData = new List<int>(new int[]{ 0, 0, 0, 0, 0 });
 		
 		// get this weapon's tower's saved talent upgrade data
-		if(weaponData.TowerNameEnum != TowerName.None) {
+		if(weaponData.TowerNameEnum != TowerName.NONE) {
 			savedData = DataManager.Instance.SavedUpgradeData[weaponData.TowerNameEnum];
 		}
 		

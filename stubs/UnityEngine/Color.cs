@@ -37,6 +37,10 @@ namespace UnityEngine
 
         public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
+        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+
         public override bool Equals(object other)
         {
             if (!(other is Color)) return false;
