@@ -4,7 +4,7 @@ using SkyVuEngine.Core.Enums;
 using ExitGames.Client.Photon;
 
 /// <summary>
-/// Popup that sells one extra campaign for coins; the serialized choice decides both the price
+/// Popup that sells one extra campaign for gems; the serialized choice decides both the price
 /// shown and what gets unlocked.
 /// </summary>
 public class BuyCampaignMenuController : IButtonListener
@@ -52,7 +52,7 @@ public class BuyCampaignMenuController : IButtonListener
     {
         // Nothing is unlocked or saved unless Spend succeeds, so a refused purchase leaves the
         // popup open.
-        if (!PlayerController.Instance.Spend(Bank.Coins, _price, true))
+        if (!PlayerController.Instance.Spend(0, _price, true))
         {
             return;
         }

@@ -328,7 +328,7 @@ public class MainMenuController : IButtonListener
       FriendObserver.Instance.ShouldUpdate = false;
 
       LoadingMenuController.Instance.Enable ();
-      CampaignManager.Instance.LoadAndStartCurrentLevel (true);
+      CampaignManager.Instance.LoadAndStartCurrentLevel (true, false);
     }
     else 
     {

@@ -44,7 +44,7 @@ public class MultiplayerDisconnectWatcher : MonoBehaviour
 			int deltaRank = 0;
 			
 			// Unranked matches still save data, but with a change of zero.
-			if (FortressGameManager.Instance.IsRankedMatch && FortressGameManager.Instance.MyRankStatus != RankStatus.None)
+			if (FortressGameManager.Instance.IsRankedMatch && FortressGameManager.Instance.MyRankStatus != FortressGameManager.RankStatus.None)
 			{
 				deltaRank = DataManager.Instance.LoseDeltaRank(FortressGameManager.Instance.MyRankStatus);
 			}
