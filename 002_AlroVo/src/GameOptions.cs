@@ -74,7 +74,7 @@ public class GameOptions : MonoBehaviour
 	}
 
 	/// <summary>
-	/// How fast play runs; a change takes effect at once unless the game is paused.
+	/// How fast play runs; a change during play takes effect at once, unless the game is paused.
 	/// </summary>
 	public GameSpeed GameSpeed
 	{
@@ -82,7 +82,7 @@ public class GameOptions : MonoBehaviour
 		set
 		{
 			_gameSpeed = value;
-			if (Time.timeScale != 0f)
+			if (FortressGameManager.Instance != null && FortressGameManager.Instance.IsStarted && Time.timeScale != 0f)
 			{
 				Time.timeScale = SpeedScale(value);
 			}

@@ -29,6 +29,7 @@ public class MatchMaking : MonoBehaviour
 	private string _rpcManagerPrefab = "RPCManager";
 
 	private Action _pendingRoomOperation;
+	private Action _skillRoomToCreate;
 	private bool _goingOffline;
 	private bool _roomIsComplete;
 	private GameObject _rpcManager;
@@ -172,8 +173,6 @@ public class MatchMaking : MonoBehaviour
 		};
 	}
 
-	private Action _skillRoomToCreate;
-
 	public void StopSkillMatching()
 	{
 		_skillRoomToCreate = null;
@@ -281,7 +280,7 @@ public class MatchMaking : MonoBehaviour
 
 	private void OnCreatedRoom()
 	{
-		if (PhotonNetwork.offlineMode)
+		if (PhotonNetwork.offlineMode || !IsLookingForRoom())
 		{
 			return;
 		}
@@ -298,6 +297,12 @@ public class MatchMaking : MonoBehaviour
 	{
 		if (PhotonNetwork.offlineMode)
 		{
+			return;
+		}
+		if (!IsLookingForRoom())
+		{
+			// The search for this room was called off meanwhile.
+			PhotonNetwork.LeaveRoom();
 			return;
 		}
 
@@ -380,6 +385,11 @@ public class MatchMaking : MonoBehaviour
 		}
 	}
 	#endregion
+
+	private bool IsLookingForRoom()
+	{
+		return State == MatchMakingState.CreatingCustomRoom || State == MatchMakingState.JoiningCustomRoom || State == MatchMakingState.SkillMatching;
+	}
 
 	private void Connect()
 	{
