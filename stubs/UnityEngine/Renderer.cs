@@ -42,6 +42,7 @@ namespace UnityEngine
     public class Material : Object
     {
         Color _color = Color.white;
+        System.Collections.Generic.Dictionary<string, float> _floats = new System.Collections.Generic.Dictionary<string, float>();
 
         public Color color
         {
@@ -51,9 +52,17 @@ namespace UnityEngine
 
         public Texture mainTexture { get; set; }
 
+        /// <summary>Sets a float property of the material's shader (kept, as nothing is drawn).</summary>
+        public void SetFloat(string propertyName, float value)
+        {
+            _floats[propertyName] = value;
+        }
+
         internal Material Copy()
         {
-            return (Material)MemberwiseClone();
+            Material copy = (Material)MemberwiseClone();
+            copy._floats = new System.Collections.Generic.Dictionary<string, float>(_floats);
+            return copy;
         }
     }
 

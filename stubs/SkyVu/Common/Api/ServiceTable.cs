@@ -60,7 +60,12 @@ namespace SkyVu.Common.Api
 			// BundleItemEntity: a list of the items of bundle BundleId, or "null".
 			{ Services.BundleItem, new ServiceRoute("BundleItem/", true) },
 			// IapPackageEntity: a list of the currency packs on sale.
-			{ Services.GameSale, new ServiceRoute("GameSale/", true) }
+			{ Services.GameSale, new ServiceRoute("GameSale/", true) },
+			// LeaderBoardEntity: a list of the game's leaderboards (LeaderBoardId, Name).
+			{ Services.LeaderBoard, new ServiceRoute("LeaderBoard/", true) },
+			// UserLeaderBoardEntity, GET: a list of every score on the game's leaderboards; POST: sets the
+			// user's Score (under GamerTag) on LeaderBoardId, keeping the higher of the old and new score.
+			{ Services.UserLeaderBoard, new ServiceRoute("UserLeaderBoard/", true) }
 		};
 
 		public static ServiceRoute GetRoute(Services service)

@@ -24,6 +24,8 @@ namespace SkyVu.Common.Enums
 		GameSetting,
 		Bundle,
 		BundleItem,
-		GameSale
+		GameSale,
+		LeaderBoard,
+		UserLeaderBoard
 	}
 }

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using SkyVu.Common.Enums;
+using SkyVuEngine.SkyVuNetwork.Client.Entities;
+using UnityEngine;
+
+/// <summary>
+/// The game's leaderboards on the game network: "Multiplayer" (the player's rating) and one per campaign level,
+/// named campaign + "_" + level (the seconds survived in its endless mode). It learns which leaderboards the network
+/// keeps (<see cref="SetupLeaderBoards"/>), sends the player's scores to them, and fetches every score for the
+/// leaderboard menu (<see cref="GetUserLeaderBoards"/>, then <see cref="GetLeaderBoardData"/>).
+/// </summary>
+public class LeaderBoardController : MonoBehaviour
+{
+    /// <summary>
+    /// One player's score on a leaderboard.
+    /// </summary>
+    public class UserScore
+    {
+        public UserScore(string gamertag, int score)
+        {
+            Gamertag = gamertag;
+            Score = score;
+        }
+
+        public string Gamertag { get; private set; }
+
+        public int Score { get; private set; }
+    }
+
+    /// <summary>
+    /// Orders scores best first: the highest score ranks first.
+    /// </summary>
+    public class UserScoreComparer : IComparer<UserScore>
+    {
+        public int Compare(UserScore x, UserScore y)
+        {
+            return y.Score.CompareTo(x.Score);
+        }
+    }
+
+    /// <summary>
+    /// A leaderboard's scores, best first.
+    /// </summary>
+    public class LeaderBoardData
+    {
+        public LeaderBoardData(string leaderBoard)
+        {
+            LeaderBoard = leaderBoard;
+            Scores = new List<UserScore>();
+        }
+
+        /// <summary>
+        /// The leaderboard's name.
+        /// </summary>
+        public string LeaderBoard { get; private set; }
+
+        public List<UserScore> Scores { get; private set; }
+    }
+
+    /// <summary>
+    /// The name of the multiplayer rating leaderboard.
+    /// </summary>
+    private const string MultiplayerLeaderBoard = "Multiplayer";
+
+    private static LeaderBoardController _instance;
+
+    /// <summary>
+    /// The network's id of each leaderboard, by name; null until SetupLeaderBoards has had an answer.
+    /// </summary>
+    private Dictionary<string, int> _leaderBoardIds;
+
+    private bool _isSettingUp;
+
+    /// <summary>
+    /// What waits for the leaderboards to be set up (scores to send, fetches).
+    /// </summary>
+    private List<Action> _afterSetup = new List<Action>();
+
+    private Dictionary<string, LeaderBoardData> _leaderBoards = new Dictionary<string, LeaderBoardData>();
+
+    private event Action _successCallBack;
+
+    private event Action _failureCallBack;
+
+    /// <summary>
+    /// Gets the leaderboard controller, making it (kept across scenes) the first time.
+    /// </summary>
+    public static LeaderBoardController Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                GameObject instance = new GameObject("LeaderBoardController");
+                _instance = instance.AddComponent<LeaderBoardController>();
+                DontDestroyOnLoad(instance);
+            }
+
+            return _instance;
+        }
+    }
+
+    /// <summary>
+    /// Raised when GetUserLeaderBoards has fetched the scores.
+    /// </summary>
+    public event Action SuccessCallBack
+    {
+        add { _successCallBack += value; }
+        remove { _successCallBack -= value; }
+    }
+
+    /// <summary>
+    /// Raised when GetUserLeaderBoards could not fetch the scores.
+    /// </summary>
+    public event Action FailureCallBack
+    {
+        add { _failureCallBack += value; }
+        remove { _failureCallBack -= value; }
+    }
+
+    void Awake()
+    {
+        _instance = this;
+    }
+
+    /// <summary>
+    /// Asks the network which leaderboards it keeps, unless that is known or asked already. Calls waiting on it
+    /// run once it has answered.
+    /// </summary>
+    public void SetupLeaderBoards()
+    {
+        // Provisional until the proxy builds (skeleton).
+    }
+
+    /// <summary>
+    /// Fetches every score of every leaderboard, then raises SuccessCallBack (or FailureCallBack).
+    /// </summary>
+    public void GetUserLeaderBoards()
+    {
+        // Provisional until the proxy builds (skeleton).
+    }
+
+    /// <summary>
+    /// Gets the scores of a leaderboard as last fetched (none before a fetch, or for a leaderboard with no scores).
+    /// </summary>
+    public LeaderBoardData GetLeaderBoardData(string leaderBoard)
+    {
+        LeaderBoardData data;
+        if (!_leaderBoards.TryGetValue(leaderBoard, out data))
+        {
+            data = new LeaderBoardData(leaderBoard);
+            _leaderBoards[leaderBoard] = data;
+        }
+
+        return data;
+    }
+
+    /// <summary>
+    /// Sends the player's multiplayer rating.
+    /// </summary>
+    public void UpdateMultiplayerLeaderBoard()
+    {
+        SendScore(MultiplayerLeaderBoard, 0);
+    }
+
+    /// <summary>
+    /// Sends the seconds the player lasted in a campaign level's endless mode.
+    /// </summary>
+    public void UpdateCampaignLeaderBoard(int campaign, int level, int seconds)
+    {
+        SendScore(campaign + "_" + level, seconds);
+    }
+
+    /// <summary>
+    /// Sends a score of the signed-in player to a leaderboard; without a signed-in player nothing is sent.
+    /// </summary>
+    private void SendScore(string leaderBoard, int score)
+    {
+        // Provisional until the proxy builds (skeleton).
+    }
+
+    /// <summary>
+    /// Runs the action now if the leaderboards are set up, else once they are.
+    /// </summary>
+    private void WhenSetUp(Action action)
+    {
+        if (_leaderBoardIds != null)
+        {
+            action();
+            return;
+        }
+
+        _afterSetup.Add(action);
+        SetupLeaderBoards();
+    }
+
+    private string LeaderBoardName(int leaderBoardId)
+    {
+        foreach (KeyValuePair<string, int> leaderBoard in _leaderBoardIds)
+        {
+            if (leaderBoard.Value == leaderBoardId)
+            {
+                return leaderBoard.Key;
+            }
+        }
+
+        return null;
+    }
+}
