@@ -81,7 +81,7 @@ public class SkyVuUserMenuController : IButtonListener
 #elif UNITY_IOS
     private void LoginPrompt(string arg1)
     {
-        LoginManager.Instance.AttemptLoginUser(arg1, false);
+        LoginManager.Instance.AttemptLoginUser(arg1, SystemInfo.deviceUniqueIdentifier, false);
         EtceteraManager.promptFinishedWithTextEvent -= LoginPrompt;
         EtceteraManager.promptCancelledEvent -= LoginPromptCancelled;
     }
