@@ -11,8 +11,9 @@ namespace SkyVu.StandIn
 	/// <summary>
 	/// Users, their saved state and friends, and the game's content, in memory. The content the
 	/// game only reads (news, achievements, settings, bundles, currency packs) is what the maker's
-	/// staff would enter: it starts empty and is filled through these lists. Services that act for
-	/// a signed-in user (economy, saved data, items, achievements, friends list, account changes)
+	/// staff would enter: it starts empty and is filled through these lists; the leaderboards are
+	/// the game's own, one per campaign level and the rating. Services that act for a signed-in
+	/// user (economy, saved data, items, achievements, friends list, scores sent, account changes)
 	/// take the session token from login in Catalog and answer CategoryInvalid without it.
 	/// </summary>
 	public partial class GameServer
@@ -26,6 +27,8 @@ namespace SkyVu.StandIn
 		private readonly Dictionary<int, HashSet<int>> _userAchievements = new Dictionary<int, HashSet<int>>();
 		private readonly HashSet<Tuple<int, int>> _buddies = new HashSet<Tuple<int, int>>();
 		private readonly List<BuddyRequestEntity> _buddyRequests = new List<BuddyRequestEntity>();
+		private readonly List<UserLeaderBoardEntity> _scores = new List<UserLeaderBoardEntity>();
+		private readonly List<LeaderBoardEntity> _leaderBoards = GameLeaderBoards();
 
 		// The game waits while its user id is 1 or less, so ids start at 2.
 		private int _nextUserId = 2;
@@ -93,6 +96,10 @@ namespace SkyVu.StandIn
 					return items.Count == 0 ? null : Write(items);
 				case Services.GameSale:
 					return Write(GameSales);
+				case Services.LeaderBoard:
+					return Write(_leaderBoards);
+				case Services.UserLeaderBoard:
+					return Scores(Read<UserLeaderBoardEntity>(json));
 			}
 			throw new ArgumentOutOfRangeException("service");
 		}
@@ -225,6 +232,49 @@ namespace SkyVu.StandIn
 				earned.Add(new UserAchievementEntity { UserId = request.UserId, AchievementId = id });
 			}
 			return Write(earned);
+		}
+
+		/// <summary>
+		/// GET: every score; POST: the user's score under GamerTag on LeaderBoardId, kept only when it
+		/// beats the one there.
+		/// </summary>
+		private string Scores(UserLeaderBoardEntity request)
+		{
+			if (request.MethodType == (int)MethodTypes.GET)
+			{
+				return Write(_scores);
+			}
+			if (!SignedIn(request))
+			{
+				return Code(ErrorCodes.CategoryInvalid);
+			}
+
+			UserLeaderBoardEntity score = _scores.Find((kept) => kept.LeaderBoardId == request.LeaderBoardId && kept.UserId == request.UserId);
+			if (score == null)
+			{
+				score = new UserLeaderBoardEntity { LeaderBoardId = request.LeaderBoardId, UserId = request.UserId, Score = request.Score };
+				_scores.Add(score);
+			}
+			score.GamerTag = request.GamerTag;
+			score.Score = Math.Max(score.Score, request.Score);
+			return Ok;
+		}
+
+		/// <summary>
+		/// "Multiplayer" (the rating) and one per level of the three ten-level campaigns, named
+		/// campaign + "_" + level.
+		/// </summary>
+		private static List<LeaderBoardEntity> GameLeaderBoards()
+		{
+			List<LeaderBoardEntity> leaderBoards = new List<LeaderBoardEntity> { new LeaderBoardEntity { LeaderBoardId = 1, Name = "Multiplayer" } };
+			for (int campaign = 1; campaign <= 3; campaign++)
+			{
+				for (int level = 1; level <= 10; level++)
+				{
+					leaderBoards.Add(new LeaderBoardEntity { LeaderBoardId = leaderBoards.Count + 1, Name = campaign + "_" + level });
+				}
+			}
+			return leaderBoards;
 		}
 
 		private string AddUserItem(UserGameItemEntity request)
