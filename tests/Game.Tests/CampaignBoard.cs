@@ -98,6 +98,16 @@ sealed class CampaignBoard : IDisposable
         return 500f - (lane - 1) * 90f;
     }
 
+    public static string TileName(int lane, int column)
+    {
+        return "Tile" + lane + "_" + column;
+    }
+
+    public static Vector3 TilePosition(int lane, int column)
+    {
+        return new Vector3(200f + column * 75f, LaneY(lane), 0f);
+    }
+
     void RegisterCampaignPrefabs()
     {
         GameObject campaignManager = Prefab("CampaignManager");
@@ -117,6 +127,14 @@ sealed class CampaignBoard : IDisposable
             Inspector.Set(lane, "_beginning", new Vector3(LaneStartX, LaneY(i), 0f));
             Inspector.Set(lane, "_end", new Vector3(LaneEndX, LaneY(i), 0f));
             laneList.Add(lane);
+            // Nine tiles a lane, 75 apart from x 200.
+            for (int column = 0; column < 9; column++)
+            {
+                GameObject tile = Child(lane.gameObject, TileName(i, column));
+                tile.layer = LayerMask.NameToLayer("Tile");
+                tile.transform.position = TilePosition(i, column);
+                Inspector.Set(tile.AddComponent<Tile>(), "_laneName", "Lane" + i);
+            }
         }
         PlayerLanes playerLanes = lanes.AddComponent<PlayerLanes>();
         Inspector.Set(playerLanes, "_lanes", laneList);
@@ -156,8 +174,33 @@ sealed class CampaignBoard : IDisposable
         level.AddComponent<PhotonView>();
         level.AddComponent<Level>();
 
-        Huggable("RedHuggable", EnemyName.RedHuggable, 10f, 2);
+        Huggable("RedHuggable", EnemyName.RedHuggable, 10f, 2, 15);
         Huggable("PinkHuggable", EnemyName.PinkHuggable, 15f, 3);
+
+        Prefab("TowerExplosion");
+        Prefab("HealthBar");
+
+        // The basic attack tower: 5 damage a shot, a shot every second, 600 range; its projectile
+        // flies 300 a second.
+        GameObject projectile = Prefab("BasicProjectile");
+        Box(projectile, 10f, 10f);
+        projectile.AddComponent<ProjectileController>();
+        GameObject attackTower = Prefab("AttackTower");
+        attackTower.layer = LayerMask.NameToLayer("Tower");
+        Box(attackTower, 50f, 60f);
+        AttackTowerController attack = attackTower.AddComponent<AttackTowerController>();
+        Inspector.Set(attack, "_photonView", attackTower.AddComponent<PhotonView>());
+        Inspector.Set(attack, "_towerName", TowerName.AttackTower);
+        Inspector.Set(attack, "_projectilePrefab", projectile);
+        Inspector.Set(attack, "_amountOfDamage", 5f);
+        Inspector.Set(attack, "_coolDown", 1f);
+        Inspector.Set(attack, "_range", 600f);
+        Inspector.Set(attack, "_maxHealth", 10f);
+        Inspector.Set(attack, "_attackSound", string.Empty);
+        Inspector.Set(attack, "_windUpSound", string.Empty);
+        Inspector.Set(attack, "_attackClip", string.Empty);
+        Inspector.Set(attack, "_idleClip", string.Empty);
+        Inspector.Set(attack, "_onFireParticles", new List<ParticleSystem>());
 
         GameObject gameOver = Prefab("GameOverMenu");
         GameOverMenuController gameOverMenu = gameOver.AddComponent<GameOverMenuController>();
@@ -197,7 +240,7 @@ sealed class CampaignBoard : IDisposable
     /// <summary>
     /// A huggable prefab: walks 40 units a second, hits towers in front of it for 2 a second.
     /// </summary>
-    public static GameObject Huggable(string name, EnemyName enemyName, float health, int threat)
+    public static GameObject Huggable(string name, EnemyName enemyName, float health, int threat, int bounty = 0)
     {
         GameObject huggable = Prefab(name);
         huggable.layer = LayerMask.NameToLayer("EnemyLeft");
@@ -210,7 +253,20 @@ sealed class CampaignBoard : IDisposable
         Inspector.Set(enemy, "_maxHealth", health);
         Inspector.Set(enemy, "_speed", 40f);
         Inspector.Set(enemy, "_damage", 2f);
+        Inspector.Set(enemy, "_bounty", bounty);
         return huggable;
+    }
+
+    int _towersPlaced;
+
+    /// <summary>
+    /// Places a tower as the HUD does: through Photon, with its name, tile, enemy layer, a start
+    /// half a second ahead and the saved talent levels.
+    /// </summary>
+    public GameObject PlaceTower(string towerName, int lane, int column)
+    {
+        object[] data = { towerName + _towersPlaced++, TileName(lane, column), "EnemyLeft", PhotonNetwork.time + 0.5, new int[5] };
+        return PhotonNetwork.Instantiate(towerName, TilePosition(lane, column), Quaternion.identity, 0, data);
     }
 
     /// <summary>
@@ -239,6 +295,13 @@ sealed class CampaignBoard : IDisposable
             Player.RunFrame();
         }
         Player.RunFrames(5);
+        if (GameHUDMenuController.Instance != null)
+        {
+            // The level's hero, standing by (it only voices the player's distress here).
+            HeroBase hero = new GameObject("Oliver").AddComponent<HeroBase>();
+            hero.enabled = false;
+            GameHUDMenuController.Instance.Hero = hero;
+        }
         return LevelManager.Instance != null ? LevelManager.Instance.CurrentLevel : null;
     }
 }

@@ -34,4 +34,71 @@ public class CampaignLevelTests : FrameLoopTest
             Assert.Equal(3, EnemySpawner.Instance.CurrentThreat);
         }
     }
+
+    [Fact]
+    public void EnemyBreaksTheFortressInItsLaneThenItsEndZoneLosesTheLevel()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            board.StartLevel(1);
+            FortressTowerController[] fortresses = GameObject.FindObjectsOfType(typeof(FortressTowerController)).Cast<FortressTowerController>().ToArray();
+
+            // The first huggable comes out at 6 s and walks at 40 a second to within 70 of its
+            // fortress (whose wall is 30 in front of x 100): hits start at about 23 s.
+            Player.RunFrames(50 * 26);
+            EnemyBase attacker = LevelManager.Instance.Enemies.First();
+            FortressTowerController lanesFortress = fortresses.Single(f => f.transform.position.y == attacker.transform.position.y);
+            Assert.True(attacker.IsAttacking);
+            Assert.InRange(attacker.transform.position.x, 190f, 200f);
+            Assert.InRange(lanesFortress.Health, 1f, 18f);
+            Assert.All(fortresses.Where(f => f != lanesFortress), f => Assert.Equal(20f, f.Health));
+
+            for (int i = 0; i < 50 * 30 && !LevelManager.Instance.GameOver; i++)
+            {
+                Player.RunFrame();
+            }
+
+            Assert.True(lanesFortress == null);
+            Assert.Equal(1, LevelManager.Instance.TowersDestroyed);
+            Assert.True(LevelManager.Instance.GameOver);
+            Assert.False(LevelManager.Instance.GameWon);
+            Assert.True(FortressGameManager.Instance.IsGameEnded);
+            Player.RunFrames(2);
+            Assert.NotNull(GameObject.FindObjectOfType(typeof(GameOverMenuController)));
+            Assert.Equal(0f, Time.timeScale);
+        }
+    }
+
+    [Fact]
+    public void AttackTowersShotKillsTheEnemyInItsLaneAndTheKillPaysJoules()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            board.StartLevel(1);
+            for (int lane = 1; lane <= CampaignBoard.Lanes; lane++)
+            {
+                board.PlaceTower("AttackTower", lane, 0);
+            }
+            Assert.Equal(100, LevelManager.Instance.Economy);
+
+            // The first huggable (10 health, bounty 15) comes out at 6 s; two 5-damage shots kill it.
+            EnemyBase huggable = null;
+            for (int i = 0; i < 50 * 20 && (huggable == null || !huggable.IsDead); i++)
+            {
+                Player.RunFrame();
+                if (huggable == null)
+                {
+                    huggable = LevelManager.Instance.Enemies.FirstOrDefault();
+                }
+            }
+
+            Assert.True(huggable.IsDead);
+            Assert.True(huggable.transform.position.x > 500f);
+            Assert.Equal(1, LevelManager.Instance.Kills);
+            Assert.Equal(115, LevelManager.Instance.Economy);
+            Player.RunFrames(60);
+            Assert.True(huggable == null);
+            Assert.DoesNotContain(huggable, LevelManager.Instance.Enemies);
+        }
+    }
 }
