@@ -178,6 +178,9 @@ sealed class CampaignBoard : IDisposable
         Huggable("PinkHuggable", EnemyName.PinkHuggable, 15f, 3);
 
         Prefab("TowerExplosion");
+        // The after-action menu's own work is not played here: its controller only marks the menu
+        // loaded as it wakes.
+        Prefab("AfterActionMenu").AddComponent<AfterActionMenuController>().enabled = false;
         Prefab("HealthBar");
 
         // The basic attack tower: 5 damage a shot, a shot every second, 600 range; its projectile

@@ -101,4 +101,36 @@ public class CampaignLevelTests : FrameLoopTest
             Assert.DoesNotContain(huggable, LevelManager.Instance.Enemies);
         }
     }
+
+    [Fact]
+    public void LevelIsWonOnceItsWavesAreOverAndItsEnemiesDeadWithItsStarsSavedAndTheAfterActionMenuOpen()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            Level level = board.StartLevel(1);
+            for (int lane = 1; lane <= CampaignBoard.Lanes; lane++)
+            {
+                board.PlaceTower("AttackTower", lane, 0);
+                board.PlaceTower("AttackTower", lane, 1);
+            }
+
+            // Level 1's three waves: 30 s + 15 s, 29 s + 17 s, 28 s + 19 s.
+            for (int i = 0; i < 50 * 200 && !LevelManager.Instance.GameWon && !LevelManager.Instance.GameOver; i++)
+            {
+                Player.RunFrame();
+            }
+
+            Assert.True(LevelManager.Instance.GameWon);
+            Assert.True(level.WavesEnded);
+            Assert.InRange(LevelManager.Instance.LevelEndTime - LevelManager.Instance.LevelStartTime, 138f, 160f);
+            Assert.All(LevelManager.Instance.Enemies, enemy => Assert.True(enemy.IsDead));
+            Assert.True(LevelManager.Instance.Kills > 0);
+            Player.RunFrames(3);
+            // No tower lost: three stars, saved.
+            Assert.Equal(3, DataManager.Instance.LevelProgress[0]);
+            Assert.True(LevelManager.Instance.AfterActionMenuLoaded);
+            AfterActionMenuController menu = GameObject.FindObjectOfType(typeof(AfterActionMenuController)) as AfterActionMenuController;
+            Assert.True(menu.FirstTimeCompletion);
+        }
+    }
 }
