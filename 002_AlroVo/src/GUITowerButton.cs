@@ -56,7 +56,9 @@ public class GUITowerButton : GUIButton
     {
         get
         {
-            return null;
+            Tower tower;
+            TowerInfo.Instance.GetTower(_towerName, out tower);
+            return tower;
         }
     }
 

@@ -130,7 +130,43 @@ public class LeaderBoardController : MonoBehaviour
     /// </summary>
     public void SetupLeaderBoards()
     {
-        // Provisional until the proxy builds (skeleton).
+        if (_leaderBoardIds != null || _isSettingUp)
+        {
+            return;
+        }
+
+        _isSettingUp = true;
+        SkyVuNetworkProxy.Instance.CallService(Services.LeaderBoard, new LeaderBoardEntity { MethodType = (int)MethodTypes.GET }, (json) =>
+        {
+            _isSettingUp = false;
+            _leaderBoardIds = new Dictionary<string, int>();
+            List<LeaderBoardEntity> leaderBoards = SkyVuNetworkProxy.Instance.GetEntities<LeaderBoardEntity>(json);
+            if (leaderBoards != null)
+            {
+                foreach (LeaderBoardEntity leaderBoard in leaderBoards)
+                {
+                    _leaderBoardIds[leaderBoard.Name] = leaderBoard.LeaderBoardId;
+                }
+            }
+
+            List<Action> waiting = _afterSetup;
+            _afterSetup = new List<Action>();
+            foreach (Action action in waiting)
+            {
+                action();
+            }
+        }, (error) =>
+        {
+            _isSettingUp = false;
+            Debug.Log("LeaderBoardController: leaderboards not set up: " + error);
+
+            // Fetches waiting on the setup fail with it; scores waiting are dropped.
+            _afterSetup.Clear();
+            if (_failureCallBack != null)
+            {
+                _failureCallBack();
+            }
+        });
     }
 
     /// <summary>
@@ -138,7 +174,42 @@ public class LeaderBoardController : MonoBehaviour
     /// </summary>
     public void GetUserLeaderBoards()
     {
-        // Provisional until the proxy builds (skeleton).
+        WhenSetUp(() =>
+        {
+            SkyVuNetworkProxy.Instance.CallService(Services.UserLeaderBoard, new UserLeaderBoardEntity { MethodType = (int)MethodTypes.GET }, (json) =>
+            {
+                _leaderBoards.Clear();
+                List<UserLeaderBoardEntity> scores = SkyVuNetworkProxy.Instance.GetEntities<UserLeaderBoardEntity>(json);
+                if (scores != null)
+                {
+                    foreach (UserLeaderBoardEntity score in scores)
+                    {
+                        string name = LeaderBoardName(score.LeaderBoardId);
+                        if (name != null)
+                        {
+                            GetLeaderBoardData(name).Scores.Add(new UserScore(score.GamerTag, score.Score));
+                        }
+                    }
+                }
+
+                foreach (LeaderBoardData leaderBoard in _leaderBoards.Values)
+                {
+                    leaderBoard.Scores.Sort(new UserScoreComparer());
+                }
+
+                if (_successCallBack != null)
+                {
+                    _successCallBack();
+                }
+            }, (error) =>
+            {
+                Debug.Log("LeaderBoardController: scores not fetched: " + error);
+                if (_failureCallBack != null)
+                {
+                    _failureCallBack();
+                }
+            });
+        });
     }
 
     /// <summary>
@@ -161,7 +232,7 @@ public class LeaderBoardController : MonoBehaviour
     /// </summary>
     public void UpdateMultiplayerLeaderBoard()
     {
-        SendScore(MultiplayerLeaderBoard, 0);
+        SendScore(MultiplayerLeaderBoard, DataManager.Instance.PlayerRank);
     }
 
     /// <summary>
@@ -177,7 +248,36 @@ public class LeaderBoardController : MonoBehaviour
     /// </summary>
     private void SendScore(string leaderBoard, int score)
     {
-        // Provisional until the proxy builds (skeleton).
+        UserEntity user = FortressGameManager.Instance.UserManager.CurrentUser;
+        if (user == null || user.Catalog == null || user.Catalog.Length < 2)
+        {
+            return;
+        }
+
+        string gamerTag = DataManager.Instance.UserSelectedName;
+        WhenSetUp(() =>
+        {
+            int leaderBoardId;
+            if (!_leaderBoardIds.TryGetValue(leaderBoard, out leaderBoardId))
+            {
+                Debug.Log("LeaderBoardController: the network has no leaderboard " + leaderBoard);
+                return;
+            }
+
+            UserLeaderBoardEntity entity = new UserLeaderBoardEntity
+            {
+                UserId = user.UserId,
+                Catalog = user.Catalog,
+                MethodType = (int)MethodTypes.POST,
+                LeaderBoardId = leaderBoardId,
+                GamerTag = gamerTag,
+                Score = score
+            };
+            SkyVuNetworkProxy.Instance.CallService(Services.UserLeaderBoard, entity, (json) => { }, (error) =>
+            {
+                Debug.Log("LeaderBoardController: score not sent to " + leaderBoard + ": " + error);
+            });
+        });
     }
 
     /// <summary>
