@@ -119,11 +119,12 @@ public class PlayerController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The game network keeps the currencies too; it is told the new amounts.
+	/// The game network keeps the currencies too; while the player is logged in it is told the new
+	/// amounts.
 	/// </summary>
 	private void UpdateServerEconomy()
 	{
-		if (LoginManager.Instance != null)
+		if (FortressGameManager.Instance.IsConnected)
 		{
 			LoginManager.Instance.UpdateEconomy();
 		}

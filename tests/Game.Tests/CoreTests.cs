@@ -146,4 +146,176 @@ public class CoreTests : FrameLoopTest, IDisposable
         Assert.Equal(2, FortressGameManager.Instance.MyNumber);
         Assert.Equal("Bob", PhotonNetwork.player.name);
     }
+
+    static TextMesh Text(string name)
+    {
+        return new GameObject(name).AddComponent<TextMesh>();
+    }
+
+    static T Press<T>(T menu, string buttonName) where T : IButtonListener
+    {
+        GUIButton button = new GameObject(buttonName).AddComponent<GUIButton>();
+        menu.ButtonUnpressed(button);
+        return menu;
+    }
+
+    static void RegisterCampaignManager()
+    {
+        GameObject campaignManager = Player.CreatePrefab("CampaignManager");
+        campaignManager.AddComponent<CampaignManager>();
+        Player.Register("CampaignManager", campaignManager);
+    }
+
+    static BuyCampaignMenuController MakeBuyCampaign3Menu(out TextMesh price)
+    {
+        GameObject menuObject = new GameObject("BuyCampaign3Menu");
+        menuObject.SetActive(false);
+        BuyCampaignMenuController menu = menuObject.AddComponent<BuyCampaignMenuController>();
+        price = Text("Price");
+        Inspector.Set(menu, "_priceTextMesh", price);
+        menuObject.SetActive(true);
+        return menu;
+    }
+
+    [Fact]
+    public void BuyingCampaign3WithEnoughGemsUnlocksItAndSavesTheUnlock()
+    {
+        Boot();
+        RegisterCampaignManager();
+        DataManager.Instance.Premium = 130;
+        TextMesh price;
+        BuyCampaignMenuController menu = MakeBuyCampaign3Menu(out price);
+        Assert.Equal("100", price.text);
+        Assert.False(DataManager.Instance.Campaign3Unlocked);
+
+        Press(menu, "BuyButton");
+        Player.RunFrame();
+
+        Assert.True(menu == null);
+        Assert.Equal(30, DataManager.Instance.Premium);
+        Assert.True(DataManager.Instance.Campaign3Unlocked);
+
+        Player.Reset();
+        Boot();
+        Assert.True(DataManager.Instance.Campaign3Unlocked);
+        Assert.Equal(30, DataManager.Instance.Premium);
+    }
+
+    [Fact]
+    public void BuyingCampaign3WithTooFewGemsIsRefusedAndChangesNothing()
+    {
+        Boot();
+        RegisterCampaignManager();
+        DataManager.Instance.Premium = 99;
+        DataManager.Instance.Freemium = 5000;
+        TextMesh price;
+        BuyCampaignMenuController menu = MakeBuyCampaign3Menu(out price);
+
+        Press(menu, "BuyButton");
+        Player.RunFrame();
+
+        Assert.False(menu == null);
+        Assert.Equal(99, DataManager.Instance.Premium);
+        Assert.Equal(5000, DataManager.Instance.Freemium);
+        Assert.False(DataManager.Instance.Campaign3Unlocked);
+    }
+
+    /// <summary>The "LevelUpWindow" prefab: an AwardWindowController of the level-up kind.</summary>
+    static void RegisterLevelUpWindow()
+    {
+        GameObject window = Player.CreatePrefab("LevelUpWindow");
+        AwardWindowController award = window.AddComponent<AwardWindowController>();
+        Inspector.Set(award, "_awardWindowType", Enum.Parse(typeof(AwardWindowController).GetNestedType("AwardWindowType", System.Reflection.BindingFlags.NonPublic), "LevelUp"));
+        Inspector.Set(award, "_transform", window.transform);
+        Inspector.Set(award, "_levelText", window.AddComponent<TextMesh>());
+        GameObject wrapper = new GameObject("Text");
+        wrapper.transform.parent = window.transform;
+        wrapper.AddComponent<TextMesh>();
+        Inspector.Set(award, "_textWrapper", wrapper.AddComponent<WrappedTextMesh>());
+        GameObject grenadeBox = new GameObject("GrenadeBox");
+        grenadeBox.transform.parent = window.transform;
+        Inspector.Set(award, "_grenadeBoxTransform", grenadeBox.transform);
+        Inspector.Set(award, "_grenadeText1", grenadeBox.AddComponent<TextMesh>());
+        Inspector.Set(award, "_grenadeText2", grenadeBox.AddComponent<TextMesh>());
+        Inspector.Set(award, "_grenadeRenderer", grenadeBox.AddComponent<MeshRenderer>());
+        Inspector.Set(award, "_gemRenderer", new GameObject("Gem").AddComponent<MeshRenderer>());
+        List<Transform> positions = new List<Transform>();
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject position = new GameObject("AwardPosition" + i);
+            position.transform.parent = window.transform;
+            positions.Add(position.transform);
+        }
+        Inspector.Set(award, "_awardPositions", positions);
+        Player.Register("LevelUpWindow", window);
+        Player.Register("OliverAvatar", Player.CreatePrefab("OliverAvatar"));
+    }
+
+    [Fact]
+    public void ExperienceOfAClearedLevelCountedPastTheLevelBoundaryGivesTheLevelUpAndItsRewards()
+    {
+        Boot();
+        new GameObject("LoginManager").AddComponent<LoginManager>();
+        MakeAudioController();
+        GameObject camera = new GameObject("Camera");
+        camera.SetActive(false);
+        CameraManager cameraManager = camera.AddComponent<CameraManager>();
+        Inspector.Set(cameraManager, "_camera", camera.AddComponent<Camera>());
+        camera.SetActive(true);
+        RegisterCampaignManager();
+        RegisterLevelUpWindow();
+        new GameObject("LevelManager").AddComponent<LevelManager>();
+        PlayerController player = PlayerController.Instance;
+        DataManager.Instance.Experience = 400;
+        Assert.Equal(1, player.CurrentLevel);
+        Assert.Equal(500, player.NextLevelExperience);
+
+        // The results screen of a level cleared for the first time (campaign 1, level 1).
+        GameObject menuObject = new GameObject("AfterActionMenu");
+        menuObject.SetActive(false);
+        AfterActionMenuController menu = menuObject.AddComponent<AfterActionMenuController>();
+        foreach (string field in new[] { "_textLevelNumber", "_textCampaignNumber", "_textEnemiesKilled", "_textTowersDestroyed", "_textFreemiumEarned", "_textPremiumEarned", "_textExperience", "_textExperienceBg", "_textExperienceNext", "_textExperienceNextBg", "_textPlayerLevel" })
+        {
+            Inspector.Set(menu, field, Text(field));
+        }
+        Inspector.Set(menu, "_appearAnimation", menuObject.AddComponent<Animation>());
+        Inspector.Set(menu, "_darkSprite", new GameObject("Dark").AddComponent<tk2dSprite>());
+        Inspector.Set(menu, "_star1", new GameObject("Star1").AddComponent<MeshRenderer>());
+        Inspector.Set(menu, "_star2", new GameObject("Star2").AddComponent<MeshRenderer>());
+        Inspector.Set(menu, "_star3", new GameObject("Star3").AddComponent<MeshRenderer>());
+        Inspector.Set(menu, "_starParticles", new List<ParticleSystem>());
+        Inspector.Set(menu, "_levelBarTransform", new GameObject("LevelBar").transform);
+        GUIButton next = new GameObject("ForwardButton").AddComponent<GUIButton>();
+        Inspector.Set(menu, "_nextButton", next);
+        menu.FirstTimeCompletion = true;
+        menuObject.SetActive(true);
+        Player.RunFrame();
+
+        Assert.Equal(650, DataManager.Instance.Experience);
+        Assert.Equal(2, player.CurrentLevel);
+        Assert.Equal(150, player.CurrentExperience);
+        Assert.Equal(750, player.NextLevelExperience);
+
+        AwardWindowController window = null;
+        for (int frame = 0; frame < 400 && window == null; frame++)
+        {
+            Player.RunFrame();
+            window = UnityEngine.Object.FindObjectOfType(typeof(AwardWindowController)) as AwardWindowController;
+        }
+        Assert.NotNull(window);
+        Player.RunFrames(2);
+        Assert.Equal(2, DataManager.Instance.ConsumableGrenade);
+        Assert.Contains("OliverAvatar", DataManager.Instance.Avatars);
+        Assert.Equal("OliverAvatar", DataManager.Instance.CurrentAvatar);
+
+        // The window has scaled in when the player closes it.
+        Player.RunFrames(30);
+        Press(window, "AwardButton");
+        for (int frame = 0; frame < 400 && next.isDisabled(); frame++)
+        {
+            Player.RunFrame();
+        }
+        Assert.False(next.isDisabled());
+        Assert.Equal("2", ((TextMesh)typeof(AfterActionMenuController).GetField("_textPlayerLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu)).text);
+    }
 }
