@@ -88,10 +88,7 @@ public class CoreTests : FrameLoopTest, IDisposable
     {
         Boot();
         DataManager.Instance.UserSelectedName = "Alice";
-        GameObject rpcManagerPrefab = Player.CreatePrefab("RPCManager");
-        rpcManagerPrefab.AddComponent<PhotonView>();
-        rpcManagerPrefab.AddComponent<RPCManager>();
-        Player.Register("RPCManager", rpcManagerPrefab);
+        RegisterRpcManager();
         int completions = 0;
         MatchMaking.Instance.OnRoomComplete += () => completions++;
         Player.RunFrames(2);
@@ -318,4 +315,66 @@ public class CoreTests : FrameLoopTest, IDisposable
         Assert.False(next.isDisabled());
         Assert.Equal("2", ((TextMesh)typeof(AfterActionMenuController).GetField("_textPlayerLevel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu)).text);
     }
+
+    static void RegisterRpcManager()
+    {
+        GameObject rpcManagerPrefab = Player.CreatePrefab("RPCManager");
+        rpcManagerPrefab.AddComponent<PhotonView>();
+        rpcManagerPrefab.AddComponent<RPCManager>();
+        Player.Register("RPCManager", rpcManagerPrefab);
+    }
+
+    [Fact]
+    public void RankedQuickMatchWithNobodyWaitingMakesARoomOfItsRankBandAndLoadsTheMatchWhenAPlayerJoins()
+    {
+        Boot();
+        new GameObject("LoadingManager").AddComponent<LoadingManager>();
+        DataManager.Instance.UserSelectedName = "Alice";
+        RegisterRpcManager();
+        GameObject splash = Player.CreatePrefab("MultiplayerSplash");
+        splash.AddComponent<MultiplayerSplashController>();
+        Player.Register("MultiplayerSplash", splash);
+        Player.RunFrames(2);
+
+        MatchMaking.Instance.StartSkillMatching(1000, MatchMakingMap.Jungle);
+        Player.RunFrames(3);
+
+        Assert.Equal(MatchMakingState.WaitForSkillOpponent, MatchMaking.Instance.State);
+        Assert.Equal(1, FortressGameManager.Instance.MyNumber);
+        Assert.Equal(5, PhotonNetwork.GetRoomList()[0].customProperties["skill"]);
+
+        Photon.StandIn.Server.JoinRoom(PhotonNetwork.room.name, "Bob");
+        Player.RunFrames(5);
+
+        Assert.Equal(MatchMakingState.InMatch, MatchMaking.Instance.State);
+        Assert.Equal("MultiplayerJungle", Application.loadedLevelName);
+        Assert.NotNull(RPCManager.Instance);
+        Assert.NotNull(MultiplayerSplashController.Instance);
+    }
+
+    [Fact]
+    public void SinglePlayerPlayLeavesTheServerForAnOfflineRoomAndEndingItConnectsAgain()
+    {
+        Boot();
+        Player.RunFrames(2);
+        Assert.Equal(MatchMakingState.AtMatchMakingScreen, MatchMaking.Instance.State);
+        int disconnects = 0;
+        MatchMaking.Instance.MatchmakingDisconnectFromPhoton += () => disconnects++;
+
+        // The world map and then the campaign manager both start single-player play.
+        MatchMaking.Instance.SinglePlayerStarted();
+        MatchMaking.Instance.SinglePlayerStarted();
+        Player.RunFrames(2);
+
+        Assert.True(PhotonNetwork.offlineMode);
+        Assert.NotNull(PhotonNetwork.room);
+        Assert.Equal(0, disconnects);
+
+        MatchMaking.Instance.SinglePlayerEnded();
+        Player.RunFrames(2);
+
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.Equal(MatchMakingState.AtMatchMakingScreen, MatchMaking.Instance.State);
+    }
 }
+
