@@ -1079,23 +1079,40 @@ public class DataManager : MonoBehaviour
 
     public List<string> GetGeneratorTowers()
     {
-        return ((PlayerDataComponent)_localGameData.DataComponents[2]).GeneratorTowers;
+        return OwnedTowerNames(((PlayerDataComponent)_localGameData.DataComponents[2]).GeneratorTowers, TowerType.Generator);
 		
     }
 
 	public List<string> GetOffenseTowers()
 	{
-		return ((PlayerDataComponent)_localGameData.DataComponents[2]).OffenseTowers;   
+		return OwnedTowerNames(((PlayerDataComponent)_localGameData.DataComponents[2]).OffenseTowers, TowerType.Offense);   
 	}
 
 	public List<string> GetDefenseTowers()
 	{
-		return ((PlayerDataComponent)_localGameData.DataComponents[2]).DefenceTowers;
+		return OwnedTowerNames(((PlayerDataComponent)_localGameData.DataComponents[2]).DefenceTowers, TowerType.Defense);
 	}
 
 	public List<string> GetDemoTowers()
 	{
-		return ((PlayerDataComponent)_localGameData.DataComponents[2]).DemoTowers;
+		return OwnedTowerNames(((PlayerDataComponent)_localGameData.DataComponents[2]).DemoTowers, TowerType.Demo);
+	}
+
+	/// <summary>
+	/// Refills a stored tower list with the names of the owned towers of the type, as GetEnemies does
+	/// for enemies.
+	/// </summary>
+	private List<string> OwnedTowerNames(List<string> towerNames, TowerType type)
+	{
+		towerNames.Clear();
+		foreach (Tower tower in TowerInfo.Instance.GetTowers(type))
+		{
+			if (_playerData.OwnedGameItems.Contains(tower.LabelId))
+			{
+				towerNames.Add(tower.TowerNameString);
+			}
+		}
+		return towerNames;
 	}
 
 	public bool HasTowers()
