@@ -475,7 +475,8 @@ public class LevelManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The local client lost its connection mid-match: the match is over for it, as a loss.
+	/// The local client lost its connection mid-match: the match is over for it (the disconnect
+	/// watcher settles the rank).
 	/// </summary>
 	public void RegisterDisconnect()
 	{
@@ -484,8 +485,6 @@ public class LevelManager : MonoBehaviour
 			GameOver = true;
 			LevelEndTime = Time.time;
 			FortressGameManager.Instance.IsGameEnded = true;
-			DataManager.Instance.WinStreak = 0;
-			DataManager.Instance.Losses++;
 		}
 	}
 
