@@ -188,4 +188,72 @@ public class EnemyRulesTests : FrameLoopTest
             Assert.Equal(10, level.Economy);
         }
     }
+
+    /// <summary>A plain tower (a wall) standing in the lane at x.</summary>
+    static BaseTowerController Wall(string name, float x)
+    {
+        GameObject wall = Player.CreatePrefab(name);
+        wall.layer = LayerMask.NameToLayer("Tower");
+        wall.AddComponent<BoxCollider>().size = new Vector3(40f, 60f, 10f);
+        BaseTowerController tower = wall.AddComponent<BaseTowerController>();
+        Inspector.Set(tower, "_maxHealth", 20f);
+        GameObject placed = Object.Instantiate(wall, new Vector3(x, 500f, 0f), Quaternion.identity) as GameObject;
+        placed.name = name;
+        return placed.GetComponent<BaseTowerController>();
+    }
+
+    [Fact]
+    public void VaultingEnemyJumpsTheFirstTowerInItsWayAndFightsTheNext()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            Lane lane = StartLevelScene(board);
+            BaseTowerController first = Wall("FirstWall", 600f);
+            BaseTowerController second = Wall("SecondWall", 300f);
+            GameObject vaulterPrefab = Player.CreatePrefab("Vaulter");
+            vaulterPrefab.layer = LayerMask.NameToLayer("EnemyLeft");
+            vaulterPrefab.AddComponent<BoxCollider>().size = new Vector3(30f, 40f, 10f);
+            EnemyTowerVault vaulterTemplate = vaulterPrefab.AddComponent<EnemyTowerVault>();
+            Inspector.Set(vaulterTemplate, "_speed", 40f);
+            Inspector.Set(vaulterTemplate, "_damage", 2f);
+            Player.Register("Vaulter", vaulterPrefab);
+            EnemyBase vaulter = Spawn("Vaulter", lane, 700f);
+
+            // In reach of the first wall (70 ahead) after about 0.3 s; over it within the 1 s vault.
+            Player.RunFrames(50 * 2);
+            Assert.True(vaulter.transform.position.x < 580f);
+            Assert.False(vaulter.IsAttacking);
+            Assert.True(vaulter.CanBeAttacked);
+
+            // On to the second wall, which it fights.
+            Player.RunFrames(50 * 8);
+            Assert.True(vaulter.IsAttacking);
+            Assert.Equal(20f, first.Health);
+            Assert.True(second.Health < 20f);
+        }
+    }
+
+    [Fact]
+    public void FreezeConsumableStopsTheEnemiesForItsTimeAndUsesOneUp()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            Lane lane = StartLevelScene(board);
+            EnemyBase huggable = Spawn("RedHuggable", lane, 800f);
+            DataManager.Instance.ConsumableFreeze = 2;
+            GameObject buttonObject = new GameObject("FreezeButton");
+            Consumable freeze = buttonObject.AddComponent<Consumable>();
+            Inspector.Set(freeze, "_type", ConsumableType.FreezeEnemies);
+            Inspector.Set(freeze, "_duration", 3f);
+            GUIConsumableButton button = buttonObject.AddComponent<GUIConsumableButton>();
+            Inspector.Set(button, "_consumable", freeze);
+
+            button.UseConsumable();
+
+            Assert.Equal(1, DataManager.Instance.ConsumableFreeze);
+            Assert.Equal(0f, Walk(huggable, 2.9f));
+            Player.RunFrames(6);
+            Assert.Equal(40f, Walk(huggable, 1f), 1);
+        }
+    }
 }
