@@ -49,7 +49,6 @@ public class EnemyBase : MonoBehaviour
 
 	private SpawnData _spawnData;
 	private PhotonView _photonView;
-	private GeneratorTowerController _grabbedBy;
 	private PushableEnemy _pushedObject;
 	private float _pushGap;
 	private int _towersUnderAttack;
@@ -678,16 +677,16 @@ public class EnemyBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A generator holds the enemy: it stops walking and attacking until dropped.
+	/// A generator holds the enemy: it stops walking and attacking until dropped. Only small enemies
+	/// are held (the generator keeps and drops only those); a bigger one shrugs the hug off.
 	/// </summary>
 	public virtual void Grab(GeneratorTowerController generator)
 	{
-		if (IsDead)
+		if (IsDead || (SpawnData != null && SpawnData.Size != SpawnData.EnemySize.Small))
 		{
 			return;
 		}
 		_isGrabbed = true;
-		_grabbedBy = generator;
 		StopPushing();
 		if (_isOnTreadmill && CurrentTreadmill != null)
 		{
@@ -698,7 +697,6 @@ public class EnemyBase : MonoBehaviour
 	public virtual void Drop()
 	{
 		_isGrabbed = false;
-		_grabbedBy = null;
 		if (!IsDead)
 		{
 			PlayAnimation(_walkClip);

@@ -48,7 +48,7 @@ public static class ReadFromJson
 		return Parse(asset.text) as Hashtable;
 	}
 
-	public static object Parse(string json)
+	private static object Parse(string json)
 	{
 		using (JsonTextReader reader = new JsonTextReader(new System.IO.StringReader(json)))
 		{

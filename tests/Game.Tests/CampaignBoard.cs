@@ -40,6 +40,7 @@ sealed class CampaignBoard : IDisposable
         Inspector.Set(audio, "_voiceAudio", Child(Managers, "Voice").AddComponent<AudioSource>());
         Managers.AddComponent<MatchMaking>();
         Managers.AddComponent<LoadingMenuController>();
+        Inspector.Set(Managers.AddComponent<GameAchievementManager>(), "_achievements", new List<GameAchievement>());
 
         RegisterCampaignPrefabs();
         Player.RunFrame();
@@ -204,6 +205,32 @@ sealed class CampaignBoard : IDisposable
         Inspector.Set(attack, "_attackClip", string.Empty);
         Inspector.Set(attack, "_idleClip", string.Empty);
         Inspector.Set(attack, "_onFireParticles", new List<ParticleSystem>());
+
+        // The generator: hugs the first huggable within 100 ahead in its lane, a 10-joule coin and
+        // a quarter of the huggable's health every second.
+        GameObject coin = Prefab("Coin");
+        CoinScript coinScript = coin.AddComponent<CoinScript>();
+        Inspector.Set(coinScript, "_minScale", 1f);
+        Inspector.Set(coinScript, "_maxScale", 2f);
+        Inspector.Set(coinScript, "_maxAmountOfJoulesForScaleScale", 100f);
+        GameObject arms = Prefab("GeneratorArms");
+        arms.AddComponent<tk2dAnimatedSprite>();
+        arms.AddComponent<ArmsController>();
+        GameObject generator = Prefab("Generator");
+        generator.layer = LayerMask.NameToLayer("Tower");
+        Box(generator, 50f, 60f);
+        GeneratorTowerController generatorTower = generator.AddComponent<GeneratorTowerController>();
+        Inspector.Set(generatorTower, "_photonView", generator.AddComponent<PhotonView>());
+        Inspector.Set(generatorTower, "_sprite", generator.AddComponent<tk2dAnimatedSprite>());
+        Inspector.Set(generatorTower, "_towerName", TowerName.Generator);
+        Inspector.Set(generatorTower, "_generatorArms", arms);
+        Inspector.Set(generatorTower, "_coinPrefab", coin);
+        Inspector.Set(generatorTower, "_towerSpecial1", 10f);
+        Inspector.Set(generatorTower, "_amountOfDamage", 25f);
+        Inspector.Set(generatorTower, "_range", 100f);
+        Inspector.Set(generatorTower, "_maxHealth", 10f);
+        Inspector.Set(generatorTower, "_attackClip", string.Empty);
+        Inspector.Set(generatorTower, "_idleClip", string.Empty);
 
         GameObject gameOver = Prefab("GameOverMenu");
         GameOverMenuController gameOverMenu = gameOver.AddComponent<GameOverMenuController>();

@@ -133,4 +133,37 @@ public class CampaignLevelTests : FrameLoopTest
             Assert.True(menu.FirstTimeCompletion);
         }
     }
+
+    [Fact]
+    public void GeneratorHugsTheHuggableInItsLaneAndItsCoinsPayJoulesUntilTheHuggableIsSpent()
+    {
+        using (CampaignBoard board = new CampaignBoard())
+        {
+            board.StartLevel(1);
+            GeneratorTowerController[] generators = Enumerable.Range(1, CampaignBoard.Lanes)
+                .Select(lane => board.PlaceTower("Generator", lane, 0).GetComponent<GeneratorTowerController>()).ToArray();
+
+            // The first huggable comes out at 6 s and is within the generator's reach at about 20 s.
+            EnemyBase huggable = null;
+            for (int i = 0; i < 50 * 25 && (huggable == null || !huggable.IsGrabbed); i++)
+            {
+                Player.RunFrame();
+                if (huggable == null)
+                {
+                    huggable = LevelManager.Instance.Enemies.FirstOrDefault();
+                }
+            }
+            Assert.True(huggable.IsGrabbed);
+            Assert.Single(generators, g => g.HuggedHuggable == huggable.gameObject);
+            float x = huggable.transform.position.x;
+
+            // A coin (and a quarter of its 10 health) a second: four coins, then it is spent.
+            Player.RunFrames(50 * 7);
+            Assert.Equal(x, huggable.transform.position.x);
+            Assert.True(huggable.IsDead);
+            Assert.Equal(100 + 4 * 10 + 15, LevelManager.Instance.Economy);
+            Assert.Equal(1, LevelManager.Instance.Kills);
+            Assert.True(huggable == null);
+        }
+    }
 }
