@@ -74,12 +74,14 @@ public class MatchMaking : MonoBehaviour
 	}
 
 	/// <summary>
-	/// After a versus match's scene has loaded, the opponent is sent this player's stats again.
+	/// A scene loaded with both players in the room is their match (the master loaded it for both):
+	/// the opponent is sent this player's stats again, as the match waits for them.
 	/// </summary>
 	private void OnLevelWasLoaded(int level)
 	{
-		if (State == MatchMakingState.InMatch)
+		if (_roomIsComplete && !PhotonNetwork.offlineMode)
 		{
+			State = MatchMakingState.InMatch;
 			StartCoroutine(SendPlayerStatsRoutine());
 		}
 	}

@@ -133,6 +133,7 @@ public class MultiplayerMenuController : IButtonListener
 				FortressGameManager.Instance.IsMultiplayerAIMatch = true;
 				FortressGameManager.Instance.CurrentGameType = GameType.Campaign;
 				FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
+				MatchMaking.Instance.SinglePlayerStarted();
 				Application.LoadLevel(SceneNames.MultiplayerAI.ToString());
 			}
 			else
