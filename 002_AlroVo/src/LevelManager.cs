@@ -489,7 +489,8 @@ public class LevelManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Awards the versus achievements the saved wins, streak and hero wins have reached.
+	/// The check of the versus-win achievements after a win. Which achievement labels are the
+	/// versus ones, and at what counts, is not in the game's files, so none is awarded here.
 	/// </summary>
 	public static void CheckMultiplayerWinAchievements()
 	{
