@@ -145,18 +145,46 @@ namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 			_proxy.CallService(Services.Buddy, request, success, failure);
 		}
 
+		/// <summary>
+		/// The current user's friends; with no user signed in, failure is called at once.
+		/// </summary>
 		public void GetBuddyList(Action<List<BuddyListEntity>> success, Action<string> failure)
 		{
+			if (FailsWithoutUser(failure))
+			{
+				return;
+			}
 			CallForList(Services.BuddyList, ForCurrentUser(new BuddyListEntity(), MethodTypes.GET), success, failure);
 		}
 
 		/// <summary>
-		/// The friend requests the current user has sent and received.
+		/// The friend requests the current user has sent and received; with no user signed in, failure
+		/// is called at once.
 		/// </summary>
 		public void GetBuddyRequests(Action<List<BuddyRequestEntity>> success, Action<string> failure)
 		{
+			if (FailsWithoutUser(failure))
+			{
+				return;
+			}
 			UserEntity request = ForCurrentUser(new UserEntity { GamerTag = CurrentUser.GamerTag }, MethodTypes.GET);
 			CallForList(Services.BuddyRequest, request, success, failure);
+		}
+
+		/// <summary>
+		/// True, after telling failure, when no user is signed in to make a call for.
+		/// </summary>
+		private bool FailsWithoutUser(Action<string> failure)
+		{
+			if (CurrentUser != null)
+			{
+				return false;
+			}
+			if (failure != null)
+			{
+				failure("No user is signed in.");
+			}
+			return true;
 		}
 
 		private T ForCurrentUser<T>(T request, MethodTypes methodType) where T : BaseEntity
