@@ -33,6 +33,7 @@ public class StartTests : FrameLoopTest
             string name = DataManager.Instance.UserSelectedName;
             Assert.NotEqual(string.Empty, name);
             Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(NameSelectMenu)));
+            Assert.Empty(Player.Exceptions);
 
             Player.Reset();
             Photon.StandIn.Server.Reset();
