@@ -306,10 +306,15 @@ namespace SkyVu.StandIn
 		}
 
 		/// <summary>
-		/// The pending requests the user has sent or received; looked up by UserId alone.
+		/// The pending requests the user has sent or received; looked up by UserId alone, and
+		/// refused for no such user.
 		/// </summary>
 		private string BuddyRequests(UserEntity request)
 		{
+			if (Get(request.UserId) == null)
+			{
+				return Code(ErrorCodes.CategoryInvalid);
+			}
 			return Write(_buddyRequests.FindAll((sent) => sent.RequesterUserId == request.UserId || sent.RequestedUserId == request.UserId));
 		}
 

@@ -155,14 +155,20 @@ namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 		/// </summary>
 		public void GetBuddyRequests(Action<List<BuddyRequestEntity>> success, Action<string> failure)
 		{
-			UserEntity request = ForCurrentUser(new UserEntity { GamerTag = CurrentUser.GamerTag }, MethodTypes.GET);
+			UserEntity request = ForCurrentUser(new UserEntity { GamerTag = CurrentUser != null ? CurrentUser.GamerTag : null }, MethodTypes.GET);
 			CallForList(Services.BuddyRequest, request, success, failure);
 		}
 
+		/// <summary>
+		/// With nobody logged in the request goes out for no user, and the service refuses it.
+		/// </summary>
 		private T ForCurrentUser<T>(T request, MethodTypes methodType) where T : BaseEntity
 		{
-			request.UserId = CurrentUser.UserId;
-			request.Catalog = CurrentUser.Catalog;
+			if (CurrentUser != null)
+			{
+				request.UserId = CurrentUser.UserId;
+				request.Catalog = CurrentUser.Catalog;
+			}
 			request.MethodType = (int)methodType;
 			return request;
 		}
