@@ -7,8 +7,7 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
+        Android = 11
     }
 
     public enum ThreadPriority
@@ -30,7 +29,7 @@ namespace UnityEngine
 
         static string _loadedLevelName = string.Empty;
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
         public static bool isEditor { get { return false; } }
 
