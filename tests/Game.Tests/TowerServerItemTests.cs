@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 using Xunit;
 
@@ -21,10 +20,10 @@ public class TowerServerItemTests
 		Assert.True(item.Populate(KnightItemJson));
 
 		TowerTalent health = new TowerTalent();
-		SetField(health, "_talent", TowerTalentName.Health);
+		Inspector.Set(health, "_talent", TowerTalentName.Health);
 		Tower tower = new Tower(TowerName.Knight, false, 8, 50, TowerType.Offense, 7);
-		SetField(tower, "_talentTreeA", new List<TowerTalent> { health });
-		SetField(tower, "_talentTreeB", new List<TowerTalent>());
+		Inspector.Set(tower, "_talentTreeA", new List<TowerTalent> { health });
+		Inspector.Set(tower, "_talentTreeB", new List<TowerTalent>());
 
 		tower.PopulateWithGameItem(item);
 
@@ -39,13 +38,5 @@ public class TowerServerItemTests
 		Assert.Equal(new List<float> { 10, 20, 3, 4, 5 }, health.StatIncreases);
 		Assert.Equal(new List<int> { 1350, 900, 2000, 3000, 4000 }, health.FreemiumCosts);
 		Assert.Equal(new List<int> { 2, 3, 0, 1, 2 }, health.PremiumCosts);
-	}
-
-	/// <summary>
-	/// Sets a serialized field as the inspector would.
-	/// </summary>
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }
