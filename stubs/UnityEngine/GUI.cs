@@ -1,9 +1,11 @@
-// Stand-in for the Unity engine: immediate-mode GUI, GUIStyle, Event, EventType and KeyCode (plain: nothing is drawn or clicked).
+// Stand-in for the Unity engine: immediate-mode GUI, GUIStyle, Event, EventType and KeyCode (plain: nothing is drawn; clicks and typing come from Input).
 namespace UnityEngine
 {
     /// <summary>
-    /// OnGUI controls: nothing is drawn and no user clicks them, so a button returns false and a
-    /// field or toggle returns the value it was given. The focus and colour settings are kept.
+    /// OnGUI controls: nothing is drawn. While enabled, a button answers true (a toggle flips) in the
+    /// MouseUp event of a left click released inside its rect (GUI y measured from the top of the
+    /// screen), and the focused text field takes the character of each KeyDown event. The focus and
+    /// colour settings are kept.
     /// </summary>
     public class GUI
     {
@@ -22,10 +24,19 @@ namespace UnityEngine
             backgroundColor = Color.white;
         }
 
+        /// <summary>Whether the event being handled is a left click released inside position.</summary>
+        static bool Clicked(Rect position)
+        {
+            Vector3 mouse = Input.mousePosition;
+            float y = Screen.height - mouse.y;
+            return enabled && Event.current != null && Event.current.type == EventType.MouseUp
+                && mouse.x >= position.xMin && mouse.x < position.xMax && y >= position.yMin && y < position.yMax;
+        }
+
         public static bool Button(Rect position, string text)
         {
             _nextControlName = string.Empty;
-            return false;
+            return Clicked(position);
         }
 
         public static void Label(Rect position, string text)
@@ -41,12 +52,18 @@ namespace UnityEngine
         public static bool Toggle(Rect position, bool value, string text)
         {
             _nextControlName = string.Empty;
-            return value;
+            return Clicked(position) ? !value : value;
         }
 
         public static string TextField(Rect position, string text)
         {
+            bool focused = _nextControlName.Length > 0 && _nextControlName == _focusedControl;
             _nextControlName = string.Empty;
+            Event typed = Event.current;
+            if (enabled && focused && typed != null && typed.type == EventType.KeyDown && typed.character != '\0')
+            {
+                return text + typed.character;
+            }
             return text;
         }
 
@@ -82,6 +99,8 @@ namespace UnityEngine
 
     public enum EventType
     {
+        MouseUp = 1,
+        KeyDown = 4,
         KeyUp = 5,
         Repaint = 7
     }
@@ -90,11 +109,15 @@ namespace UnityEngine
     {
         None = 0,
         Return = 13,
+        BackQuote = 96,
         UpArrow = 273,
         DownArrow = 274
     }
 
-    /// <summary>The GUI event being handled; the frame loop runs OnGUI once per frame with a Repaint event.</summary>
+    /// <summary>
+    /// The GUI event being handled: the frame loop runs OnGUI once for each of the frame's input events
+    /// (a KeyDown per typed character, a MouseUp, a KeyUp per released key), then for a Repaint.
+    /// </summary>
     public sealed class Event
     {
         internal Event(EventType type)
@@ -106,6 +129,9 @@ namespace UnityEngine
 
         public EventType type { get; private set; }
 
-        public KeyCode keyCode { get; private set; }
+        public KeyCode keyCode { get; internal set; }
+
+        /// <summary>The character typed, in a KeyDown event.</summary>
+        public char character { get; internal set; }
     }
 }

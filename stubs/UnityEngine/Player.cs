@@ -56,6 +56,22 @@ namespace UnityEngine.StandIn
             Input._buttons[0] = leftButtonHeld;
         }
 
+        /// <summary>
+        /// Whether a key is held, from the next frame on: its press shows in Input.GetKeyDown, its release
+        /// reaches OnGUI as a KeyUp event.
+        /// </summary>
+        public static void SetKey(KeyCode key, bool held)
+        {
+            if (held) Input._keys.Add(key);
+            else Input._keys.Remove(key);
+        }
+
+        /// <summary>Text typed on the keyboard: in the next frame it reaches the focused text field, a KeyDown event a character.</summary>
+        public static void TypeText(string text)
+        {
+            Input._typed += text;
+        }
+
         /// <summary>The fingers on the screen, until set again.</summary>
         public static void SetTouches(params (Vector2 position, Vector2 deltaPosition, TouchPhase phase)[] touches)
         {

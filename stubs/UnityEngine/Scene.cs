@@ -285,8 +285,11 @@ namespace UnityEngine
             }
             StepCoroutines(false);
             CallAll("LateUpdate");
-            Event.current = new Event(EventType.Repaint);
-            CallAll("OnGUI");
+            foreach (Event guiEvent in Input.GUIEvents())
+            {
+                Event.current = guiEvent;
+                CallAll("OnGUI");
+            }
             Event.current = null;
             AtEndOfFrame = true;
             StepCoroutines(true);

@@ -1,0 +1,56 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// The developer tools' OnGUI screens as a user drives them through the engine: the animation viewer's buttons and
+/// toggles clicked.
+/// </summary>
+public class DebugToolInputTests : FrameLoopTest
+{
+    /// <summary>Presses the left button at a point of the GUI (y from the top of the screen) for a frame, then lifts it for a frame.</summary>
+    static void Click(float x, float y)
+    {
+        Player.SetMouse(new Vector3(x, Screen.height - y, 0f), true);
+        Player.RunFrame();
+        Player.SetMouse(new Vector3(x, Screen.height - y, 0f), false);
+        Player.RunFrame();
+    }
+
+    [Fact]
+    public void AnimationViewerPlaysTheClipClickedPausesAndResumes()
+    {
+        GameObject go = new GameObject("AnimationViewer");
+        tk2dAnimatedSprite sprite = go.AddComponent<tk2dAnimatedSprite>();
+        sprite.anim = go.AddComponent<tk2dSpriteAnimation>();
+        sprite.anim.clips = Enumerable.Range(0, 3).Select(c => new tk2dSpriteAnimationClip
+        {
+            name = "Clip" + c,
+            fps = 25f,
+            frames = Enumerable.Range(0, 4).Select(f => new tk2dSpriteAnimationFrame { spriteId = c * 10 + f }).ToArray()
+        }).ToArray();
+        AudioClip sound = new AudioClip { name = "Hug" };
+        AnimationViewer viewer = go.AddComponent<AnimationViewer>();
+        Inspector.Set(viewer, "_animatedSprite", sprite);
+        Inspector.Set(viewer, "_audioClips", new[] { sound });
+        Player.RunFrame();
+
+        // The Play toggle of the first sound, then the third clip's button.
+        Click(Screen.width - 250 + 5 + 10, 50);
+        Click(110, 10 + 2 * 40 + 15);
+        Assert.Equal(20, sprite.spriteId);
+        Assert.True(go.GetComponent<AudioSource>().isPlaying);
+        Player.RunFrames(5);
+        Assert.InRange(sprite.spriteId, 21, 23);
+
+        // Pause, then Resume, in the same place.
+        Click(320, 25);
+        int paused = sprite.spriteId;
+        Player.RunFrames(10);
+        Assert.Equal(paused, sprite.spriteId);
+        Click(320, 25);
+        Player.RunFrames(5);
+        Assert.NotEqual(paused, sprite.spriteId);
+    }
+}
