@@ -29,6 +29,7 @@ public class ConsoleDebugger : MonoBehaviour {
 	}
 
 	void Update () {
+		if (Input.GetKeyDown(KeyCode.BackQuote)) _isOpen = !_isOpen;
 	}
 
 	void OnGUI() {
