@@ -3,7 +3,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Facebook's Graph API. There is no network here: each request is logged and gets no answer.
+/// Facebook's Graph API. There is no network here: each request is logged and gets no answer; a posted image is
+/// kept in Prime31.StandIn.FacebookGraph.
 /// </summary>
 public class Facebook
 {
@@ -16,6 +17,7 @@ public class Facebook
 
     public void postImage(byte[] image, string message, Action<string, object> completionHandler)
     {
-        Debug.Log("Facebook.postImage: " + message);
+        Debug.Log("Facebook.postImage: " + image.Length + " bytes | " + message);
+        Prime31.StandIn.FacebookGraph.PostedImages.Add(image);
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-/// <summary>From the start: the main menu's options menu with the credits.</summary>
+/// <summary>From the start: the main menu's options menu with the credits, and sharing a screenshot to Facebook.</summary>
 public class OptionsAndSharingTests : FrameLoopTest, IDisposable
 {
     readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "options-test-" + Guid.NewGuid().ToString("N"));
@@ -107,5 +107,33 @@ public class OptionsAndSharingTests : FrameLoopTest, IDisposable
         Assert.True(Source("Voice").mute);
         Assert.False(Source("Effects").mute);
         Assert.True(GameOptions.Instance.DialogueOn);
+    }
+
+    [Fact]
+    public void FacebookShareStopsWhenTheLoginFailsAndPostsTheScreenshotOnceSignedIn()
+    {
+        Prime31.StandIn.FacebookGraph.PostedImages.Clear();
+        FacebookManager facebook = new GameObject("FacebookManager").AddComponent<FacebookManager>();
+        EtceteraAndroidManager dialogs = new GameObject("EtceteraAndroidManager").AddComponent<EtceteraAndroidManager>();
+        GameObject window = new GameObject("AwardWindow");
+        window.SetActive(false);
+        AwardWindowController award = window.AddComponent<AwardWindowController>();
+        GUIButton share = new GameObject("shareFacebook").AddComponent<GUIButton>();
+
+        award.ButtonUnpressed(share);
+        Player.RunFrames(3);
+        facebook.loginFailed("The user cancelled");
+        Player.RunFrames(3);
+
+        award.ButtonUnpressed(share);
+        Player.RunFrames(3);
+        facebook.sessionOpened("token");
+        Player.RunFrames(3);
+        dialogs.alertButtonClicked("Post");
+        Player.RunFrames(3);
+
+        byte[] posted = Assert.Single(Prime31.StandIn.FacebookGraph.PostedImages);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(_dataFolder, "screenShot.png")), posted);
+        Assert.Equal(new byte[] { 137, 80, 78, 71 }, posted[..4]);
     }
 }
