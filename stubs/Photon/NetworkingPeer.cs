@@ -22,6 +22,7 @@ public class NetworkingPeer
     private readonly Dictionary<string, Room> _rooms = new Dictionary<string, Room>();
     private readonly Dictionary<int, PhotonView> _photonViews = new Dictionary<int, PhotonView>();
     private readonly List<Action> _incoming = new List<Action>();
+    private readonly Dictionary<PhotonPlayer, int> _remoteViewSubIds = new Dictionary<PhotonPlayer, int>();
     private int _lastViewSubId;
     private bool _isFetchingFriends;
     private Photon.PhotonHandler _handler;
@@ -232,12 +233,15 @@ public class NetworkingPeer
         return true;
     }
 
+    /// <summary>Joins the room; what its other clients left in the room's cache reaches this client after the join's reply.</summary>
     private void EnterRoom(Room target)
     {
         localPlayer.ID = ++target.lastActorNumber;
         target.players.Add(localPlayer);
         currentRoom = target;
         State = PeerState.Joined;
+        foreach (Action cachedEvent in target.eventCache)
+            Queue(cachedEvent);
     }
 
     internal bool LeaveRoom()
@@ -373,12 +377,95 @@ public class NetworkingPeer
         }
     }
 
+    /// <summary>
+    /// Another client's PhotonNetwork.Instantiate: the room caches it for players who join later and
+    /// it reaches this client if it is in the room, made from the same prefab with that player as
+    /// owner. The views get the ids the sender gives them (its actor number times 1000 on); the first
+    /// is returned.
+    /// </summary>
+    internal int InstantiateRemote(PhotonPlayer player, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+    {
+        Room room = RoomOf(player);
+        GameObject prefab = Resources.Load(prefabName) as GameObject;
+        if (room == null || prefab == null)
+        {
+            Debug.LogError("PhotonNetwork error: the other client could not Instantiate [" + prefabName + "]: it is in no room or the prefab is missing.");
+            return 0;
+        }
+        int viewCount = prefab.GetComponentsInChildren<PhotonView>().Length;
+        int lastSubId;
+        _remoteViewSubIds.TryGetValue(player, out lastSubId);
+        int firstViewId = player.ID * 1000 + lastSubId + 1;
+        _remoteViewSubIds[player] = lastSubId + viewCount;
+        Action instantiation = delegate
+        {
+            if (currentRoom != room)
+                return;
+            GameObject instance = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+            PhotonView[] views = instance.GetComponentsInChildren<PhotonView>();
+            for (int i = 0; i < views.Length; i++)
+            {
+                views[i].ownerId = player.ID;
+                views[i].viewID = firstViewId + i;
+                views[i].instantiationId = firstViewId;
+                views[i].instantiationData = data;
+            }
+            instantiatedObjects[firstViewId] = instance;
+        };
+        room.eventCache.Add(instantiation);
+        if (currentRoom == room)
+            Queue(instantiation);
+        return firstViewId;
+    }
+
+    /// <summary>
+    /// Another client's PhotonView.RPC on the view of that id: it reaches this client when the target
+    /// includes it (every target but MasterClient, which only the master gets); a buffered one is also
+    /// cached in the room for players who join later. An RPC for a view this client lacks is dropped.
+    /// </summary>
+    internal void RPCFromRemote(PhotonPlayer sender, int viewID, string methodName, PhotonTargets target, object[] parameters)
+    {
+        Room room = RoomOf(sender);
+        if (room == null)
+        {
+            Debug.LogWarning("Cannot send RPCs in Lobby! RPC dropped.");
+            return;
+        }
+        Action call = delegate
+        {
+            if (currentRoom != room || (target == PhotonTargets.MasterClient && room.MasterClient != localPlayer))
+                return;
+            PhotonView view = GetPhotonView(viewID);
+            if (view == null)
+            {
+                Debug.LogWarning("Received RPC \"" + methodName + "\" for viewID " + viewID + " but this PhotonView does not exist!");
+                return;
+            }
+            ExecuteRPC(view, methodName, parameters ?? new object[0]);
+        };
+        if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered)
+            room.eventCache.Add(call);
+        if (currentRoom == room)
+            Queue(call);
+    }
+
+    private Room RoomOf(PhotonPlayer player)
+    {
+        foreach (Room serverRoom in _rooms.Values)
+        {
+            if (serverRoom.players.Contains(player))
+                return serverRoom;
+        }
+        return null;
+    }
+
     /// <summary>A new client and an empty server: no rooms, no pending replies, no views or instantiated objects.</summary>
     internal void Reset()
     {
         _rooms.Clear();
         _incoming.Clear();
         _photonViews.Clear();
+        _remoteViewSubIds.Clear();
         instantiatedObjects.Clear();
         _isFetchingFriends = false;
         _lastViewSubId = 0;

@@ -1,11 +1,12 @@
 // Stand-in only (not Photon API): the in-process server's side of Photon, for tests that play the other clients.
 using ExitGames.Client.Photon;
+using UnityEngine;
 
 namespace Photon.StandIn
 {
     /// <summary>
-    /// What other clients and the server do: make rooms, join and leave them. Their messages reach this
-    /// client on a later frame, as replies do.
+    /// What other clients and the server do: make rooms, join and leave them, instantiate through Photon
+    /// and send RPCs. Their messages reach this client on a later frame, as replies do.
     /// </summary>
     public static class Server
     {
@@ -31,6 +32,24 @@ namespace Photon.StandIn
         public static void LeaveRoom(PhotonPlayer player)
         {
             PhotonNetwork.networkingPeer.LeaveRemotePlayer(player);
+        }
+
+        /// <summary>
+        /// Another client's PhotonNetwork.Instantiate in its room: this client gets the object (owned by
+        /// that player) if it is in the room, or when it joins. Returns the first view's id.
+        /// </summary>
+        public static int Instantiate(PhotonPlayer player, string prefabName, Vector3 position, Quaternion rotation, object[] data)
+        {
+            return PhotonNetwork.networkingPeer.InstantiateRemote(player, prefabName, position, rotation, data);
+        }
+
+        /// <summary>
+        /// Another client's PhotonView.RPC on the view of that id: it runs on this client when the
+        /// target includes it; a buffered one also reaches players who join later.
+        /// </summary>
+        public static void RPC(PhotonPlayer sender, int viewID, string methodName, PhotonTargets target, params object[] parameters)
+        {
+            PhotonNetwork.networkingPeer.RPCFromRemote(sender, viewID, methodName, target, parameters);
         }
     }
 }

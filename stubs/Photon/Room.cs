@@ -11,6 +11,9 @@ public class Room : RoomInfo
     internal string[] propsListedInLobby;
     internal int lastActorNumber;
 
+    /// <summary>The room's event cache: instantiations and buffered RPCs, delivered to each player who joins.</summary>
+    internal readonly List<System.Action> eventCache = new List<System.Action>();
+
     internal Room(string roomName, bool isVisible, bool isOpen, int maxPlayers, Hashtable customRoomProperties, string[] propsToListInLobby)
     {
         _name = roomName;
