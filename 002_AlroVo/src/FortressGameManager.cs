@@ -64,6 +64,13 @@ public class FortressGameManager : MonoBehaviour
 	[SerializeField]
 	private string _chartBoostSignature = string.Empty;
 
+	/// <summary>
+	/// Where each player's hero stands in a match, player 1's (the left side) first: behind the
+	/// fortresses, as the computer's hero stands.
+	/// </summary>
+	[SerializeField]
+	private Vector3[] _heroPositions = { new Vector3(-800f, 320f, 0.95f), new Vector3(960f, 320f, 0.95f) };
+
 	private UserManager _userManager;
 	private AchievementManager _achievementManager;
 	private SettingsManager _settingsManager;
@@ -252,6 +259,36 @@ public class FortressGameManager : MonoBehaviour
 		return enemyObject != null ? enemyObject.GetComponent<EnemyBase>() : null;
 	}
 	#endregion
+
+	/// <summary>
+	/// Makes this player's selected hero on its own side of a match: through the RPC manager in a
+	/// versus match (both players see it), here alone in a match against the computer. The hero
+	/// value names the hero (its prefab) and then its weapon; each hero's first weapon is its
+	/// primary one.
+	/// </summary>
+	public void SpawnSelectedHero()
+	{
+		string heroName = SelectedHero.ToString();
+		int weaponStart = 1;
+		while (!char.IsUpper(heroName[weaponStart]))
+		{
+			weaponStart++;
+		}
+		heroName = heroName.Substring(0, weaponStart);
+		bool primary = (int)SelectedHero % 2 == 0;
+		Vector3 position = _heroPositions[MyNumber - 1];
+		Vector3 rotation = MyNumber == 2 ? new Vector3(0f, 180f, 0f) : Vector3.zero;
+		if (RPCManager.Instance != null)
+		{
+			RPCManager.Instance.SpawnHero(heroName, position, rotation, MyNumber, primary);
+			return;
+		}
+		GameObject heroObject = Instantiate(Resources.Load(heroName), position, Quaternion.Euler(rotation)) as GameObject;
+		HeroBase hero = heroObject.GetComponent<HeroBase>();
+		hero.HeroNumber = MyNumber;
+		hero.Primary = primary;
+		MultiplayerHeroManager.LocalHero = hero;
+	}
 
 	/// <summary>
 	/// Shows the interstitial cached for this location, or caches one to show next time.

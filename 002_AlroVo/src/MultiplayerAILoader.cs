@@ -143,6 +143,8 @@ public class MultiplayerAILoader : MonoBehaviour {
 
 		// AI player
 		Instantiate(Resources.Load("AIPlayer"));
+		// The player's own hero, on its side
+		FortressGameManager.Instance.SpawnSelectedHero();
 		// The loading screen stays up until the AI player exists and reports ready.
 		while (AIPlayerController.Instance == null || !AIPlayerController.Instance.AIReady)
 				yield return null;

@@ -162,6 +162,9 @@ public class MultiplayerLoader : MonoBehaviour {
 
         GUIController.GetActiveController().isActive = false;
 
+        // This player's hero, on its side for both players
+        FortressGameManager.Instance.SpawnSelectedHero();
+
         // Subscribed before WaitForPlayers so the ready event cannot be missed.
         RPCManager.Instance.PlayersReady += PlayersReady;
         RPCManager.Instance.WaitForPlayers();
