@@ -184,14 +184,15 @@ public class MatchMaking : MonoBehaviour
 
 	#region Single player
 	/// <summary>
-	/// Campaign and AI matches play in Photon's offline mode, in a room of this player alone.
+	/// Campaign and AI matches play in Photon's offline mode, in a room of this player alone. In
+	/// a match against the computer, the computer is player 1 and this player is player 2.
 	/// </summary>
 	public void SinglePlayerStarted()
 	{
 		_pendingRoomOperation = null;
 		_skillRoomToCreate = null;
 		State = MatchMakingState.SinglePlayer;
-		FortressGameManager.Instance.MyNumber = 1;
+		FortressGameManager.Instance.MyNumber = FortressGameManager.Instance.IsMultiplayerAIMatch ? 2 : 1;
 
 		if (PhotonNetwork.offlineMode)
 		{
