@@ -256,17 +256,22 @@ public class EnemyBase : MonoBehaviour
 
 	/// <summary>
 	/// The enemy got through: the player whose side it attacks loses. In a versus match the owner
-	/// of the enemy tells both players.
+	/// of the enemy tells both players; a match against the computer has both sides here.
 	/// </summary>
 	private void EnterEndzone()
 	{
 		_hasEnteredEndzone = true;
+		int side = gameObject.layer == LayerMask.NameToLayer("EnemyRight") ? 2 : 1;
 		if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 		{
 			if (_photonView == null || _photonView.isMine)
 			{
-				RPCManager.Instance.EndGame(gameObject.layer == LayerMask.NameToLayer("EnemyRight") ? 2 : 1);
+				RPCManager.Instance.EndGame(side);
 			}
+		}
+		else if (FortressGameManager.Instance.IsMultiplayerAIMatch)
+		{
+			LevelManager.Instance.StartCoroutine(LevelManager.Instance.OnEnterEndzone(side));
 		}
 		else
 		{

@@ -422,7 +422,8 @@ public class LevelManager : MonoBehaviour
 			MultiplayerSpawner.Instance.StopSpawning();
 		}
 
-		if (FortressGameManager.Instance.MyRankStatus == FortressGameManager.RankStatus.None)
+		// The computer has no rank (and a match against it no RPC manager to tell one).
+		if (FortressGameManager.Instance.MyRankStatus == FortressGameManager.RankStatus.None && !FortressGameManager.Instance.IsMultiplayerAIMatch)
 		{
 			FortressGameManager.Instance.MyRankStatus = MultiplayerLoader.CalculateRankStatus();
 		}
