@@ -91,9 +91,21 @@ public class EnemyBase : MonoBehaviour
 		get { return _canBeGrabbedByGenerator && CanBeAttacked; }
 	}
 
+	/// <summary>
+	/// The lane it walks. One made through Photon has it in its instantiation data before Start runs
+	/// (the computer player reads the lanes of enemies spawned that very frame).
+	/// </summary>
 	public Lane Lane
 	{
-		get { return _lane; }
+		get
+		{
+			PhotonView view = GetComponent<PhotonView>();
+			if (_lane == null && view != null && view.instantiationData != null)
+			{
+				_lane = LaneManager.Instance.GetLaneByName((string)view.instantiationData[2]);
+			}
+			return _lane;
+		}
 		set { _lane = value; }
 	}
 
