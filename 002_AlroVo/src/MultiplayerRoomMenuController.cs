@@ -345,7 +345,8 @@ public class MultiplayerRoomMenuController : IButtonListener
 		_rank1.text = DataManager.Instance.PlayerRank.ToString();
 		_winLoss1.text = DataManager.Instance.Wins + "-" + DataManager.Instance.Losses;
 		
-		GameObject avatar = Instantiate(Resources.Load(DataManager.Instance.CurrentAvatar)) as GameObject;
+		string avatarName = DataManager.Instance.CurrentAvatar.Length > 0 ? DataManager.Instance.CurrentAvatar : "DefaultAvatar";
+		GameObject avatar = Instantiate(Resources.Load(avatarName)) as GameObject;
 		avatar.transform.parent = _playerAvatarPosition1;
 		avatar.transform.localPosition = Vector3.zero;
 
@@ -370,7 +371,8 @@ public class MultiplayerRoomMenuController : IButtonListener
 		_playerCard2.SetActive(true);
 		_opponentDarkCover.SetActive(false);
 		
-		GameObject avatar = Instantiate(Resources.Load(DataManager.Instance.CurrentAvatar)) as GameObject;
+		string avatarName = DataManager.Instance.CurrentAvatar.Length > 0 ? DataManager.Instance.CurrentAvatar : "DefaultAvatar";
+		GameObject avatar = Instantiate(Resources.Load(avatarName)) as GameObject;
 		avatar.transform.parent = _playerAvatarPosition2;
 		avatar.transform.localPosition = Vector3.zero;
 
