@@ -91,9 +91,21 @@ public class EnemyBase : MonoBehaviour
 		get { return _canBeGrabbedByGenerator && CanBeAttacked; }
 	}
 
+	/// <summary>
+	/// The lane it walks. One made through Photon has it in its instantiation data before Start runs
+	/// (the computer player reads the lanes of enemies spawned that very frame).
+	/// </summary>
 	public Lane Lane
 	{
-		get { return _lane; }
+		get
+		{
+			PhotonView view = GetComponent<PhotonView>();
+			if (_lane == null && view != null && view.instantiationData != null)
+			{
+				_lane = LaneManager.Instance.GetLaneByName((string)view.instantiationData[2]);
+			}
+			return _lane;
+		}
 		set { _lane = value; }
 	}
 
@@ -256,17 +268,22 @@ public class EnemyBase : MonoBehaviour
 
 	/// <summary>
 	/// The enemy got through: the player whose side it attacks loses. In a versus match the owner
-	/// of the enemy tells both players.
+	/// of the enemy tells both players; a match against the computer has both sides here.
 	/// </summary>
 	private void EnterEndzone()
 	{
 		_hasEnteredEndzone = true;
+		int side = gameObject.layer == LayerMask.NameToLayer("EnemyRight") ? 2 : 1;
 		if (FortressGameManager.Instance.CurrentGameType == GameType.Multiplayer)
 		{
 			if (_photonView == null || _photonView.isMine)
 			{
-				RPCManager.Instance.EndGame(gameObject.layer == LayerMask.NameToLayer("EnemyRight") ? 2 : 1);
+				RPCManager.Instance.EndGame(side);
 			}
+		}
+		else if (FortressGameManager.Instance.IsMultiplayerAIMatch)
+		{
+			LevelManager.Instance.StartCoroutine(LevelManager.Instance.OnEnterEndzone(side));
 		}
 		else
 		{
