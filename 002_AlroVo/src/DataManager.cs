@@ -736,6 +736,37 @@ public class DataManager : MonoBehaviour
         // At this point _canGenerateAccount is already true, so no cooldown starts.
         CanGenerateAccount = true;
     }
+
+	private void Start()
+	{
+		StartCoroutine(GetGameSettingsRoutine());
+	}
+
+	/// <summary>
+	/// Once the player is logged in to the game network, keeps the network's game settings by
+	/// label, in place of the saved ones.
+	/// </summary>
+	private IEnumerator GetGameSettingsRoutine()
+	{
+		while (FortressGameManager.Instance == null || !FortressGameManager.Instance.IsConnected)
+		{
+			yield return new WaitForSeconds(0.5f);
+		}
+
+		List<GameSettingEntity> settings = null;
+		while (!FortressGameManager.Instance.SettingsManager.GetGameSettings(ref settings))
+		{
+			yield return new WaitForSeconds(0.2f);
+		}
+
+		if (settings != null)
+		{
+			foreach (GameSettingEntity setting in settings)
+			{
+				_gameData.GameSettings[setting.LabelName] = setting;
+			}
+		}
+	}
 	#endregion
 
 	#region Saving and loading data

@@ -131,30 +131,44 @@ public class TowerInfo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Tunes each tower from the service's game item for its label id, where one has been fetched,
-	/// then applies the player's talents.
+	/// Tunes the towers from the game items DataManager holds (saved from the last fetch), then
+	/// fetches the service's game items into DataManager and tunes the towers again from them once
+	/// they arrive.
 	/// </summary>
 	public void GetUserItems()
 	{
+		PopulateItems();
 		_isPopulatingItems = true;
+		FortressGameManager.Instance.SettingsManager.GetGameItems((items) =>
+		{
+			if (_isPopulatingItems)
+			{
+				_isPopulatingItems = false;
+				DataManager.Instance.GameItemDictionary = items;
+				PopulateItems();
+			}
+		});
+	}
+
+	/// <summary>
+	/// Tunes each tower from the game item for its label id, where DataManager holds one, then
+	/// applies the player's talents.
+	/// </summary>
+	private void PopulateItems()
+	{
 		Dictionary<int, SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager.GameItem> items = DataManager.Instance.GameItemDictionary;
 		foreach (Tower tower in Towers)
 		{
-			if (!_isPopulatingItems)
-			{
-				return;
-			}
 			if (items != null && items.ContainsKey(tower.LabelId))
 			{
 				tower.PopulateWithGameItem(items[tower.LabelId]);
 			}
 		}
-		_isPopulatingItems = false;
 		PopulateTalents();
 	}
 
 	/// <summary>
-	/// Stops tuning towers for the user who is logging out.
+	/// Drops the items fetch under way for the user who is logging out.
 	/// </summary>
 	public void StopItemActivity()
 	{

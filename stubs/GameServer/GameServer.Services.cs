@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using SkyVu.Common.Enums;
 using SkyVuEngine.Core.Helpers;
 using SkyVuEngine.SkyVuNetwork.Client.Entities;
+using SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 
 namespace SkyVu.StandIn
 {
@@ -39,6 +40,11 @@ namespace SkyVu.StandIn
 		public List<BundleEntity> Bundles { get; } = new List<BundleEntity>();
 		public List<BundleItemEntity> BundleItems { get; } = new List<BundleItemEntity>();
 		public List<IapPackageEntity> GameSales { get; } = new List<IapPackageEntity>();
+
+		/// <summary>
+		/// The game's items (towers, heroes, enemies, unlocks) by the label id the game knows them by.
+		/// </summary>
+		public Dictionary<int, GameItem> GameItems { get; } = new Dictionary<int, GameItem>();
 
 		private class User
 		{
@@ -100,6 +106,8 @@ namespace SkyVu.StandIn
 					return Write(_leaderBoards);
 				case Services.UserLeaderBoard:
 					return Scores(Read<UserLeaderBoardEntity>(json));
+				case Services.GameItem:
+					return Write(GameItems);
 			}
 			throw new ArgumentOutOfRangeException("service");
 		}

@@ -65,7 +65,9 @@ namespace SkyVu.Common.Api
 			{ Services.LeaderBoard, new ServiceRoute("LeaderBoard/", true) },
 			// UserLeaderBoardEntity, GET: a list of every score on the game's leaderboards; POST: sets the
 			// user's Score (under GamerTag) on LeaderBoardId, keeping the higher of the old and new score.
-			{ Services.UserLeaderBoard, new ServiceRoute("UserLeaderBoard/", true) }
+			{ Services.UserLeaderBoard, new ServiceRoute("UserLeaderBoard/", true) },
+			// GameItem: the game's items by label id, a JSON object whose names are the label ids.
+			{ Services.GameItem, new ServiceRoute("GameItem/", true) }
 		};
 
 		public static ServiceRoute GetRoute(Services service)

@@ -26,6 +26,7 @@ namespace SkyVu.Common.Enums
 		BundleItem,
 		GameSale,
 		LeaderBoard,
-		UserLeaderBoard
+		UserLeaderBoard,
+		GameItem
 	}
 }

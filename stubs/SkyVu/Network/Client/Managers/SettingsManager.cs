@@ -1,16 +1,19 @@
-// Stand-in for the maker's network client library (SkyVuEngine.SkyVuNetwork.Client.Managers): the game's settings and shop offers on the game network.
+// Stand-in for the maker's network client library (SkyVuEngine.SkyVuNetwork.Client.Managers): the game's settings, items and shop offers on the game network.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using SkyVu.Common.Client.Network.StateObjects;
 using SkyVu.Common.Enums;
+using SkyVuEngine.Core.Helpers;
 using SkyVuEngine.SkyVuNetwork.Client.Entities;
+using SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
 
 namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 {
 	/// <summary>
-	/// Settings, bundle offers and currency packs of the game. The Get methods are polled until they
-	/// return true (see LiveopsClientApiService.PollList); the list is then filled, or null if the
-	/// service could not give it.
+	/// Settings, items, bundle offers and currency packs of the game. The Get methods of lists are
+	/// polled until they return true (see LiveopsClientApiService.PollList); the list is then
+	/// filled, or null if the service could not give it.
 	/// </summary>
 	public class SettingsManager : LiveopsClientApiService
 	{
@@ -43,6 +46,21 @@ namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 		public void PopulateBundleItems(int bundleId, Action<string> success)
 		{
 			_proxy.CallService(Services.BundleItem, new BundleItemEntity { BundleId = bundleId }, success, null);
+		}
+
+		/// <summary>
+		/// Hands success the game's items by label id, once the service has given them.
+		/// </summary>
+		public void GetGameItems(Action<Dictionary<int, GameItem>> success)
+		{
+			_proxy.CallService(Services.GameItem, new GameItem(), (json) =>
+			{
+				Dictionary<int, GameItem> items = JsonConvert.DeserializeObject<Dictionary<int, GameItem>>(json, Json.Settings);
+				if (items != null)
+				{
+					success(items);
+				}
+			}, null);
 		}
 	}
 }
