@@ -934,7 +934,8 @@ public class DataManager : MonoBehaviour
 
     /// <summary>
     /// Resets progress, currency and record in memory only, without saving to disk. Rank restarts
-    /// at 1000, and campaign and level restart at 1. OfferPremium and OfferFreemium are not
+    /// at 1000, and campaign and level restart at 1; every level keeps its entry, with no stars, so
+    /// the progress loaded after a login has its places. OfferPremium and OfferFreemium are not
     /// touched.
     /// </summary>
     public void ClearUserData()
@@ -945,7 +946,7 @@ public class DataManager : MonoBehaviour
         _playerData.SavedUpgradeData = null;
         _playerData.Achievements.Clear();
         _playerData.Avatars.Clear();
-        _playerData.LevelProgress.Clear();
+        for (int i = 0; i < _playerData.LevelProgress.Count; i++) _playerData.LevelProgress[i] = 0;
         _playerData.Experience = 0;
         _playerData.Freemium = 0;
         _playerData.Premium = 0;
