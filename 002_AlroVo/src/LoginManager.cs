@@ -586,7 +586,9 @@ public class LoginManager : MonoBehaviour {
 					Debug.Log(json);
 					CategoryEntity entity = SkyVuNetworkProxy.Instance.GetEntity<CategoryEntity>(json);
 					if (entity.ErrorCode < 0) {
-						FortressGameManager.Instance.UserManager.CurrentUser.Catalog = currentCatagory;
+						// On a new device nobody is logged in yet, so there is no session to give back.
+						if (FortressGameManager.Instance.UserManager.CurrentUser != null)
+							FortressGameManager.Instance.UserManager.CurrentUser.Catalog = currentCatagory;
 						isDone = true;
 						switch ((ErrorCodes)entity.ErrorCode) {
 							

@@ -120,4 +120,25 @@ public class AccountAndFriendsTests : FrameLoopTest, IDisposable
         Assert.Equal("Alice", DataManager.Instance.UserSelectedName);
         Assert.Equal(GameState.MainMenu, FortressGameManager.Instance.GameState);
     }
+
+    [Fact]
+    public void AWrongPasswordShowsThePasswordAlert()
+    {
+        SignUp("phone", "Alice");
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            LogInOnNewDevice("tablet", "Alice", "not her password");
+            Player.RunFrames(10);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.Contains("EtceteraAndroid.showAlert: Password Error", log.ToString());
+        Assert.False(LoginManager.Instance.IsLoggedIn);
+    }
 }

@@ -10,8 +10,8 @@ namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 	/// <summary>
 	/// Account, login, economy, saved data, items and friends of the current user. Calls made for the
 	/// current user send its UserId and Catalog (the session token). Calls that take no callbacks of
-	/// their own (LoadUser, GetUser, and the failure of LoginUser_SkyVu) report to SuccessCallback
-	/// and FailureCallback.
+	/// their own (LoadUser, GetUser, and a LoginUser_SkyVu that gets no answer) report to
+	/// SuccessCallback and FailureCallback.
 	/// </summary>
 	public class UserManager : LiveopsClientApiService
 	{
@@ -88,12 +88,24 @@ namespace SkyVuEngine.SkyVuNetwork.Client.Managers
 
 		/// <summary>
 		/// Logs user userId in with password; success gets a CategoryEntity whose Catalog is the
-		/// session token. A failure goes to FailureCallback.
+		/// session token, or, when the service refuses the login (CategoryInvalid for a wrong
+		/// password), one with that ErrorCode. A call that gets no answer goes to FailureCallback.
 		/// </summary>
 		public void LoginUser_SkyVu(int userId, string password, Action<string> success)
 		{
 			UserEntity request = new UserEntity { UserId = userId, Catalog = password, MethodType = (int)LoginFunctionType.Login };
-			_proxy.CallService(Services.LoginLogout, request, success, Fail);
+			_proxy.CallService(Services.LoginLogout, request, success, (error) =>
+			{
+				int? code = Parsers.ParseInt(error);
+				if (code.HasValue && code.Value < 0 && success != null)
+				{
+					success(new CategoryEntity { ErrorCode = code.Value }.Serialize());
+				}
+				else
+				{
+					Fail(error);
+				}
+			});
 		}
 
 		public void GetUserEconomy(Action<string> success, Action<string> failure)
