@@ -120,8 +120,8 @@ public class BuddyRequestFrameController : MonoBehaviour {
 		if(_user == null)
 		yield break;
 
-        // set the textmeshes
-        SetTextMeshes(_user.GamerTag);
+        // set the gamer tag and the textmeshes
+        GamerTag = _user.GamerTag;
     }
     void SetTextMeshes(string text)
     {

@@ -206,7 +206,7 @@ public class FriendObserver : MonoBehaviour
     /// A friend invites this player by hosting a room named after the friend whose "invitee"
     /// property equals this player's selected name.
     /// </summary>
-    private bool IsFriendInvitingThisPlayer(string friendName)
+    public bool IsFriendInvitingThisPlayer(string friendName)
     {
         RoomInfo[] rooms = PhotonNetwork.GetRoomList();
 
