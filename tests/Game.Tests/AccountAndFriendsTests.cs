@@ -227,7 +227,7 @@ public class AccountAndFriendsTests : FrameLoopTest, IDisposable
         MultiplayerCreateRoomMenuController createRoom = Prefab<MultiplayerCreateRoomMenuController>("CreateGameMenu");
         Inspector.Set(select, "_createGamePrefab", createRoom.gameObject);
         Inspector.Set(createRoom, "_roomMenuPrefab", Prefab<MultiplayerRoomMenuController>("MultiplayerRoomMenu").gameObject);
-        Player.Register(DataManager.Instance.CurrentAvatar, Player.CreatePrefab("Avatar"));
+        Player.Register("DefaultAvatar", Player.CreatePrefab("DefaultAvatar"));
 
         GameObject menuObject = new GameObject("FriendsMenu");
         menuObject.transform.parent = new GameObject("Anchor").transform;
