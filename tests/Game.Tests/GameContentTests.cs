@@ -70,14 +70,12 @@ public class GameContentTests : FrameLoopTest, IDisposable
     [Fact]
     public void TheServicesSettingsGiveTheRankChangesOfARankedMatchAndTheNewsTabText()
     {
-        _server.GameSettings.Add(new GameSettingEntity { LabelName = "weq", Value = "24" });
         _server.GameSettings.Add(new GameSettingEntity { LabelName = "luf", Value = "-9" });
         _server.GameSettings.Add(new GameSettingEntity { LabelName = "nws", Value = "Season two starts on Friday." });
         SignUp();
-        RunUntil(() => DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal) != 0);
+        RunUntil(() => DataManager.Instance.LoseDeltaRank(FortressGameManager.RankStatus.Unfavored) != 0);
 
-        // What the end of a ranked match adds to the rank, for the players' rank status.
-        Assert.Equal(24, DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal));
+        // What the end of a ranked match loss takes from the rank (a win's is seen in VersusMatchTests).
         Assert.Equal(-9, DataManager.Instance.LoseDeltaRank(FortressGameManager.RankStatus.Unfavored));
 
         // The game network menu's news tab, as its prefab holds it.

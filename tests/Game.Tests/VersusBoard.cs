@@ -25,6 +25,9 @@ sealed class VersusBoard : IDisposable
 
     GameServer _server;
 
+    /// <summary>The game network's service stand-in, online.</summary>
+    public GameServer Server { get { return _server; } }
+
     /// <summary>
     /// Online, the game network's service stand-in runs on this machine and the login manager signs
     /// the player up once it has a name (see SignUp).

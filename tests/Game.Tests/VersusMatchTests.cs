@@ -84,6 +84,8 @@ public class VersusMatchTests : FrameLoopTest
     {
         using (VersusBoard board = new VersusBoard(true))
         {
+            // The game network's rank change for a win between players of equal rank.
+            board.Server.GameSettings.Add(new SkyVuEngine.SkyVuNetwork.Client.Entities.GameSettingEntity { LabelName = "weq", Value = "24" });
             board.SignUp("Alice");
             Assert.Equal(MatchMakingState.AtMatchMakingScreen, MatchMaking.Instance.State);
             DataManager.Instance.PlayerRank = 1000;
@@ -137,7 +139,7 @@ public class VersusMatchTests : FrameLoopTest
             RunUntil(() => VersusBoard.AfterActionResult() != null, 3000);
             Assert.Equal("victory", VersusBoard.AfterActionResult());
             Assert.Equal(4, DataManager.Instance.Wins);
-            Assert.Equal(1000 + DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal), DataManager.Instance.PlayerRank);
+            Assert.Equal(1024, DataManager.Instance.PlayerRank);
         }
     }
 
