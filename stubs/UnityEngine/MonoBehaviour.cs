@@ -95,7 +95,10 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A running coroutine; another coroutine that yields it waits until it ends.</summary>
+    /// <summary>
+    /// A running coroutine; another coroutine that yields it waits until it ends, and goes on at once when it does
+    /// (as in Unity, in the same frame).
+    /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour _owner;
@@ -103,6 +106,7 @@ namespace UnityEngine
         readonly IEnumerator _routine;
         internal bool _done;
         object _waitingOn;
+        Coroutine _waiter;
         int _minFrame;
         float _resumeTime;
         internal bool _atEndOfFrame;
@@ -148,6 +152,7 @@ namespace UnityEngine
                 if (!_routine.MoveNext())
                 {
                     Stop();
+                    if (_waiter != null && !_waiter._done && _waiter._waitingOn == this) _waiter.Step();
                     return;
                 }
                 yielded = _routine.Current;
@@ -174,6 +179,8 @@ namespace UnityEngine
             {
                 _waitingOn = _owner.StartCoroutine((IEnumerator)yielded, null);
             }
+            Coroutine nested = _waitingOn as Coroutine;
+            if (nested != null && !nested._done) nested._waiter = this;
         }
     }
 }

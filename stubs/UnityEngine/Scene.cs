@@ -7,7 +7,9 @@ namespace UnityEngine
     /// <summary>
     /// The engine's own part: holds the scene's GameObjects and runs a frame: Start, trigger messages,
     /// Update, animations, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, pending destroys, then a pending
-    /// level load.
+    /// level load. As in Unity, a script that became live during the frame gets its Start in the frame's next pass
+    /// of delayed calls (after the Update pass and coroutines, after LateUpdate), so before a destroy or level load
+    /// at the frame's end, and its first Update in the next frame.
     /// </summary>
     internal static class Scene
     {
@@ -18,6 +20,9 @@ namespace UnityEngine
 
         /// <summary>Exceptions thrown by scripts (logged, and the frame went on).</summary>
         internal static readonly List<Exception> Exceptions = new List<Exception>();
+
+        /// <summary>Set when a script woke or was enabled, so a Start may be due.</summary>
+        static bool _startDue;
 
         internal static int FrameCount;
         internal static bool InFrame;
@@ -124,6 +129,7 @@ namespace UnityEngine
         {
             MonoBehaviour behaviour = component as MonoBehaviour;
             if ((object)behaviour == null || behaviour._destroyed) return;
+            _startDue = true;
             if (!behaviour._awoken)
             {
                 behaviour._awoken = true;
@@ -142,6 +148,7 @@ namespace UnityEngine
             if ((object)behaviour == null || !behaviour._awoken || (object)behaviour.gameObject == null || !behaviour.gameObject.IsLive) return;
             if (behaviour.enabled && !behaviour._onEnableSent)
             {
+                _startDue = true;
                 behaviour._onEnableSent = true;
                 Messages.Call(behaviour, "OnEnable");
             }
@@ -249,6 +256,25 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Start, once, for the scripts of live objects that have not had it, those made by a Start included.
+        /// </summary>
+        static void StartNew()
+        {
+            while (_startDue)
+            {
+                _startDue = false;
+                foreach (MonoBehaviour behaviour in Behaviours())
+                {
+                    if (Runs(behaviour) && !behaviour._started)
+                    {
+                        behaviour._started = true;
+                        Messages.Call(behaviour, "Start");
+                    }
+                }
+            }
+        }
+
         static void StepCoroutines(bool endOfFrame)
         {
             foreach (Coroutine coroutine in Coroutines.ToArray())
@@ -265,14 +291,7 @@ namespace UnityEngine
             AtEndOfFrame = false;
             Time.Advance();
             Input.BeginFrame();
-            foreach (MonoBehaviour behaviour in Behaviours())
-            {
-                if (Runs(behaviour) && !behaviour._started)
-                {
-                    behaviour._started = true;
-                    Messages.Call(behaviour, "Start");
-                }
-            }
+            StartNew();
             SendTriggers();
             CallAll("Update");
             foreach (GameObject go in LiveObjects())
@@ -284,7 +303,9 @@ namespace UnityEngine
                 }
             }
             StepCoroutines(false);
+            StartNew();
             CallAll("LateUpdate");
+            StartNew();
             Event.current = new Event(EventType.Repaint);
             CallAll("OnGUI");
             Event.current = null;
@@ -318,12 +339,13 @@ namespace UnityEngine
                 }
             }
             HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+            Bounds[] bounds = colliders.ConvertAll(collider => collider.bounds).ToArray();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     if ((object)colliders[i].gameObject == (object)colliders[j].gameObject) continue;
-                    if (colliders[i].bounds.Intersects(colliders[j].bounds))
+                    if (bounds[i].Intersects(bounds[j]))
                     {
                         bool ordered = colliders[i]._instanceId < colliders[j]._instanceId;
                         touching.Add(ordered ? (colliders[i], colliders[j]) : (colliders[j], colliders[i]));

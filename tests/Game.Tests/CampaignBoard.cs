@@ -234,7 +234,9 @@ sealed class CampaignBoard : IDisposable
 
         GameObject gameOver = Prefab("GameOverMenu");
         GameOverMenuController gameOverMenu = gameOver.AddComponent<GameOverMenuController>();
-        Inspector.Set(gameOverMenu, "_textTip", Child(gameOver, "Tip").AddComponent<WrappedTextMesh>());
+        GameObject tip = Child(gameOver, "Tip");
+        tip.AddComponent<TextMesh>();
+        Inspector.Set(gameOverMenu, "_textTip", tip.AddComponent<WrappedTextMesh>());
 
         GameObject tileHighlight = Prefab("TileHighlight");
         tileHighlight.AddComponent<MeshRenderer>();
