@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using UnityEngine;
@@ -56,7 +58,8 @@ public class TowerInfo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads the Tower entries of a data file; their private serialized fields are set by name.
+	/// Reads the Tower entries of a data file; their private serialized fields are set by name, over
+	/// the classes' own defaults (a list the data gives replaces the default one).
 	/// </summary>
 	private static List<Tower> LoadTowers(string fileName)
 	{
@@ -68,9 +71,42 @@ public class TowerInfo : MonoBehaviour
 		}
 		JsonSerializerSettings settings = new JsonSerializerSettings
 		{
-			ContractResolver = new DefaultContractResolver { IgnoreSerializableAttribute = false }
+			ContractResolver = new SerializedFieldsResolver { IgnoreSerializableAttribute = false },
+			ObjectCreationHandling = ObjectCreationHandling.Replace
 		};
 		return JsonConvert.DeserializeObject<List<Tower>>(asset.text, settings);
+	}
+
+	/// <summary>
+	/// Makes each object as Unity's serializer does before it sets the fields: through the class's
+	/// constructor (with default arguments), so the field initializers run, and a string still null is "".
+	/// </summary>
+	private sealed class SerializedFieldsResolver : DefaultContractResolver
+	{
+		protected override JsonObjectContract CreateObjectContract(Type objectType)
+		{
+			JsonObjectContract contract = base.CreateObjectContract(objectType);
+			ConstructorInfo constructor = objectType.GetConstructors()[0];
+			contract.DefaultCreator = () =>
+			{
+				ParameterInfo[] parameters = constructor.GetParameters();
+				object[] arguments = new object[parameters.Length];
+				for (int i = 0; i < parameters.Length; i++)
+				{
+					arguments[i] = parameters[i].ParameterType.IsValueType ? Activator.CreateInstance(parameters[i].ParameterType) : null;
+				}
+				object created = constructor.Invoke(arguments);
+				foreach (FieldInfo field in objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					if (field.FieldType == typeof(string) && field.GetValue(created) == null)
+					{
+						field.SetValue(created, string.Empty);
+					}
+				}
+				return created;
+			};
+			return contract;
+		}
 	}
 
 	public bool GetTower(string towerName, out Tower tower)
