@@ -167,11 +167,12 @@ public class PlayerController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The experience the current level takes to pass.
+	/// The count the results screen's bar is full at: the level's experience less one, as the screen's count
+	/// spends one more point going from full to the next level.
 	/// </summary>
 	public int NextLevelExperience
 	{
-		get { return ExperienceForLevel(CurrentLevel); }
+		get { return ExperienceForLevel(CurrentLevel) - 1; }
 	}
 
 	private int ExperienceForLevel(int level)
