@@ -51,10 +51,15 @@ public class Consumable : MonoBehaviour
 
 	/// <summary>
 	/// The grenade follows the finger (or mouse) while it is held and explodes where it is let go.
+	/// The grenade tutorial moves on at the drag and at the drop, and a grenade used marks it done.
 	/// </summary>
 	private IEnumerator DragGrenade()
 	{
 		_isDragging = true;
+		if (TutorialManager.Instance.Tutorial == Tutorial.Grenade)
+		{
+			StartCoroutine(TutorialManager.Instance.NextTutorialState());
+		}
 		GameObject grenade = _dragPrefab != null ? Instantiate(_dragPrefab) as GameObject : null;
 		Vector3 position = transform.position;
 		while (Input.touchCount > 0 || Input.GetMouseButton(0))
@@ -83,6 +88,11 @@ public class Consumable : MonoBehaviour
 			explosion.transform.position = position;
 		}
 		GameHUDMenuController.Instance.UseGrenade();
+		DataManager.Instance.GrenadeTutorialDone = true;
+		if (TutorialManager.Instance.Tutorial == Tutorial.Grenade)
+		{
+			StartCoroutine(TutorialManager.Instance.NextTutorialState());
+		}
 		_isDragging = false;
 	}
 }
