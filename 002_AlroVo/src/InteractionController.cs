@@ -56,7 +56,8 @@ public class InteractionController : MonoBehaviour
     public event Action<Vector3, Tile> CastTileTouchEndedEvent;
 
     /// <summary>
-    /// Gets the interaction controller of the main camera.
+    /// Gets the interaction controller of the main camera. It is kept when the camera is destroyed, so the menus
+    /// destroyed with it can still unsubscribe; the next camera's Awake replaces it.
     /// </summary>
     public static InteractionController Instance { get; private set; }
 
@@ -72,14 +73,6 @@ public class InteractionController : MonoBehaviour
     {
         Instance = this;
         _camera = GetComponent<Camera>();
-    }
-
-    void OnDestroy()
-    {
-        if (Instance == this)
-        {
-            Instance = null;
-        }
     }
 
     void Update()

@@ -73,6 +73,10 @@ public class LevelManager : MonoBehaviour
 	/// </summary>
 	public bool _isTakingDamage;
 
+	/// <summary>
+	/// The level's manager. It is kept when the level is left, so the scripts torn down with the level still
+	/// reach it (it compares equal to null once destroyed); the next level's Awake replaces it.
+	/// </summary>
 	public static LevelManager Instance
 	{
 		get { return _instance; }
@@ -149,14 +153,6 @@ public class LevelManager : MonoBehaviour
 			{
 				IncreaseEconomy(_incomeRate);
 			}
-		}
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
 		}
 	}
 
