@@ -336,6 +336,24 @@ sealed class CampaignBoard : IDisposable
         }
         return LevelManager.Instance != null ? LevelManager.Instance.CurrentLevel : null;
     }
+
+    /// <summary>
+    /// Loads a level of a campaign through the campaign manager as a world-map button does, and
+    /// builds the campaign scene once it has loaded; the menus the level opens are the registered ones.
+    /// </summary>
+    public void LoadLevel(int campaignNumber, int levelNumber)
+    {
+        CampaignManager campaign = CampaignManager.Instance;
+        new GameObject("Button").AddComponent<FrameAction>().Action = () => campaign.LoadAndStartLevel(levelNumber, campaignNumber, true, false);
+        Player.RunFrame();
+        BuildCampaignScene();
+    }
+
+    /// <summary>The camera a menu is opened under, with its anchor, as the campaign scene holds it.</summary>
+    public void BuildScene()
+    {
+        BuildCampaignScene();
+    }
 }
 
 /// <summary>Runs an action once, in its first Update, as a button handler would.</summary>
