@@ -234,7 +234,9 @@ sealed class CampaignBoard : IDisposable
 
         GameObject gameOver = Prefab("GameOverMenu");
         GameOverMenuController gameOverMenu = gameOver.AddComponent<GameOverMenuController>();
-        Inspector.Set(gameOverMenu, "_textTip", Child(gameOver, "Tip").AddComponent<WrappedTextMesh>());
+        GameObject tip = Child(gameOver, "Tip");
+        tip.AddComponent<TextMesh>();
+        Inspector.Set(gameOverMenu, "_textTip", tip.AddComponent<WrappedTextMesh>());
 
         GameObject tileHighlight = Prefab("TileHighlight");
         tileHighlight.AddComponent<MeshRenderer>();
@@ -333,6 +335,24 @@ sealed class CampaignBoard : IDisposable
             GameHUDMenuController.Instance.Hero = hero;
         }
         return LevelManager.Instance != null ? LevelManager.Instance.CurrentLevel : null;
+    }
+
+    /// <summary>
+    /// Loads a level of a campaign through the campaign manager as a world-map button does, and
+    /// builds the campaign scene once it has loaded; the menus the level opens are the registered ones.
+    /// </summary>
+    public void LoadLevel(int campaignNumber, int levelNumber)
+    {
+        CampaignManager campaign = CampaignManager.Instance;
+        new GameObject("Button").AddComponent<FrameAction>().Action = () => campaign.LoadAndStartLevel(levelNumber, campaignNumber, true, false);
+        Player.RunFrame();
+        BuildCampaignScene();
+    }
+
+    /// <summary>The camera a menu is opened under, with its anchor, as the campaign scene holds it.</summary>
+    public void BuildScene()
+    {
+        BuildCampaignScene();
     }
 }
 
