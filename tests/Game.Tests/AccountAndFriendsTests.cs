@@ -15,35 +15,9 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// stand-in each test starts. Each device has its own save folder; the game is started afresh to change device,
 /// and the tests play the other Photon clients.
 /// </summary>
-public class AccountAndFriendsTests : FrameLoopTest, IDisposable
+public class AccountAndFriendsTests : ServiceTest
 {
-    readonly GameServer _server = new GameServer();
-    readonly string _devices = Path.Combine(Path.GetTempPath(), "friends-tests-" + Guid.NewGuid().ToString("N"));
-
-    public AccountAndFriendsTests()
-    {
-        _server.Start(0);
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", _server.Url);
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", null);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        _server.Stop();
-        if (Directory.Exists(_devices)) Directory.Delete(_devices, true);
-        Dispose();
-    }
-
     static EtceteraAndroidManager Device { get { return new GameObject("EtceteraAndroidManager").AddComponent<EtceteraAndroidManager>(); } }
-
-    void UseDevice(string device)
-    {
-        Assert.Empty(Player.Exceptions);
-        Player.Reset();
-        Photon.StandIn.Server.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_devices, device));
-    }
 
     /// <summary>Starts the game on a device with the first scene's managers; a saved session is resumed.</summary>
     void StartGame(string device)

@@ -12,25 +12,11 @@ using Xunit;
 /// The game network's content as its staff would enter it (settings, game items, a bundle), reaching
 /// the game once a new player has signed up through LoginManager.
 /// </summary>
-public class GameContentTests : FrameLoopTest, IDisposable
+public class GameContentTests : ServiceTest
 {
-    readonly GameServer _server = new GameServer();
-    readonly string _device = Path.Combine(Path.GetTempPath(), "content-tests-" + Guid.NewGuid().ToString("N"));
-
     public GameContentTests()
     {
-        _server.Start(0);
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", _server.Url);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _device);
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", null);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        _server.Stop();
-        if (Directory.Exists(_device)) Directory.Delete(_device, true);
-        Dispose();
+        UseDevice("phone");
     }
 
     /// <summary>The first scene's managers; the name select menu's gamer tag, then the login manager makes the account and logs in.</summary>

@@ -12,35 +12,14 @@ using Xunit;
 /// service stand-in each test starts on this machine (SKYVU_SERVICE_URL points the game at it).
 /// Each device has its own save folder; the game is started afresh to change device.
 /// </summary>
-public class GameNetworkTests : FrameLoopTest, IDisposable
+public class GameNetworkTests : ServiceTest
 {
-    readonly GameServer _server = new GameServer();
-    readonly string _devices = Path.Combine(Path.GetTempPath(), "network-tests-" + Guid.NewGuid().ToString("N"));
-
-    public GameNetworkTests()
-    {
-        _server.Start(0);
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", _server.Url);
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", null);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        _server.Stop();
-        if (Directory.Exists(_devices)) Directory.Delete(_devices, true);
-        Dispose();
-    }
-
     static UserEntity CurrentUser { get { return FortressGameManager.Instance.UserManager.CurrentUser; } }
 
     /// <summary>Starts the game afresh on a device: the first scene's managers (Photon is joined by MatchMaking), the achievements as the inspector lists them.</summary>
     void StartGame(string device, params GameAchievement[] achievements)
     {
-        Assert.Empty(Player.Exceptions);
-        Player.Reset();
-        Photon.StandIn.Server.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_devices, device));
+        UseDevice(device);
         GameObject managers = new GameObject("GameManager");
         managers.AddComponent<DataManager>();
         managers.AddComponent<GameOptions>();

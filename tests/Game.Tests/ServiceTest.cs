@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using SkyVu.StandIn;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// A test against the game network's service stand-in, started on this machine for the test
+/// (SKYVU_SERVICE_URL points the game at it). Each device has its own save folder; the game is
+/// started afresh to change device.
+/// </summary>
+public abstract class ServiceTest : FrameLoopTest, IDisposable
+{
+    protected readonly GameServer _server = new GameServer();
+    readonly string _devices = Path.Combine(Path.GetTempPath(), "service-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected ServiceTest()
+    {
+        _server.Start(0);
+        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", _server.Url);
+    }
+
+    void IDisposable.Dispose()
+    {
+        Environment.SetEnvironmentVariable("SKYVU_SERVICE_URL", null);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+        _server.Stop();
+        if (Directory.Exists(_devices)) Directory.Delete(_devices, true);
+        Dispose();
+    }
+
+    /// <summary>The engine and Photon afresh, on the device's save folder.</summary>
+    protected void UseDevice(string device)
+    {
+        Assert.Empty(Player.Exceptions);
+        Player.Reset();
+        Photon.StandIn.Server.Reset();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_devices, device));
+    }
+}
