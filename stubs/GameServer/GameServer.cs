@@ -67,18 +67,25 @@ namespace SkyVu.StandIn
 				return;
 			}
 
-			int status = 200;
-			string reply;
-			lock (_lock)
+			try
 			{
-				reply = Answer(context.Request, ref status);
-			}
+				int status = 200;
+				string reply;
+				lock (_lock)
+				{
+					reply = Answer(context.Request, ref status);
+				}
 
-			byte[] body = Encoding.UTF8.GetBytes(reply);
-			context.Response.StatusCode = status;
-			context.Response.ContentType = "text/plain; charset=utf-8";
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
+				byte[] body = Encoding.UTF8.GetBytes(reply);
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "text/plain; charset=utf-8";
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+			catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException)
+			{
+				// The listener was stopped, or the client left, while the request was read or answered.
+			}
 		}
 
 		private string Answer(HttpListenerRequest request, ref int status)
