@@ -23,15 +23,7 @@ public class AccountAndFriendsTests : ServiceTest
     void StartGame(string device)
     {
         UseDevice(device);
-        GameObject managers = new GameObject("GameManager");
-        managers.AddComponent<DataManager>();
-        managers.AddComponent<GameOptions>();
-        managers.AddComponent<PlayerController>();
-        managers.AddComponent<FortressGameManager>();
-        managers.AddComponent<MatchMaking>();
-        managers.AddComponent<LoginManager>();
-        managers.AddComponent<FriendObserver>();
-        Inspector.Set(managers.AddComponent<GameAchievementManager>(), "_achievements", new List<GameAchievement>());
+        NetworkManagers().AddComponent<FriendObserver>();
         RunUntil(() => DataManager.Instance.UserSelectedName.Length < 2 || LoggedIn());
         RunUntil(() => PhotonNetwork.connected);
     }

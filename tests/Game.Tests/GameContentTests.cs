@@ -23,15 +23,7 @@ public class GameContentTests : ServiceTest
     static void SignUp()
     {
         Photon.StandIn.Server.Reset();
-        GameObject managers = new GameObject("GameManager");
-        managers.AddComponent<DataManager>();
-        managers.AddComponent<GameOptions>();
-        managers.AddComponent<PlayerController>();
-        managers.AddComponent<FortressGameManager>();
-        managers.AddComponent<MatchMaking>();
-        managers.AddComponent<LoginManager>();
-        managers.AddComponent<BundleManager>();
-        Inspector.Set(managers.AddComponent<GameAchievementManager>(), "_achievements", new List<GameAchievement>());
+        NetworkManagers().AddComponent<BundleManager>();
         Player.RunFrame();
         DataManager.Instance.UserSelectedName = "Alice";
         RunUntil(() => LoginManager.Instance.IsLoggedIn);

@@ -20,15 +20,7 @@ public class GameNetworkTests : ServiceTest
     void StartGame(string device, params GameAchievement[] achievements)
     {
         UseDevice(device);
-        GameObject managers = new GameObject("GameManager");
-        managers.AddComponent<DataManager>();
-        managers.AddComponent<GameOptions>();
-        managers.AddComponent<PlayerController>();
-        managers.AddComponent<FortressGameManager>();
-        managers.AddComponent<MatchMaking>();
-        managers.AddComponent<LoginManager>();
-        managers.AddComponent<FriendObserver>();
-        Inspector.Set(managers.AddComponent<GameAchievementManager>(), "_achievements", new List<GameAchievement>(achievements));
+        NetworkManagers(achievements).AddComponent<FriendObserver>();
         Player.RunFrame();
     }
 

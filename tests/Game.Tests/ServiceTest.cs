@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using SkyVu.StandIn;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -36,5 +38,19 @@ public abstract class ServiceTest : FrameLoopTest, IDisposable
         Player.Reset();
         Photon.StandIn.Server.Reset();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_devices, device));
+    }
+
+    /// <summary>The first scene's managers that play on the game network, the achievements as the inspector lists them.</summary>
+    protected static GameObject NetworkManagers(params GameAchievement[] achievements)
+    {
+        GameObject managers = new GameObject("GameManager");
+        managers.AddComponent<DataManager>();
+        managers.AddComponent<GameOptions>();
+        managers.AddComponent<PlayerController>();
+        managers.AddComponent<FortressGameManager>();
+        managers.AddComponent<MatchMaking>();
+        managers.AddComponent<LoginManager>();
+        Inspector.Set(managers.AddComponent<GameAchievementManager>(), "_achievements", new List<GameAchievement>(achievements));
+        return managers;
     }
 }
