@@ -110,13 +110,6 @@ public class AccountAndFriendsTests : ServiceTest
 
     static readonly string[] RoomListing = { "map", "password", "creatorName", "invitee" };
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
-
     static GUIButton Button(string name)
     {
         return new GameObject(name).AddComponent<GUIButton>();
@@ -127,11 +120,11 @@ public class AccountAndFriendsTests : ServiceTest
     {
         GameObject popup = new GameObject("AddFriendMenu");
         AddFriendMenuController menu = popup.AddComponent<AddFriendMenuController>();
-        TextMesh typed = Child(popup, "GamerTag").AddComponent<TextMesh>();
-        TextMesh message = Child(popup, "Message").AddComponent<TextMesh>();
+        TextMesh typed = CampaignBoard.Child(popup, "GamerTag").AddComponent<TextMesh>();
+        TextMesh message = CampaignBoard.Child(popup, "Message").AddComponent<TextMesh>();
         Inspector.Set(menu, "_gamerTagText", typed);
         Inspector.Set(menu, "_message", message);
-        Inspector.Set(menu, "_errorMessage", Child(popup, "Error").AddComponent<TextMesh>());
+        Inspector.Set(menu, "_errorMessage", CampaignBoard.Child(popup, "Error").AddComponent<TextMesh>());
         typed.text = gamerTag;
         menu.ButtonUnpressed(Button("AddFriendButton"));
         RunUntil(() => message.text == "REQUEST SENT");
@@ -165,7 +158,7 @@ public class AccountAndFriendsTests : ServiceTest
         foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
         {
             if (!field.IsDefined(typeof(SerializeField), false)) continue;
-            GameObject part = Child(prefab, field.Name);
+            GameObject part = CampaignBoard.Child(prefab, field.Name);
             Type type = field.FieldType;
             field.SetValue(component,
                 type == typeof(GameObject) ? part :
@@ -182,12 +175,12 @@ public class AccountAndFriendsTests : ServiceTest
         GameObject buddyFrame = Player.CreatePrefab("BuddyFrame");
         BuddyFrameController buddy = buddyFrame.AddComponent<BuddyFrameController>();
         Inspector.Set(buddy, "_gamerTagTextMeshes", new List<TextMesh>());
-        GameObject inviteButton = Child(buddyFrame, "InviteButton");
+        GameObject inviteButton = CampaignBoard.Child(buddyFrame, "InviteButton");
         inviteButton.AddComponent<GUIButton>();
         Inspector.Set(buddy, "_inviteButton", inviteButton);
         GameObject requestFrame = Player.CreatePrefab("BuddyRequestFrame");
         Inspector.Set(requestFrame.AddComponent<BuddyRequestFrameController>(), "_gamerTagTextMeshes", new List<TextMesh>());
-        Child(requestFrame, "AcceptButton").AddComponent<GUIButton>();
+        CampaignBoard.Child(requestFrame, "AcceptButton").AddComponent<GUIButton>();
 
         MultiplayerSelectController select = Prefab<MultiplayerSelectController>("MultiplayerSelectMenu");
         MultiplayerCreateRoomMenuController createRoom = Prefab<MultiplayerCreateRoomMenuController>("CreateGameMenu");
@@ -200,7 +193,7 @@ public class AccountAndFriendsTests : ServiceTest
         FriendsMenuController menu = menuObject.AddComponent<FriendsMenuController>();
         Inspector.Set(menu, "_buddyFramePrefab", buddyFrame);
         Inspector.Set(menu, "_buddyRequestFramePrefab", requestFrame);
-        Inspector.Set(menu, "_rowParent", Child(menuObject, "Rows").transform);
+        Inspector.Set(menu, "_rowParent", CampaignBoard.Child(menuObject, "Rows").transform);
         return menu;
     }
 

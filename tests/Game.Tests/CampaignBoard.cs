@@ -80,7 +80,7 @@ sealed class CampaignBoard : IDisposable
         return prefab;
     }
 
-    static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;

@@ -55,24 +55,17 @@ public class CurrencyPurchaseTests : FrameLoopTest, IDisposable
         GUICurrencyButton packButton = pack.AddComponent<GUICurrencyButton>();
         Inspector.Set(packButton, "_productId", "Coins_1");
         Inspector.Set(packButton, "_price", 0.99f);
-        Inspector.Set(packButton, "_quantityTextMesh", Child(pack, "Quantity").AddComponent<TextMesh>());
-        Inspector.Set(packButton, "_priceTextMesh", Child(pack, "Price").AddComponent<TextMesh>());
+        Inspector.Set(packButton, "_quantityTextMesh", CampaignBoard.Child(pack, "Quantity").AddComponent<TextMesh>());
+        Inspector.Set(packButton, "_priceTextMesh", CampaignBoard.Child(pack, "Price").AddComponent<TextMesh>());
         GetCurrencyMenuController menu = shop.AddComponent<GetCurrencyMenuController>();
         Inspector.Set(menu, "_coinButtons", new GUICurrencyButton[] { packButton });
         Inspector.Set(menu, "_gemButtons", new GUICurrencyButton[0]);
-        Inspector.Set(menu, "_getFreeStuffObject", Child(shop, "GetFreeStuff"));
-        Inspector.Set(menu, "_nativeX", Child(shop, "W3iButton"));
+        Inspector.Set(menu, "_getFreeStuffObject", CampaignBoard.Child(shop, "GetFreeStuff"));
+        Inspector.Set(menu, "_nativeX", CampaignBoard.Child(shop, "W3iButton"));
         UnityEngine.Object.Instantiate(shop);
         Player.RunFrame();
 
         IAPRequestController.Instance.IAPTransactionResponseEvent += (response, productId) => _responses.Add(response + " " + productId);
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
     }
 
     /// <summary>Taps the coin pack (the shop raycasts the mouse itself).</summary>

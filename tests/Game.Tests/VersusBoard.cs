@@ -84,13 +84,6 @@ sealed class VersusBoard : IDisposable
         return prefab;
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
-
     static T Field<T>(object component, string field)
     {
         for (Type t = component.GetType(); t != null; t = t.BaseType)
@@ -119,9 +112,9 @@ sealed class VersusBoard : IDisposable
         MultiplayerCamera scroll = Camera.AddComponent<MultiplayerCamera>();
         Inspector.Set(scroll, "_maxScrollLeft", ScrollLeft);
         Inspector.Set(scroll, "_maxScrollRight", ScrollRight);
-        GameObject anchor = Child(Camera, "Anchor");
+        GameObject anchor = CampaignBoard.Child(Camera, "Anchor");
         anchor.AddComponent<tk2dCameraAnchor>();
-        Child(anchor, "Menu").AddComponent<GUIController>();
+        CampaignBoard.Child(anchor, "Menu").AddComponent<GUIController>();
         Camera.SetActive(true);
     }
 
@@ -131,7 +124,7 @@ sealed class VersusBoard : IDisposable
     public MultiplayerMenuController OpenMultiplayerMenu()
     {
         BuildScene();
-        GameObject menuObject = Child(Camera.transform.FindChild("Anchor").gameObject, "MultiplayerMenu");
+        GameObject menuObject = CampaignBoard.Child(Camera.transform.FindChild("Anchor").gameObject, "MultiplayerMenu");
         menuObject.SetActive(false);
         MultiplayerMenuController menu = menuObject.AddComponent<MultiplayerMenuController>();
         Inspector.Set(menu, "_enemies", new List<EnemyName> { EnemyName.RedHuggable, EnemyName.PinkHuggable });
@@ -208,7 +201,7 @@ sealed class VersusBoard : IDisposable
             GameObject[] points = new GameObject[CampaignBoard.Lanes];
             for (int lane = 1; lane <= CampaignBoard.Lanes; lane++)
             {
-                points[lane - 1] = Child(spawner, "Player" + player + "SpawnPoint" + lane);
+                points[lane - 1] = CampaignBoard.Child(spawner, "Player" + player + "SpawnPoint" + lane);
                 Inspector.Set(points[lane - 1].AddComponent<SpawnPoint>(), "_laneName", "Player" + (3 - player) + "Lane" + lane);
             }
             Inspector.Set(spawnerComponent, "_player" + player + "SpawnPoints", points);
@@ -217,7 +210,7 @@ sealed class VersusBoard : IDisposable
         for (int level = 1; level <= 3; level++)
         {
             GameObject levelManager = Prefab("Multiplayer/LevelManager" + level);
-            Inspector.Set(levelManager.AddComponent<LevelManager>(), "_joulesMoveTo", Child(levelManager, "JouleBox"));
+            Inspector.Set(levelManager.AddComponent<LevelManager>(), "_joulesMoveTo", CampaignBoard.Child(levelManager, "JouleBox"));
         }
 
         // The heroes: both weapons' clips, the ammo meter over them.
@@ -228,7 +221,7 @@ sealed class VersusBoard : IDisposable
         foreach (string path in new[] { "Recharge", "Recharge2" })
         {
             GameObject recharge = Prefab(path);
-            GameObject meter = Child(recharge, "Meter");
+            GameObject meter = CampaignBoard.Child(recharge, "Meter");
             meter.AddComponent<MeshRenderer>();
             Inspector.Set(recharge.AddComponent<HeroRechargeController>(), "_alphaCutoffMeter", meter.AddComponent<AlphaCutoffMeter>());
         }
@@ -257,8 +250,8 @@ sealed class VersusBoard : IDisposable
             Inspector.Set(hero, "_annoyedClip", "annoyed");
         }
         GameObject names = Prefab("TextMeshesPrefab");
-        Child(names, "Name").AddComponent<TextMesh>();
-        Child(names, "Shadow").AddComponent<TextMesh>();
+        CampaignBoard.Child(names, "Name").AddComponent<TextMesh>();
+        CampaignBoard.Child(names, "Shadow").AddComponent<TextMesh>();
 
         Prefab("AIPlayer").AddComponent<AIPlayerController>();
         GameObject melee = Prefab("MeleeTower");
@@ -274,7 +267,7 @@ sealed class VersusBoard : IDisposable
 
         // The tutorial's pointers and words.
         GameObject textBox = Prefab("TutorialTextBox");
-        Child(textBox, "Text").AddComponent<TextMesh>().gameObject.AddComponent<WrappedTextMesh>();
+        CampaignBoard.Child(textBox, "Text").AddComponent<TextMesh>().gameObject.AddComponent<WrappedTextMesh>();
         foreach (string path in new[] { "TutorialArrow", "TutorialHand" })
         {
             Prefab(path).AddComponent<BoucingArrow>();
@@ -283,8 +276,8 @@ sealed class VersusBoard : IDisposable
 
         // The HUD's enemy box and recycle button.
         GameObject hud = Resources.Load("InGameHUD") as GameObject;
-        Inspector.Set(hud.GetComponent<GameHUDMenuController>(), "_deconstructButton", Child(hud, "DeconstructButton").AddComponent<GUIToggleButton>());
-        JoulesBoxEnemyMultController jouleBox = Child(hud, "JoulesBox").AddComponent<JoulesBoxEnemyMultController>();
+        Inspector.Set(hud.GetComponent<GameHUDMenuController>(), "_deconstructButton", CampaignBoard.Child(hud, "DeconstructButton").AddComponent<GUIToggleButton>());
+        JoulesBoxEnemyMultController jouleBox = CampaignBoard.Child(hud, "JoulesBox").AddComponent<JoulesBoxEnemyMultController>();
         jouleBox.enabled = false;
         Inspector.Set(jouleBox, "_lightBulbRenderers", new Renderer[0]);
         Inspector.Set(jouleBox, "_jouleGlowSprite", jouleBox.gameObject.AddComponent<tk2dSprite>());
@@ -308,15 +301,15 @@ sealed class VersusBoard : IDisposable
         MultiplayerRoomMenuController room = roomMenu.AddComponent<MultiplayerRoomMenuController>();
         foreach (string text in new[] { "_gamerTag1", "_rank1", "_winLoss1", "_gamerTag2", "_rank2", "_winLoss2", "_countdownText", "_waitingForInviteText", "_waitingForGamerTagText", "_timeoutCounterText" })
         {
-            Inspector.Set(room, text, Child(roomMenu, text.Substring(1)).AddComponent<TextMesh>());
+            Inspector.Set(room, text, CampaignBoard.Child(roomMenu, text.Substring(1)).AddComponent<TextMesh>());
         }
         foreach (string part in new[] { "_leaveButton", "_playButton", "_kickButton", "_playerCard2", "_opponentDarkCover" })
         {
-            Inspector.Set(room, part, Child(roomMenu, part.Substring(1)));
+            Inspector.Set(room, part, CampaignBoard.Child(roomMenu, part.Substring(1)));
         }
-        Inspector.Set(room, "_playerAvatarPosition1", Child(roomMenu, "Avatar1").transform);
-        Inspector.Set(room, "_playerAvatarPosition2", Child(roomMenu, "Avatar2").transform);
-        Inspector.Set(room, "_levelSprite", Child(roomMenu, "Level").AddComponent<tk2dAnimatedSprite>());
+        Inspector.Set(room, "_playerAvatarPosition1", CampaignBoard.Child(roomMenu, "Avatar1").transform);
+        Inspector.Set(room, "_playerAvatarPosition2", CampaignBoard.Child(roomMenu, "Avatar2").transform);
+        Inspector.Set(room, "_levelSprite", CampaignBoard.Child(roomMenu, "Level").AddComponent<tk2dAnimatedSprite>());
         Inspector.Set(room, "_grayoutSprites", new GameObject[0]);
         roomMenu.SetActive(true);
     }
@@ -358,7 +351,7 @@ sealed class VersusBoard : IDisposable
         List<Lane> laneList = new List<Lane>();
         for (int i = 1; i <= CampaignBoard.Lanes; i++)
         {
-            Lane lane = Child(lanes, "Player" + player + "Lane" + i).AddComponent<Lane>();
+            Lane lane = CampaignBoard.Child(lanes, "Player" + player + "Lane" + i).AddComponent<Lane>();
             Inspector.Set(lane, "_number", i);
             Inspector.Set(lane, "_isPlayer2", right);
             Inspector.Set(lane, "_beginning", new Vector3(right ? 260f : -100f, LaneY(i), 0f));
@@ -366,7 +359,7 @@ sealed class VersusBoard : IDisposable
             laneList.Add(lane);
             for (int column = 0; column < 9; column++)
             {
-                GameObject tile = Child(lane.gameObject, "Player" + player + "Tile" + i + "_" + column);
+                GameObject tile = CampaignBoard.Child(lane.gameObject, "Player" + player + "Tile" + i + "_" + column);
                 tile.layer = LayerMask.NameToLayer("Tile");
                 tile.transform.position = new Vector3((right ? 420f : -700f) + column * 55f, LaneY(i), 0f);
                 Inspector.Set(tile.AddComponent<Tile>(), "_laneName", lane.name);
@@ -377,7 +370,7 @@ sealed class VersusBoard : IDisposable
         Inspector.Set(playerLanes, "_playerNumber", player);
 
         GameObject map = Prefab("Multiplayer/Player" + player + "Map");
-        Child(map, "BGPlayer" + player).transform.position = new Vector3(right ? 600f : -500f, 300f, 10f);
+        CampaignBoard.Child(map, "BGPlayer" + player).transform.position = new Vector3(right ? 600f : -500f, 300f, 10f);
     }
 
     /// <summary>The results screen: only the win or loss it shows is played here.</summary>
@@ -390,12 +383,12 @@ sealed class VersusBoard : IDisposable
         Inspector.Set(menu, "_menuType", Enum.ToObject(menuType.FieldType, 2));
         tk2dSpriteCollectionData sprites = Player.CreatePrefab("AfterActionSprites").AddComponent<tk2dSpriteCollectionData>();
         sprites.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "after_action_defeat" }, new tk2dSpriteDefinition { name = "after_action_victory" } };
-        tk2dSprite winLose = Child(menuPrefab, "WinLose").AddComponent<tk2dSprite>();
+        tk2dSprite winLose = CampaignBoard.Child(menuPrefab, "WinLose").AddComponent<tk2dSprite>();
         winLose.collection = sprites;
         Inspector.Set(menu, "_winLoseSprite", winLose);
         for (int player = 1; player <= 2; player++)
         {
-            GameObject text = Child(menuPrefab, "DeltaRank" + player);
+            GameObject text = CampaignBoard.Child(menuPrefab, "DeltaRank" + player);
             MeshRenderer textRenderer = text.AddComponent<MeshRenderer>();
             Inspector.Set(menu, "_player" + player + "DeltaRankText", text.AddComponent<TextMesh>());
             Inspector.Set(menu, player == 1 ? "_greenMaterial" : "_redMaterial", textRenderer.material);
