@@ -99,10 +99,13 @@ public class EnemyBase : MonoBehaviour
 	{
 		get
 		{
-			PhotonView view = GetComponent<PhotonView>();
-			if (_lane == null && view != null && view.instantiationData != null)
+			if (_lane == null)
 			{
-				_lane = LaneManager.Instance.GetLaneByName((string)view.instantiationData[2]);
+				PhotonView view = GetComponent<PhotonView>();
+				if (view != null && view.instantiationData != null)
+				{
+					_lane = LaneManager.Instance.GetLaneByName((string)view.instantiationData[2]);
+				}
 			}
 			return _lane;
 		}
