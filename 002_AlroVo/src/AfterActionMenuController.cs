@@ -516,15 +516,16 @@ public class AfterActionMenuController : IButtonListener
             yield return null;
         }
         
-        // After the award window, the campaign shows stars and then starts the level count.
-        // StarsDisplayRoutine starts its own LevelCountRoutine, so this next call runs a second
-        // count alongside that one.
+        // After the award window, the campaign shows stars, and StarsDisplayRoutine starts the
+        // level count; the other result types start the count here.
         if (_menuType == AfterActionType.Campaign)
         {
             yield return StartCoroutine(StarsDisplayRoutine());
         }
-
-        yield return StartCoroutine(LevelCountRoutine());           
+        else
+        {
+            yield return StartCoroutine(LevelCountRoutine());
+        }
     }
 
     private IEnumerator DarkAppear()
@@ -675,8 +676,9 @@ public class AfterActionMenuController : IButtonListener
             }
         }
 
-        // Experience is added one point per step so the bar fills visibly. When the count reaches
-        // the level cap it wraps to 0, and the new cap and level are read from the player.
+        // Experience is added one point per step so the bar fills visibly. The point that brings
+        // the count to the level cap levels up: it wraps to 0, and the new cap and level are read
+        // from the player.
         while (_bankedExperience > 0)
         {
 
@@ -684,10 +686,10 @@ public class AfterActionMenuController : IButtonListener
             {
                 _experienceCount++;
             }
-            else if (_experienceCount == _nextLevelExperience)
+            if (_experienceCount == _nextLevelExperience)
             {
-                // A level-up step still uses up one banked point while the count resets to 0. The
-                // bar then shows 0 until the next step.
+                // The level-up takes no point of its own: the count resets to 0 in the same step,
+                // and the bar shows 0.
                 _experienceCount = 0;
                 _nextLevelExperience = PlayerController.Instance.NextLevelExperience;
                 _textExperienceNext.text = _nextLevelExperience.ToString();

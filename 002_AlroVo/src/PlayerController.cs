@@ -167,12 +167,11 @@ public class PlayerController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The count the results screen's bar is full at: the level's experience less one, as the screen's count
-	/// spends one more point going from full to the next level.
+	/// The experience the current level takes to pass.
 	/// </summary>
 	public int NextLevelExperience
 	{
-		get { return ExperienceForLevel(CurrentLevel) - 1; }
+		get { return ExperienceForLevel(CurrentLevel); }
 	}
 
 	private int ExperienceForLevel(int level)

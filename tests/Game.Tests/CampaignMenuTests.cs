@@ -117,25 +117,38 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
         return !CampaignMenus.Find(menu.gameObject, "ForwardButton").GetComponent<GUIButton>().isDisabled();
     }
 
-    [Fact]
-    public void FirstClearReachingExactly500ExperienceGivesTheLevelUpAndItsRewards()
+    static string Shown(AfterActionMenuController menu, string text)
     {
-        using (CampaignBoard board = Board())
+        return CampaignMenus.Find(menu.gameObject, text).GetComponent<TextMesh>().text;
+    }
+
+    [Fact]
+    public void FirstClearReachingExactly500AfterTheTowerAwardLevelsUpOnceAndCountsTo0Of750()
+    {
+        using (CampaignBoard board = new CampaignBoard())
         {
-            // One first clear (250) made already; this one makes 500.
+            // One first clear (250) made already; this one makes 500 and awards the Generator, not owned yet.
+            CampaignMenus.Register(board);
+            DataManager.Instance.AddTower(TowerName.AttackTower);
             DataManager.Instance.Experience = 250;
             AfterActionMenuController menu = WinLevel1(board);
+            Assert.Equal("500", Shown(menu, "_textExperienceNext"));
             RunUntil(() => Live<AwardWindowController>() != null);
             Player.RunFrames(30);
+            CampaignMenus.Click<AwardWindowController>("AwardButton");
 
+            // The level-up window opens when the count reaches 500, and the level's rewards are given.
+            RunUntil(() => GameObject.Find("LevelUpWindow(Clone)") != null);
+            Player.RunFrames(30);
             Assert.Equal(500, DataManager.Instance.Experience);
-            Assert.Equal(2, PlayerController.Instance.CurrentLevel);
+            Assert.True(DataManager.Instance.OwnsTower(TowerName.Generator));
             Assert.Equal(2, DataManager.Instance.ConsumableGrenade);
             Assert.Contains("OliverAvatar", DataManager.Instance.Avatars);
             CampaignMenus.Click<AwardWindowController>("AwardButton");
             RunUntil(() => Counted(menu));
+            Player.RunFrames(30);
             Assert.Null(Live<AwardWindowController>());
-            Assert.Equal("2", CampaignMenus.Find(menu.gameObject, "_textPlayerLevel").GetComponent<TextMesh>().text);
+            Assert.Equal(new[] { "2", "0", "750" }, new[] { "_textPlayerLevel", "_textExperience", "_textExperienceNext" }.Select(text => Shown(menu, text)));
         }
     }
 

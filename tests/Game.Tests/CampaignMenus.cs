@@ -68,7 +68,7 @@ static class CampaignMenus
         TowerMenu();
         Hud();
         AfterActionMenu();
-        LevelUpWindow();
+        AwardWindow("LevelUpWindow", "LevelUp");
         foreach (string piece in new[] { "TutorialArrow", "TutorialDragAndDrop", "Explosion", "OliverAvatar" })
         {
             Prefab(piece);
@@ -356,14 +356,15 @@ static class CampaignMenus
     }
 
     /// <summary>
-    /// The campaign results screen: its texts, stars and level bar, and the Forward button. It has
-    /// no award window for the towers a level awards.
+    /// The campaign results screen: its texts, stars and level bar, the window of the towers a level awards, and
+    /// the Forward button.
     /// </summary>
     static void AfterActionMenu()
     {
         GameObject afterAction = Prefab("AfterActionMenu");
         AfterActionMenuController menu = afterAction.AddComponent<AfterActionMenuController>();
         Controller(afterAction, menu);
+        Inspector.Set(menu, "_awardWindowPrefab", AwardWindow("TowerAwardWindow", "TowerAward"));
         foreach (string field in new[] { "_textLevelNumber", "_textCampaignNumber", "_textEnemiesKilled", "_textTowersDestroyed", "_textFreemiumEarned", "_textPremiumEarned", "_textExperience", "_textExperienceBg", "_textExperienceNext", "_textExperienceNextBg", "_textPlayerLevel" })
         {
             Inspector.Set(menu, field, Text(afterAction, field));
@@ -378,13 +379,13 @@ static class CampaignMenus
         Inspector.Set(menu, "_nextButton", Button(afterAction, "ForwardButton", 400f, -300f));
     }
 
-    /// <summary>The window of a level-up's rewards, with the button that closes it.</summary>
-    static void LevelUpWindow()
+    /// <summary>The window of a level-up's rewards, or of a level's towers, with the button that closes it.</summary>
+    static GameObject AwardWindow(string path, string type)
     {
-        GameObject window = Prefab("LevelUpWindow");
+        GameObject window = Prefab(path);
         AwardWindowController award = window.AddComponent<AwardWindowController>();
         Controller(window, award);
-        Inspector.Set(award, "_awardWindowType", Enum.Parse(typeof(AwardWindowController).GetNestedType("AwardWindowType", System.Reflection.BindingFlags.NonPublic), "LevelUp"));
+        Inspector.Set(award, "_awardWindowType", Enum.Parse(typeof(AwardWindowController).GetNestedType("AwardWindowType", System.Reflection.BindingFlags.NonPublic), type));
         Inspector.Set(award, "_transform", window.transform);
         Inspector.Set(award, "_levelText", Text(window, "Level"));
         GameObject wrapper = Child(window, "Text");
@@ -400,6 +401,7 @@ static class CampaignMenus
         for (int i = 0; i < 4; i++) positions.Add(Child(window, "AwardPosition" + i).transform);
         Inspector.Set(award, "_awardPositions", positions);
         Button(window, "AwardButton", -200f, 0f);
+        return window;
     }
 
     /// <summary>

@@ -265,7 +265,7 @@ public class CoreTests : FrameLoopTest, IDisposable
         PlayerController player = PlayerController.Instance;
         DataManager.Instance.Experience = 400;
         Assert.Equal(1, player.CurrentLevel);
-        Assert.Equal(499, player.NextLevelExperience);
+        Assert.Equal(500, player.NextLevelExperience);
 
         // The results screen of a level cleared for the first time (campaign 1, level 1).
         GameObject menuObject = new GameObject("AfterActionMenu");
@@ -291,7 +291,7 @@ public class CoreTests : FrameLoopTest, IDisposable
         Assert.Equal(650, DataManager.Instance.Experience);
         Assert.Equal(2, player.CurrentLevel);
         Assert.Equal(150, player.CurrentExperience);
-        Assert.Equal(749, player.NextLevelExperience);
+        Assert.Equal(750, player.NextLevelExperience);
 
         AwardWindowController window = null;
         for (int frame = 0; frame < 400 && window == null; frame++)
