@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SkyVu.StandIn;
 using SkyVuEngine.SkyVuNetwork.Client.Entities;
 using SkyVuEngine.SkyVuNetwork.Client.Managers.ItemsManager;
@@ -124,5 +125,24 @@ public class GameContentTests : ServiceTest
         Assert.Equal(new List<int> { 5, 5, 5, 5, 1 }, DataManager.Instance.SavedUpgradeData[TowerName.Knight]);
         BundleManager.Instance.RefreshBundles();
         Assert.Empty(BundleManager.Instance.Bundles);
+    }
+
+    [Fact]
+    public void TheContentTheStandInStartsWithGivesTheRankChangeTheAchievementsAndTheBundlesToTheStart()
+    {
+        SkyVu.StandIn.Program.LoadContent(_server);
+        IntroScene.Load();
+        Player.RunFrame();
+        DataManager.Instance.UserSelectedName = "Alice";
+        RunUntil(() => LoginManager.Instance.IsLoggedIn && DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal) != 0);
+        RunUntil(() =>
+        {
+            BundleManager.Instance.RefreshBundles();
+            return BundleManager.Instance.Bundles.Count == 2;
+        });
+
+        Assert.Equal(24, DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal));
+        Assert.Equal(new[] { "Knight pack", "Campaign 3" }, BundleManager.Instance.Bundles.Select(bundle => bundle.Title));
+        Assert.Contains(GameAchievementManager.Instance.LockedAchievements, achievement => achievement.Label == "F01" && achievement.Title == "Generator grab");
     }
 }

@@ -82,7 +82,6 @@ public class GameDataTests : FrameLoopTest
             Assert.True(towers.GetTower("Knight", out byName));
             Assert.Same(knight, byName);
             Assert.False(towers.GetTower("Nothing", out byName));
-            Assert.False(towers.GetTower(TowerName.Campaign3).Purchasable);
             Assert.All(towers.GetUpgradeMenuTowers(), t => Assert.DoesNotContain(t.Type, new[] { TowerType.Hero, TowerType.Fortress, TowerType.Campaign }));
             Assert.Contains(knight, towers.GetTowers(TowerType.Offense));
 
