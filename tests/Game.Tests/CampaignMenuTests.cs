@@ -146,7 +146,6 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
             Assert.Contains("OliverAvatar", DataManager.Instance.Avatars);
             CampaignMenus.Click<AwardWindowController>("AwardButton");
             RunUntil(() => Counted(menu));
-            Player.RunFrames(30);
             Assert.Null(Live<AwardWindowController>());
             Assert.Equal(new[] { "2", "0", "750" }, new[] { "_textPlayerLevel", "_textExperience", "_textExperienceNext" }.Select(text => Shown(menu, text)));
         }
@@ -213,6 +212,19 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
         }
     }
 
+    /// <summary>The menu's buy button refuses the first talent's first level one coin short, and buys it for 1000.</summary>
+    static void BuyFirstTalentFor1000Coins<T>(string buyButton, TowerName tower) where T : Component
+    {
+        DataManager.Instance.Freemium = 999;
+        CampaignMenus.Click<T>(buyButton);
+        Assert.Equal(0, DataManager.Instance.SavedUpgradeData[tower][0]);
+        Assert.Equal(999, DataManager.Instance.Freemium);
+        DataManager.Instance.Freemium = 1000;
+        CampaignMenus.Click<T>(buyButton);
+        Assert.Equal(1, DataManager.Instance.SavedUpgradeData[tower][0]);
+        Assert.Equal(0, DataManager.Instance.Freemium);
+    }
+
     [Fact]
     public void HeroAndTowerTalentsAreBoughtInThePreGameMenusWithTheCoinsForThem()
     {
@@ -230,14 +242,7 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
             // Oliver's rifle, the hero chosen: its first talent's first level costs 1000 coins.
             CampaignMenus.Click<PreGameHeroMenuController>("UpgradeButton");
             CampaignMenus.Click<PreGameHeroMenuController>("hm_TalentA");
-            DataManager.Instance.Freemium = 999;
-            CampaignMenus.Click<PreGameHeroMenuController>("hm_BuyButton");
-            Assert.Equal(0, DataManager.Instance.SavedUpgradeData[TowerName.OliverRifle][0]);
-            Assert.Equal(999, DataManager.Instance.Freemium);
-            DataManager.Instance.Freemium = 1000;
-            CampaignMenus.Click<PreGameHeroMenuController>("hm_BuyButton");
-            Assert.Equal(1, DataManager.Instance.SavedUpgradeData[TowerName.OliverRifle][0]);
-            Assert.Equal(0, DataManager.Instance.Freemium);
+            BuyFirstTalentFor1000Coins<PreGameHeroMenuController>("hm_BuyButton", TowerName.OliverRifle);
 
             CampaignMenus.Click<PreGameHeroMenuController>("NextButton");
             RunUntil(() => Live<PreGameMenuController>() != null);
@@ -249,14 +254,7 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
             Player.RunFrames(60);
             // The generator's upgrades open on its first talent, 1000 coins.
             CampaignMenus.Click<PreGameMenuController>("UpgradeButton");
-            DataManager.Instance.Freemium = 999;
-            CampaignMenus.Click<PreGameMenuController>("um_BuyButton");
-            Assert.Equal(0, DataManager.Instance.SavedUpgradeData[TowerName.Generator][0]);
-            Assert.Equal(999, DataManager.Instance.Freemium);
-            DataManager.Instance.Freemium = 1000;
-            CampaignMenus.Click<PreGameMenuController>("um_BuyButton");
-            Assert.Equal(1, DataManager.Instance.SavedUpgradeData[TowerName.Generator][0]);
-            Assert.Equal(0, DataManager.Instance.Freemium);
+            BuyFirstTalentFor1000Coins<PreGameMenuController>("um_BuyButton", TowerName.Generator);
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -11,24 +10,11 @@ using Xunit;
 /// PlayerController, FortressGameManager and MatchMaking): the saved options, the wallet, experience levels
 /// and matchmaking rooms. Saves go to a folder of the test's own.
 /// </summary>
-public class CoreTests : FrameLoopTest, IDisposable
+public class CoreTests : SaveFolderTest
 {
-    readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "core-tests-" + Guid.NewGuid().ToString("N"));
-
     public CoreTests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dataFolder);
         Photon.StandIn.Server.Reset();
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        if (Directory.Exists(_dataFolder))
-        {
-            Directory.Delete(_dataFolder, true);
-        }
-        Dispose();
     }
 
     /// <summary>The first scene's managers, started as the engine starts them; the saved data is loaded.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using SkyVuEngine.SkyVuNetwork.Client.Entities;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -10,22 +9,13 @@ using Xunit;
 /// The currency shop's purchases: GetCurrencyMenuController hands a pack's product to IAPRequestController, which
 /// buys it from the billing stand-in; IAPManager credits the pack only once the purchase is paid and checked.
 /// </summary>
-public class CurrencyPurchaseTests : FrameLoopTest, IDisposable
+public class CurrencyPurchaseTests : SaveFolderTest
 {
-    readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "currency-tests-" + Guid.NewGuid().ToString("N"));
     readonly List<string> _responses = new List<string>();
 
     public CurrencyPurchaseTests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dataFolder);
         Prime31.StandIn.Store.Reset();
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        if (Directory.Exists(_dataFolder)) Directory.Delete(_dataFolder, true);
-        Dispose();
     }
 
     /// <summary>The boot managers, the shop's 500-coin pack "coins_1", and the shop popup open on a one-pixel-one-unit camera.</summary>

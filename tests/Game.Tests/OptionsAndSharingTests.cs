@@ -6,21 +6,11 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>From the start: the main menu's options menu with the credits, and sharing a screenshot to Facebook.</summary>
-public class OptionsAndSharingTests : FrameLoopTest, IDisposable
+public class OptionsAndSharingTests : SaveFolderTest
 {
-    readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "options-test-" + Guid.NewGuid().ToString("N"));
-
     public OptionsAndSharingTests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", _dataFolder);
         Boot();
-    }
-
-    void IDisposable.Dispose()
-    {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        Directory.Delete(_dataFolder, true);
-        Dispose();
     }
 
     static void Boot()
