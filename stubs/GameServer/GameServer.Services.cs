@@ -13,10 +13,10 @@ namespace SkyVu.StandIn
 	/// Users, their saved state and friends, and the game's content, in memory. The content the
 	/// game only reads (news, achievements, settings, bundles, currency packs) is what the maker's
 	/// staff would enter: it starts empty and is filled through these lists (Program fills them from
-	/// Content.json); the leaderboards are
-	/// the game's own, one per campaign level and the rating. Services that act for a signed-in
-	/// user (economy, saved data, items, achievements, friends list, scores sent, account changes)
-	/// take the session token from login in Catalog and answer CategoryInvalid without it.
+	/// Content.json); the leaderboards are the game's own, one per campaign level and the rating.
+	/// Services that act for a signed-in user (economy, saved data, items, achievements, friends
+	/// list, scores sent, account changes) take the session token from login in Catalog and answer
+	/// CategoryInvalid without it.
 	/// </summary>
 	public partial class GameServer
 	{
