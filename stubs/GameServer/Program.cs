@@ -30,7 +30,7 @@ namespace SkyVu.StandIn
 
 		/// <summary>
 		/// Fills the server's content lists (settings, news, achievements, game items by label id,
-		/// bundles and their items) from Content.json beside the program.
+		/// bundles and their items, coin and gem packs) from Content.json beside the program.
 		/// </summary>
 		public static void LoadContent(GameServer server)
 		{

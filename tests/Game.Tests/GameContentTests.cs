@@ -128,7 +128,7 @@ public class GameContentTests : ServiceTest
     }
 
     [Fact]
-    public void TheContentTheStandInStartsWithGivesTheRankChangeTheAchievementsAndTheBundlesToTheStart()
+    public void TheContentTheStandInStartsWithGivesTheRankChangeTheAchievementsTheBundlesAndThePacksToTheStart()
     {
         SkyVu.StandIn.Program.LoadContent(_server);
         IntroScene.Load();
@@ -144,5 +144,21 @@ public class GameContentTests : ServiceTest
         Assert.Equal(24, DataManager.Instance.WinDeltaRank(FortressGameManager.RankStatus.Equal));
         Assert.Equal(new[] { "Knight pack", "Campaign 3" }, BundleManager.Instance.Bundles.Select(bundle => bundle.Title));
         Assert.Contains(GameAchievementManager.Instance.LockedAchievements, achievement => achievement.Label == "F01" && achievement.Title == "Generator grab");
+
+        // One gem short of the Knight pack, the smallest gem pack on sale is offered.
+        RunUntil(() => DataManager.Instance.IAPDictionary.Count == 6);
+        DataManager.Instance.Premium = 39;
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            PlayerController.Instance.Spend(0, 40, true);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("Get Loot | You need 1 more gems to complete your purchase. Buy 10 gems?", log.ToString());
     }
 }
