@@ -91,20 +91,13 @@ public class AccountAndFriendsTests : ServiceTest
     public void AWrongPasswordShowsThePasswordAlert()
     {
         SignUp("phone", "Alice");
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
+        string log = Logged(() =>
         {
             LogInOnNewDevice("tablet", "Alice", "not her password");
             Player.RunFrames(10);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        });
 
-        Assert.Contains("EtceteraAndroid.showAlert: Password Error", log.ToString());
+        Assert.Contains("EtceteraAndroid.showAlert: Password Error", log);
         Assert.False(LoginManager.Instance.IsLoggedIn);
     }
 

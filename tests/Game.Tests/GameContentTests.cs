@@ -148,17 +148,7 @@ public class GameContentTests : ServiceTest
         // One gem short of the Knight pack, the smallest gem pack on sale is offered.
         RunUntil(() => DataManager.Instance.IAPDictionary.Count == 6);
         DataManager.Instance.Premium = 39;
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            PlayerController.Instance.Spend(0, 40, true);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("Get Loot | You need 1 more gems to complete your purchase. Buy 10 gems?", log.ToString());
+        string log = Logged(() => PlayerController.Instance.Spend(0, 40, true));
+        Assert.Contains("Get Loot | You need 1 more gems to complete your purchase. Buy 10 gems?", log);
     }
 }

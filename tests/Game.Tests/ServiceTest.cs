@@ -40,6 +40,23 @@ public abstract class ServiceTest : FrameLoopTest, IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(_devices, device));
     }
 
+    /// <summary>What the game logs (the device dialogs among it) while the action runs.</summary>
+    protected static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     /// <summary>The first scene's managers that play on the game network, the achievements as the inspector lists them.</summary>
     protected static GameObject NetworkManagers(params GameAchievement[] achievements)
     {
