@@ -109,10 +109,12 @@ public class AIPlayerController : MonoBehaviour
         else
         {
             // Each unlocked tower has a 50% chance per pass, and duplicates are skipped. The loop
-            // ends only when _maxTowers distinct non-siege towers are chosen. If the unlocked set
-            // has fewer than _maxTowers non-siege towers, for example four unlocked with one being
-            // SiegeTower, it never ends.
-            while (_numberOfTowers < _maxTowers)
+            // ends when _maxTowers distinct non-siege towers are chosen, or every distinct
+            // non-siege tower if the unlocked set has fewer than _maxTowers of them.
+            HashSet<TowerName> nonSiegeTowers = new HashSet<TowerName>(towersAvail);
+            nonSiegeTowers.Remove(TowerName.SiegeTower);
+            int towerTarget = Mathf.Min(_maxTowers, nonSiegeTowers.Count);
+            while (_numberOfTowers < towerTarget)
             {
                 foreach (TowerName towerName in towersAvail)
                 {
@@ -324,11 +326,12 @@ public class AIPlayerController : MonoBehaviour
         yield return new WaitForSeconds(5);
         if (_highestThreatEnemy != null)
         {
+            string threatLaneName = _highestThreatEnemy.Lane.name;
             _towerPrefab = Resources.Load(TowerName.AttackTower.ToString()) as GameObject;
-            PlaceTowerAt(_highestThreatEnemy.Lane.name, Placement.Back);
+            PlaceTowerAt(threatLaneName, Placement.Back);
             yield return new WaitForSeconds(3);
             _towerPrefab = Resources.Load(TowerName.MeleeTower.ToString()) as GameObject;
-            PlaceTowerAt(_highestThreatEnemy.Lane.name, Placement.FrontMiddle);
+            PlaceTowerAt(threatLaneName, Placement.FrontMiddle);
         }
         else
         {
