@@ -8,6 +8,8 @@ using SkyVuEngine.Core.Enums;
 /// </summary>
 public class AIRestarter : MonoBehaviour
 {
+    private bool _restartStarted;
+
     public AIRestarter()
 	{
 	}
@@ -30,8 +32,8 @@ public class AIRestarter : MonoBehaviour
     {
         if (LevelManager.Instance != null)
         {
-            // This runs every frame while GameOver is set, so the load or restart coroutine can be
-            // started more than once before the scene changes.
+            // This runs every frame while GameOver is set; the restart coroutine is started only
+            // once before the scene changes.
             if (LevelManager.Instance.GameOver)
             {
                 if (FortressGameManager.Instance.CurrentGameType != GameType.Multiplayer)
@@ -42,8 +44,9 @@ public class AIRestarter : MonoBehaviour
                 {
                     // Only the master client triggers the networked reload, so the level is loaded
                     // once for the whole room.
-                    if (PhotonNetwork.isMasterClient)
+                    if (PhotonNetwork.isMasterClient && !_restartStarted)
                     {
+                        _restartStarted = true;
                         StartCoroutine(RestartMultiplayer());
                     }
                 }
