@@ -55,8 +55,9 @@ public class AchievementController : MonoBehaviour
 
     public bool HasAchievement(string achievement)
     {
-        // This throws for a title not yet loaded from the server.
-        return _achievements[achievement];
+        // A title not yet loaded from the server counts as not earned.
+        bool earned;
+        return _achievements.TryGetValue(achievement, out earned) && earned;
     }
 	
 	private void AwardAchievment(string title)
