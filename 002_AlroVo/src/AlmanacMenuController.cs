@@ -223,9 +223,9 @@ public class AlmanacMenuController : IButtonListener
         }
         
         _scrollBoundsTop = -31f;
-        // Bottom bound uses a 125 step and subtracts 3 visible rows. With 10 icons: ((9/2)-3) *
-        // -125 - 31 = -156. With 6 or fewer icons the bound rises above -31.
-        _scrollBoundsBottom = ((_currentIcons.Length - 1) / 2 - 3) * -125 - 31;
+        // Bottom bound uses the 102 row step and subtracts 3 visible rows. With 10 icons: ((9/2)-3) *
+        // -102 - 31 = -133. With 6 or fewer icons the bound rises above -31.
+        _scrollBoundsBottom = ((_currentIcons.Length - 1) / 2 - 3) * -102 - 31;
         // Scrolling starts at the bottom bound, so all later deltas are measured relative to it.
         _currentScrollPosition = _scrollBoundsBottom;
     }
