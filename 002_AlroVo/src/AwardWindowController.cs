@@ -142,9 +142,8 @@ public class AwardWindowController : IButtonListener
                             }
                             else
                             {
-                                // Uses the original list index, which can pass the number of
-                                // positions even while loadedPrefabs is within it.
-                                loadedObject.transform.position = _awardPositions[i].position;
+                                // Uses the next free award position.
+                                loadedObject.transform.position = _awardPositions[loadedPrefabs].position;
                             }
                             
                             loadedObject.transform.parent = _transform;
@@ -191,6 +190,11 @@ public class AwardWindowController : IButtonListener
                 
             }
 			
+			else
+			{
+				DataManager.Instance.ConsumableGrenade += _grenadesAwarded;
+			}
+			
 			// for gems awarded
 			if(_gemsAwarded > 0) {
 				
@@ -202,7 +206,7 @@ public class AwardWindowController : IButtonListener
                 {
                     _grenadeBoxTransform.position = _awardPositions[2].position;
                 }
-                else
+                else if (loadedPrefabs < _awardPositions.Count)
                 {
                     _grenadeBoxTransform.position = _awardPositions[loadedPrefabs].position;
                 }
@@ -245,7 +249,7 @@ public class AwardWindowController : IButtonListener
                                 }
                                 else
                                 {
-                                    loadedObject.transform.position = _awardPositions[i].position;
+                                    loadedObject.transform.position = _awardPositions[loadedPrefabs].position;
                                 }
                             loadedObject.transform.parent = _transform;
                                 ++loadedPrefabs;
