@@ -23,10 +23,10 @@ public class BadgeRendererController : MonoBehaviour
 			// Example with floor 10 and ceiling 100: 55 points gives (55-10)/90 = 0.5, and with 4
 			// renderers that is index 2, so renderers 0 to 2 show.
 			float percentBadge = (float)(points - _badgeRenderFloor)/(float)(_achievementPointCeiling - _badgeRenderFloor);
-			// Below the floor the value becomes -0.1 so the truncated index is 0 or less and, with
-			// fewer than ten renderers, none show.
+			// Below the floor the value becomes -1 so the truncated index is negative and
+			// none show.
 			if(points < _badgeRenderFloor)
-				percentBadge = -.1f;
+				percentBadge = -1f;
 			int rendersToUse = (int)(percentBadge * _badgeRenderers.Count);
 		
 			for( int i = 0; i < _badgeRenderers.Count;++i )
