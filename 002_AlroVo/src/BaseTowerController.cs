@@ -812,16 +812,17 @@ public class BaseTowerController : MonoBehaviour
         {
             return;
         }
+        if (this._isDead)
+        {
+            return;
+        }
         if (!this._isDead)
         {
             this._isDead = true;
-            if (this._tile != null)
+            if (this._tile != null && base.gameObject.tag != "Satellite" && !(this is TurtleBombController))
             {
                 this._tile.HasTower = false;
-                if (base.gameObject.tag != "Satellite")
-                {
-                    this._tile.PlacedTower = null;
-                }
+                this._tile.PlacedTower = null;
             }
             // Only objects created through Photon are network-destroyed. Local ones stay until
             // something else destroys them.
@@ -834,8 +835,8 @@ public class BaseTowerController : MonoBehaviour
                 this._monkey.Die();
             }
         }
-        // These steps sit outside the _isDead guard, so a repeat call still kills the satellite,
-        // spawns the death effect and calls RemoveTower again.
+        // These steps sit outside the _isDead block, and a repeat call returns before reaching
+        // them.
         if (this._satellite != null)
         {
             this._satellite.Die(false);
