@@ -17,6 +17,7 @@ public class BaseWeapon {
 	float _attackDistance;
 	[SerializeField]
 	float _attackDamage;
+	bool _layerNamesApplied = false;
 	
 	public bool AttackIsConstrainedToLayers
 	{
@@ -50,6 +51,7 @@ public class BaseWeapon {
 
 	void Awake()
 	{
+		_layerNamesApplied = true;
 		AttackLayerMask = 0;
 		foreach(string layerName in _attackLayerNames)
 		{
@@ -81,6 +83,17 @@ public class BaseWeapon {
 		
 		// Unconstrained rays hit the first collider on any layer, which may be neither enemy nor
 		// tower.
+		if(_attackIsConstrainedToLayers && !_layerNamesApplied)
+		{
+			_layerNamesApplied = true;
+			if(_attackLayerNames != null)
+			{
+				foreach(string layerName in _attackLayerNames)
+				{
+					AddAttackLayer(LayerMask.NameToLayer(layerName));
+				}
+			}
+		}
 		if(_attackIsConstrainedToLayers)
 			successRaycast = Physics.Raycast(ray, out hit, AttackDistance, AttackLayerMask);
 		else
