@@ -17,8 +17,11 @@ public class CampaignManager : MonoBehaviour
 		}
 	}
 
+	int _campaign2Price = 100;
+	int _campaign3Price = 100;
+
 	/// <summary>
-	/// Falls back to 100 gas when item 2 is absent from GameItemDictionary.
+	/// Falls back to the assigned price, 100 gas by default, when item 2 is absent from GameItemDictionary.
 	/// </summary>
 	public int Campaign2Price {
 		get {
@@ -26,12 +29,12 @@ public class CampaignManager : MonoBehaviour
 				var campaignObject = DataManager.Instance.GameItemDictionary [2];
 				return campaignObject.GasCost;
 			} else {
-				return 100;
+				return _campaign2Price;
 			}
 		}
-		// The setter assigns the property to itself, so any call recurses without end.
+		// The setter stores the price used when item 2 is absent.
 		set {
-			Campaign2Price = value;
+			_campaign2Price = value;
 		}
 	}
 
@@ -41,11 +44,11 @@ public class CampaignManager : MonoBehaviour
 				var campaignObject = DataManager.Instance.GameItemDictionary [3];
 				return campaignObject.GasCost;
 			} else {
-				return 100;
+				return _campaign3Price;
 			}
 		}
 		set {
-			Campaign2Price = value;
+			_campaign3Price = value;
 		}
 	}
 
