@@ -23,6 +23,7 @@ public class CanyonRock : MonoBehaviour
 
     private void Move()
     {
+        _enemies.RemoveWhere(e => e == null || e.IsDead);
         if(_enemies.Count > 0) 
         {
             // Speed grows slowly with the number of pushers: 1 enemy gives 1, 10 give 2, 100 give
@@ -42,6 +43,15 @@ public class CanyonRock : MonoBehaviour
             {
                 _enemies.Add(enemy);
             }
+        }
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        if (other.gameObject.layer == LayerMask.NameToLayer("Enemy"))
+        {
+            EnemyBase enemy = FortressGameManager.Instance.GetEnemyComponent(other.name);
+            _enemies.Remove(enemy);
         }
     }
 }
