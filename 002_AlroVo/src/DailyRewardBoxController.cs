@@ -82,14 +82,15 @@ public class DailyRewardBoxController : MonoBehaviour
                 }
                 break;  
 
-            // Saving happens only in the default branch, which none of the three enum values
-            // reaches.
+            // Saving also happens after the switch, so every reward type is persisted.
             default:
                 {
                     DataManager.Instance.SaveDataLocally();
                 }
                 break;
         }
+
+        DataManager.Instance.SaveDataLocally();
     }
     #endregion
 }
