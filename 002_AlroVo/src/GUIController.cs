@@ -120,8 +120,13 @@ public class GUIController : MonoBehaviour
     void OnDestroy()
     {
         isActive = false;
+        if (controllerStack == null || !controllerStack.Contains(this))
+        {
+            return;
+        }
+
         Stack<GUIController> controllerTempStack = new Stack<GUIController>();
-        // This controller must be in the stack, or this loop empties it and Peek throws. Entries
+        // A controller whose Start never ran is not in the stack and has returned above. Entries
         // above it are moved aside and then pushed back, so their order is kept. Example:
         // destroying B in A,B,C (C on top) leaves A,C.
         while (controllerStack.Peek() != this)
