@@ -69,9 +69,12 @@ public class GUIScrollController : MonoBehaviour {
 		InteractionController.Instance.ScreenTouchMovedEvent += TouchMovedEvent;
 		InteractionController.Instance.ScreenTouchEndedEvent += TouchEndedEvent;
 
-		// The list is rebuilt here, so objects added through AddObjectToScroll before Start are
-		// dropped.
-		_scrollObjects = new List<GameObject>(_objectsToScroll);
+		// The inspector objects are placed ahead of any added through AddObjectToScroll before Start.
+		if (_scrollObjects == null) {
+			_scrollObjects = new List<GameObject>(_objectsToScroll);
+		} else {
+			_scrollObjects.InsertRange(0, _objectsToScroll);
+		}
 	}
 
 	void OnDestroy()
