@@ -523,8 +523,7 @@ public class GameHUDMenuController : IButtonListener
 					//Play sound
 					else {
 						AudioController.Instance.PlayAudioEffect(_cantSelectSound);
-						_pressedButton = null;
-						_towerPrefab = null;
+						ClearBuilding();
 					}
 				}
 			}

@@ -204,6 +204,12 @@ public class CampaignMenuTests : FrameLoopTest, IDisposable
             Drag(HudButton("Generator").transform.position, tileA);
             Assert.Null(Live<GeneratorTowerController>());
             Assert.Equal(economy, LevelManager.Instance.Economy);
+            // A tower too dear to pick, dragged onto a tile while another is picked, clears the pick and
+            // builds nothing.
+            Drag(HudButton("Generator").transform.position, HudButton("Generator").transform.position);
+            Drag(HudButton("AttackTower").transform.position, CampaignBoard.TilePosition(4, 2));
+            Assert.Null(Live<GeneratorTowerController>());
+            Assert.Equal(economy, LevelManager.Instance.Economy);
             Drag(HudButton("Generator").transform.position, tileB);
 
             Assert.Equal(economy - 50, LevelManager.Instance.Economy);
