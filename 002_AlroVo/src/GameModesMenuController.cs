@@ -18,6 +18,7 @@ public class GameModesMenuController : PopupMenuController
 	#region Non-Serialized Fields
 
 	GameObject _dropDown;
+	string _selectedMode = "";
 
 	Vector3 _conquestPostion;
 	Vector3 _defenderPosition;
@@ -77,6 +78,7 @@ public class GameModesMenuController : PopupMenuController
 			_dropDown = Instantiate (Resources.Load ("MultiplayerDropDown")) as GameObject;
 			_dropDown.transform.parent = _conquestButton.transform;
 			_dropDown.transform.localPosition = new Vector3(0f, -90f, -21.634f);
+			_selectedMode = "ConquestMode";
 			
 			// These renderers stay hidden until the next release, which re-enables them at the top
 			// of this method.
@@ -93,6 +95,7 @@ public class GameModesMenuController : PopupMenuController
 
 		if (button.name.Contains("GrandGatherer"))
 		{
+			_selectedMode = "GrandGatherer";
 			_dropDown = Instantiate (Resources.Load ("MultiplayerDropDown")) as GameObject;
 			_dropDown.transform.parent = _conquestButton.transform;
 			_dropDown.transform.localPosition = new Vector3(0f, -90f, -21.634f);
@@ -109,6 +112,7 @@ public class GameModesMenuController : PopupMenuController
 		
 		if (button.name.Contains("MasterDefender"))
 		{
+			_selectedMode = "MasterDefender";
 			_dropDown = Instantiate (Resources.Load ("MultiplayerDropDown")) as GameObject;
 			_dropDown.transform.parent = _conquestButton.transform;
 			_dropDown.transform.localPosition = new Vector3(0f, -90f, -21.634f);
@@ -125,9 +129,8 @@ public class GameModesMenuController : PopupMenuController
 
 		if (button.name.Contains("PlayButton"))
 		{		
-			// The Play button sits two levels below the mode object. The grandparent's name
-			// decides which mode branch runs.
-			string modeName = button.transform.parent.transform.parent.name;
+			// The mode recorded when its dropdown was opened decides which mode branch runs.
+			string modeName = _selectedMode;
 			
 			if (modeName.Contains("ConquestMode"))
 			{
