@@ -117,7 +117,7 @@ public class GrahamHeroController : HeroBase {
 				}
 			}
 			
-			PhotonNetwork.Instantiate(_towerPrefab.name, new Vector3(point.x, point.y, _towerPrefab.transform.position.z), new Quaternion(0, rotY, 0, 0), 0, values);
+			PhotonNetwork.Instantiate(_towerPrefab.name, new Vector3(point.x, point.y, _towerPrefab.transform.position.z), Quaternion.Euler(0, rotY, 0), 0, values);
 		}
 	}
 	
