@@ -199,9 +199,11 @@ public class IAPManager : MonoBehaviour
             label = "gem";
         }
 
-        List <IapPackageEntity> _iapList = new List<IapPackageEntity>(DataManager.Instance.IAPDictionary.Values);
+        List <IapPackageEntity> _iapList;
         if (DataManager.Instance.IAPDictionary == null || DataManager.Instance.IAPDictionary.Count == 0)
             _iapList = DefaultIAPList;
+        else
+            _iapList = new List<IapPackageEntity>(DataManager.Instance.IAPDictionary.Values);
 
         IapPackageEntity iapEnt = null;
         foreach (IapPackageEntity iap in _iapList)
@@ -267,7 +269,10 @@ public class IAPManager : MonoBehaviour
         {
             Dictionary<string, IapPackageEntity> dict = DataManager.Instance.IAPDictionary;
             if (dict == null)
+            {
                 dict = new Dictionary<string, IapPackageEntity>();
+                DataManager.Instance.IAPDictionary = dict;
+            }
 
             foreach (var iap in iaps)
             {
