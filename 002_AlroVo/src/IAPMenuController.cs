@@ -179,7 +179,7 @@ public class IAPMenuController : MonoBehaviour
 
 		if (_scrollRows[lastIndex].transform.position.y - _scrollRows[lastIndex].Height > _scrollStopY)
 		{
-			float dif = _scrollRows[lastIndex].transform.position.y - _scrollRows[lastIndex].Height + _scrollStopY;
+			float dif = _scrollRows[lastIndex].transform.position.y - _scrollRows[lastIndex].Height - _scrollStopY;
 			_currentScrollPosition -= dif;
 		}
 
@@ -202,13 +202,15 @@ public class IAPMenuController : MonoBehaviour
 		_isDragging = true;
 
 		// Only drags right of the list's x and between the stop and start y scroll the list.
-		if (touch.position.x > _scrollStartX)
+		Vector3 worldTouch = _camera.ScreenToWorldPoint(new Vector3(touch.position.x, touch.position.y, 0));
+		if (worldTouch.x > _scrollStartX)
 		{
-			if (touch.position.y > _scrollStopY)
+			if (worldTouch.y > _scrollStopY)
 			{
-				if (touch.position.y < _scrollStartY)
+				if (worldTouch.y < _scrollStartY)
 				{
-					_currentScrollPosition += _camera.ScreenToWorldPoint(touch.deltaPosition).y * _scrollMultiplier;
+					Vector3 worldPrevious = _camera.ScreenToWorldPoint(new Vector3(touch.position.x - touch.deltaPosition.x, touch.position.y - touch.deltaPosition.y, 0));
+					_currentScrollPosition += (worldTouch.y - worldPrevious.y) * _scrollMultiplier;
 					ArrangeScrollView();
 				}
 			}
@@ -288,12 +290,14 @@ public class IAPMenuController : MonoBehaviour
 		}
 		else
 		{
+			IAPRequestController.Instance.IAPRequestControllerIsReadyEvent -= IAPReady;
 			IAPRequestController.Instance.IAPRequestControllerIsReadyEvent += IAPReady;
 		}
 	}
 
 	private void IAPReady()
 	{
+		IAPRequestController.Instance.IAPRequestControllerIsReadyEvent -= IAPReady;
 		IAPRequestController.Instance.MakePurchase("android.test.purchased");
 	}
 
