@@ -131,7 +131,10 @@ public class LoadingManager : MonoBehaviour
         // Background loading runs at below-normal priority during the networked load and is
         // restored to Normal afterwards.
         Application.backgroundLoadingPriority = ThreadPriority.BelowNormal;
-        RPCManager.Instance.WaitingForPlayers = true;    
+        if (RPCManager.Instance != null)
+        {
+            RPCManager.Instance.WaitingForPlayers = true;
+        }
         AsyncOperation unloadAssets = Resources.UnloadUnusedAssets();
         while (!unloadAssets.isDone)
         {
