@@ -389,6 +389,8 @@ public class LoginManager : MonoBehaviour {
 		string newData = string.Empty;
 
 		newData += "g:" + DataManager.Instance.ConsumableGrenade + ",";
+		newData += "f:" + DataManager.Instance.ConsumableFreeze + ",";
+		newData += "c:" + DataManager.Instance.ConsumableCooldown + ",";
 
 		return newData;
 	}
@@ -876,8 +878,11 @@ public class LoginManager : MonoBehaviour {
 				success();
 			},
 			         (json) => {
-				ErrorCodes errorCode = (ErrorCodes)Parsers.ParseInt(json);
-				error(errorCode);
+				int? parsedCode = Parsers.ParseInt(json);
+				if (parsedCode.HasValue) {
+					ErrorCodes errorCode = (ErrorCodes)parsedCode.Value;
+					error(errorCode);
+				}
 			});
 		}
 	}

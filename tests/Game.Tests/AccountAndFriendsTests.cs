@@ -71,6 +71,8 @@ public class AccountAndFriendsTests : ServiceTest
         SignUp("phone", "Alice");
         DataManager.Instance.LevelProgress[0] = 3;
         DataManager.Instance.LevelProgress[1] = 2;
+        DataManager.Instance.ConsumableFreeze = 4;
+        DataManager.Instance.ConsumableCooldown = 5;
         LoginManager.Instance.SaveUserCustomData();
         Player.RunFrames(2);
 
@@ -78,6 +80,8 @@ public class AccountAndFriendsTests : ServiceTest
         RunUntil(() => DataManager.Instance.LevelProgress.Count > 0 && DataManager.Instance.LevelProgress[0] == 3);
         Assert.Equal(30, DataManager.Instance.LevelProgress.Count);
         Assert.Equal(2, DataManager.Instance.LevelProgress[1]);
+        Assert.Equal(4, DataManager.Instance.ConsumableFreeze);
+        Assert.Equal(5, DataManager.Instance.ConsumableCooldown);
 
         // The tablet's next start opens the main menu on Alice's progress.
         UseDevice("tablet");
