@@ -44,6 +44,10 @@ public class MultiplayerCamera : MonoBehaviour
 	void OnDestroy()
 	{
 		Instance = null;
+		if (InteractionController.Instance != null)
+		{
+			InteractionController.Instance.ScreenTouchesMovedEvent -= TouchesMoved;
+		}
 	}
 	
 	private IEnumerator StartWhenReady()
