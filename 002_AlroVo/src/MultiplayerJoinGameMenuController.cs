@@ -194,6 +194,7 @@ public class MultiplayerJoinGameMenuController : IButtonListener {
 
                 NetGame game = new NetGame();
                 game.Name = (string)room.customProperties["creatorName"];
+                game.Locked = false;
                 game.Map = MatchMakingMap.Field;
                 if(room.customProperties.ContainsKey("map")) {
                     game.Map = (MatchMakingMap)(int)room.customProperties["map"];
