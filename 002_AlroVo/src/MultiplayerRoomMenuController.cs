@@ -509,7 +509,7 @@ public class MultiplayerRoomMenuController : IButtonListener
 		else
 		{
 			GameObject errorPopup = Instantiate(Resources.Load("MatchMakingErrorPopup")) as GameObject;
-			errorPopup.transform.parent = transform;
+			errorPopup.transform.parent = transform.parent;
 			errorPopup.transform.localPosition = new Vector3(0, 0, -2);
 
 			MatchMakingErrorPopupMenu errorController = errorPopup.GetComponent<MatchMakingErrorPopupMenu>();
