@@ -185,6 +185,7 @@ public class MultiplayerSpawner : MonoBehaviour
 		}
 		
 		_currentMaxThreat = _baseThreat;
+		_currentSpawnRate = _baseSpawnRate;
 	}
 	
 	private void SetEnemies()
@@ -409,6 +410,8 @@ public class MultiplayerSpawner : MonoBehaviour
 				{
 					_currentSpawnRate = _minimumSpawnRate;
 				}
+				
+				Area.SpawnRate = _currentSpawnRate;
 			}
 		}
 	}
@@ -461,7 +464,7 @@ public class MultiplayerSpawner : MonoBehaviour
 			{
 				// An enemy is spawned only if its threat fits the remaining budget. Either way a
 				// new enemy is picked afterward.
-				if (_threats[_nextEnemyPosition] + Area.CurrentThreat <= _currentMaxThreat)
+				if (_threats[_nextEnemyPosition] + Area.CurrentThreat <= (_inWave ? Area.MaxThreat : _currentMaxThreat))
 				{
 					// NOTE: Enemy at _nextEnemy string
 					if (!FortressGameManager.Instance.IsMultiplayerAIMatch)
@@ -510,7 +513,7 @@ public class MultiplayerSpawner : MonoBehaviour
 		// Get the available enemies based on our current max threat and weight
 		for (int i = 0; i < _enemies.Count; ++i)
 		{
-			if (Area.CurrentThreat + _threats[i] <= _currentMaxThreat)
+			if (Area.CurrentThreat + _threats[i] <= (_inWave ? Area.MaxThreat : _currentMaxThreat))
 			{
 				totalWeights += _weights[i];
 				possibleEnemies.Add(i);
