@@ -53,12 +53,12 @@ public class NuggsController : AttackTowerController
 
     protected override void SpawnProjectileWithOptions(GameObject projectilePrefab, bool multiplayer, Dictionary<ProjectileOptions, object> options)
     {
-        // Adds 4 on every shot, so the stack count grows with each projectile fired.
-        _towerSpecial1 += 4 ;
+        // Adds 4 to the stack count sent with each projectile.
+        var towerSpecial1 = _towerSpecial1 + 4 ;
 
-        if (_towerSpecial1 > 0)
+        if (towerSpecial1 > 0)
         {
-            int StackAmount = (int)_towerSpecial1;
+            int StackAmount = (int)towerSpecial1;
             if (options.ContainsKey(ProjectileOptions.StackAmount))
                 options[ProjectileOptions.StackAmount] = StackAmount;
             else
