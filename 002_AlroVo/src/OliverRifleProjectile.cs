@@ -56,7 +56,7 @@ public class OliverRifleProjectile : MonoBehaviour
         
         //move to the location
 
-        Vector3 position = (StartPosition - EndPosition).normalized * _moveSpeed * Time.deltaTime;
+        Vector3 position = (EndPosition - StartPosition).normalized * _moveSpeed * Time.deltaTime;
 
         //this corrects overshot when timing is off
         if (distance < Mathf.Abs(Vector3.Distance(Vector3.zero, position)))
