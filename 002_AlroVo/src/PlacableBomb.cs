@@ -122,7 +122,7 @@ public class PlacableBomb : BaseTowerController
         var temp = this.transform.position;
         // Player 2 faces the other way.
         float rot = _tile.name.Contains("Player2") ? 180 : 0;
-        PhotonNetwork.Instantiate(go.name,new Vector3(temp.x,temp.y,go.transform.position.z),new Quaternion(0,rot,0,0),0, data);
+        PhotonNetwork.Instantiate(go.name,new Vector3(temp.x,temp.y,go.transform.position.z),Quaternion.Euler(0,rot,0),0, data);
 
     }
 
