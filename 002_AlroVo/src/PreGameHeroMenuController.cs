@@ -649,7 +649,7 @@ public class PreGameHeroMenuController : IButtonListener
             }
             case "tillmanmortar":
             {
-                if (_tillmanHeroSprite.IsForSale)
+                if (_tillmanHeroSprite.IsForSale && !_isShopMenu)
                 {
                     _playButton.disable();
                 }
