@@ -288,7 +288,7 @@ public class PreGameMenuController : IButtonListener
 
             // Remaining slots are filled from the list after those picks, each with a coin-flip
             // chance. Once fewer than four buttons remain, every candidate is taken.
-            while (recommendedTowers.Count < _recommendedTowerSlots.Count)
+            while (recommendedTowers.Count < _recommendedTowerSlots.Count && index < _allTowers.Length)
             {
                 if (UnityEngine.Random.Range(0, 100) < 50 || index > _allTowers.Length - 4)
                 {
@@ -615,6 +615,13 @@ public class PreGameMenuController : IButtonListener
         // Rebuilding destroys the old button objects first, so each tower has at most one button.
         if (_allTowers != null)
         {
+            // The highlight may sit under one of the old buttons, so it is moved out before they go.
+            if (_towerHighlight != null)
+            {
+                _towerHighlight.parent = _towerBoxParentTransform;
+                _towerHighlight.position = new Vector3(-500f, -500f, -500f);
+            }
+
             for (int i = 0; i < _allTowers.Length; i++)
             {
                 Destroy(_allTowers[i]);
