@@ -51,6 +51,14 @@ public class PregameSignMenu : IButtonListener
 		Time.timeScale = 1;
 		StartCoroutine(WaitAndNext());
 	}
+
+	void OnDestroy()
+	{
+		if(RPCManager.Instance != null)
+		{
+			RPCManager.Instance.PlayersReady -= PlayersAreReady;
+		}
+	}
 	/// <summary>
 	/// Advances to the next menu after _timeToWait seconds even if nobody presses Next.
 	/// </summary>
