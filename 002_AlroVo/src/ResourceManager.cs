@@ -161,7 +161,7 @@ public class ResourceManager : MonoBehaviour {
         _assetLoaded = true;
         Object obj = assetBundle.Load(name, type);
 
-        if (!_resources.ContainsKey(obj.name))
+        if (obj != null && !_resources.ContainsKey(obj.name))
         {
             _resources.Add(obj.name, obj);
         }
