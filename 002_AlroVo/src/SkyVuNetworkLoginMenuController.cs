@@ -76,24 +76,27 @@ public class SkyVuNetworkLoginMenuController : IButtonListener
         
         public IEnumerator UserName()
         {
-            // Mirrors the keyboard text into the label every frame until the keyboard is done.
-            _keyboard = TouchScreenKeyboard.Open(_userName.text,TouchScreenKeyboardType.Default,false,false,false,false);
-            while(!_keyboard.done)
+            // Mirrors the keyboard text into the label every frame until the keyboard is done or another one replaces it.
+            TouchScreenKeyboard keyboard = TouchScreenKeyboard.Open(_userName.text,TouchScreenKeyboardType.Default,false,false,false,false);
+            _keyboard = keyboard;
+            while(!keyboard.done && keyboard == _keyboard)
             {
-                _userName.text = _keyboard.text;
+                _userName.text = keyboard.text;
                 yield return null;
             }
             yield return null;
         }
         public IEnumerator Password()
         {
-            // Opens the keyboard in secure mode. The label gets one asterisk per typed character.
-            _keyboard = TouchScreenKeyboard.Open(_passwordValue,TouchScreenKeyboardType.Default,false,false,true);
-            while(!_keyboard.done)
+            // Opens the keyboard in secure mode. The label gets one asterisk per typed character
+            // until the keyboard is done or another one replaces it.
+            TouchScreenKeyboard keyboard = TouchScreenKeyboard.Open(_passwordValue,TouchScreenKeyboardType.Default,false,false,true);
+            _keyboard = keyboard;
+            while(!keyboard.done && keyboard == _keyboard)
             {
-                _passwordValue = _keyboard.text;
+                _passwordValue = keyboard.text;
                 _password.text = string.Empty;
-                for(int i = 0; i < _keyboard.text.Length; i++)
+                for(int i = 0; i < keyboard.text.Length; i++)
                 {
                     _password.text += "*";
                 }
