@@ -297,7 +297,7 @@ public class Tower
 	
 	/// <summary>
 	/// Codes 200 and 201 price the first two talents of tree A, 202 and 203 the first two of tree
-	/// B. A missing talent makes this a no-op, but a null price string throws on Split.
+	/// B. A missing talent or a null price string makes this a no-op.
 	/// </summary>
 	private void ParseTalentPriceString(string priceString, int type)
 	{
@@ -322,7 +322,7 @@ public class Tower
 			break;
 		}
 		
-		if(talent == null)
+		if(talent == null || priceString == null)
 			return;
 		
 		
