@@ -631,6 +631,15 @@ public class TutorialManager : MonoBehaviour
             _screenReleased = false;
             ResetTutorial();
         }
+        else if (_tutorialState == TutorialState.PickupWeapon)
+        {
+            _arrow.transform.position = _spawnedHuggable.transform.position + new Vector3(0.0f, 80.0f, 0.0f);
+
+            _tutorialState = TutorialState.UseWeapon;
+
+            Time.timeScale = 0.0f;
+            FortressGameManager.Instance.IsPaused = true;
+        }
         else if (_tutorialState == TutorialState.WaitForSpawn)
         {
             yield return new WaitForSeconds(5.0f);
@@ -1213,10 +1222,9 @@ public class TutorialManager : MonoBehaviour
             Destroy(_textObject);
 
             _textObject = Instantiate(Resources.Load("TextMeshesPrefab")) as GameObject;
-            // The label is parented to the drag-and-drop arrow, so it moves with it; the old label
+            // The label is placed where the drag-and-drop arrow was; the old label
             // is destroyed first so that only one exists.
-            _textObject.transform.parent = _arrow.transform;
-            _textObject.transform.localPosition = new Vector3(0.0f, 100.0f, -1.0f);
+            _textObject.transform.position = _arrow.transform.TransformPoint(new Vector3(0.0f, 100.0f, -1.0f));
 
             _tutorialState = TutorialState.DropGrenade;
 		}

@@ -58,7 +58,7 @@ namespace UnityEngine
             get { return rotation * new Vector3(0f, 0f, 1f); }
         }
 
-        Vector3 TransformPoint(Vector3 local)
+        public Vector3 TransformPoint(Vector3 local)
         {
             return position + rotation * Vector3.Scale(lossyScale, local);
         }
