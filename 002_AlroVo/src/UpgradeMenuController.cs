@@ -558,7 +558,7 @@ public class UpgradeMenuController : IButtonListener
             {
                 _buyButton.disable();
             }
-            else
+            else if (_currentTalent == null || _currentTalent.StatIncreases.Count > _currentTalentData[0])
             {
                 _buyButton.enable();
             }
@@ -596,7 +596,7 @@ public class UpgradeMenuController : IButtonListener
 
                 _buyButton.disable();
             }
-            else
+            else if (_currentTalent == null || _currentTalent.StatIncreases.Count > _currentTalentData[1])
             {
                 _buyButton.enable();
             }
@@ -632,7 +632,7 @@ public class UpgradeMenuController : IButtonListener
             {
                 _buyButton.disable();
             }
-            else
+            else if (_currentTalent == null || _currentTalent.StatIncreases.Count > _currentTalentData[2])
             {
                 _buyButton.enable();
             }
@@ -670,7 +670,7 @@ public class UpgradeMenuController : IButtonListener
 
                 _buyButton.disable();
             }
-            else
+            else if (_currentTalent == null || _currentTalent.StatIncreases.Count > _currentTalentData[3])
             {
                 _buyButton.enable();
             }
