@@ -18,6 +18,7 @@ public class VikingFuneralController : TurtleBombController {
 	[SerializeField]
 	Vector3 _dropOffset;
 	float _waitOffset = 0.5f;
+	Dictionary<Collider, bool> _touching = new Dictionary<Collider, bool>();
 	
 	
 	public override void Start()
@@ -82,7 +83,7 @@ public class VikingFuneralController : TurtleBombController {
 	}
 	
 	/// <summary>
-	/// Each touching enemy or boss gets its own damage loop; it is not cleared when the contact
+	/// Each touching enemy or boss gets its own damage loop; it ends when the contact
 	/// ends.
 	/// </summary>
 	public override void OnTriggerEnter(Collider other)
@@ -90,35 +91,50 @@ public class VikingFuneralController : TurtleBombController {
 		EnemyBase enemy = FortressGameManager.Instance.GetEnemyComponent(other.name);
 		BossBase boss = FortressGameManager.Instance.GetBossComponent(other.name);
 	
+		// A loop still running from an earlier contact carries on, so a re-entry adds no second one.
+		bool isDamaging = _touching.ContainsKey(other);
+	
 		if (enemy != null)
 		{
-			StartCoroutine(DamageEnemy(enemy));
+			_touching[other] = true;
+			if (!isDamaging)
+				StartCoroutine(DamageEnemy(enemy, other));
 		}
 		else if (boss != null)
 		{
-			StartCoroutine(DamageBoss(boss));
+			_touching[other] = true;
+			if (!isDamaging)
+				StartCoroutine(DamageBoss(boss, other));
 		}
 
 	}
 	
-	IEnumerator DamageEnemy(EnemyBase enemy)
+	void OnTriggerExit(Collider other)
 	{
-		// Stops once the enemy is destroyed, grabbed or dead; otherwise it keeps ticking every
-		// _damageInterval seconds.
-		while(enemy != null && !enemy.IsGrabbed && !enemy.IsDead)
+		if (_touching.ContainsKey(other))
+			_touching[other] = false;
+	}
+	
+	IEnumerator DamageEnemy(EnemyBase enemy, Collider other)
+	{
+		// Stops once the contact ends or the enemy is destroyed, grabbed or dead; otherwise it
+		// keeps ticking every _damageInterval seconds.
+		while(enemy != null && !enemy.IsGrabbed && !enemy.IsDead && _touching[other])
 		{
 			enemy.ApplyDamage(_amountOfDamage);
 			yield return new WaitForSeconds(_damageInterval);
 		}
+		_touching.Remove(other);
 	}
 	
-	IEnumerator DamageBoss(BossBase boss)
+	IEnumerator DamageBoss(BossBase boss, Collider other)
 	{
-		while(boss != null && !boss.IsDead)
+		while(boss != null && !boss.IsDead && _touching[other])
 		{
 			boss.ApplyDamage(_amountOfDamage, gameObject);
 			yield return new WaitForSeconds(_damageInterval);
 		}
+		_touching.Remove(other);
 	}
 	
 	/// <summary>
