@@ -167,6 +167,8 @@ public class WizardHatTowerController : AttackTowerController {
 			{
 				projectilePrefab = _normalProjectile;
 				damageToAdd = _normalDamage;
+				options.Remove(ProjectileOptions.SlowSpeedModifier);
+				options.Remove(ProjectileOptions.SecondsSlowed);
 			}
 			
 			if(damageRollX2 < _towerSpecial1)
