@@ -380,7 +380,7 @@ public class AIPlayerController : MonoBehaviour
 
                     // The quaternion (0, rotation, 0, 0) is passed raw, not built with Euler
                     // angles.
-                    PhotonNetwork.Instantiate(_towerPrefab.name, new Vector3(point.x, point.y, -1f), new Quaternion(0, rotation, 0, 0), 0, gameObjectParams);
+                    PhotonNetwork.Instantiate(_towerPrefab.name, new Vector3(point.x, point.y, -1f), Quaternion.Euler(0, rotation, 0), 0, gameObjectParams);
                 }
             }
         }

@@ -859,7 +859,7 @@ public class GameHUDMenuController : IButtonListener
 		_dragTower = Instantiate(
 			_towerPrefab,
 			new Vector3(-1000, -1000, -100),
-			new Quaternion(0, yRotation, 0, 0))
+			Quaternion.Euler(0, yRotation, 0))
 			 as GameObject;
 		
 		// Set before destroying the controller so its disable step does not treat the copy as a
@@ -957,7 +957,7 @@ public class GameHUDMenuController : IButtonListener
 				GameObject towerTemp = PhotonNetwork.Instantiate(
 					_towerPrefab.name,
 					new Vector3(point.x, point.y, _towerPrefab.transform.position.z),
-					new Quaternion(0, yRotationAmount, 0, 0),
+					Quaternion.Euler(0, yRotationAmount, 0),
                     0, instantiationData);
                  //only start the cooldown in mp if everyone is ready to start
 				StartCoroutine("StartCooldown", _pressedButton.TowerName);
