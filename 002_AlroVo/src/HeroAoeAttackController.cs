@@ -86,7 +86,7 @@ public class HeroAoeAttackController : MonoBehaviour
 					if(enemy.IsLocal && _bountyHunterAmount > 0 && _economyGainPrefab != null)
 					{
 						GameObject GOcristalInstance = Instantiate(_economyGainPrefab, new Vector3(enemy.transform.position.x,enemy.transform.position.y+32.0f,-2.25f), Quaternion.identity) as GameObject;
-						CoinScript cs = GOcristalInstance.GetComponent<CoinScript>() as CoinScript;
+						CoinScript cs = GOcristalInstance.GetComponent<CoinScript>();
 						cs.IsMine = true;
 						cs.CollectionAmount = _bountyHunterAmount;
 					}

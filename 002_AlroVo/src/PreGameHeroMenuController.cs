@@ -109,7 +109,7 @@ public class PreGameHeroMenuController : IButtonListener
         // parked off screen.
         _upgradeButtonPosition = _upgradeButton.localPosition;
         _camera = CameraManager.MainCamera;
-        ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = false;
+        _weaponConfirmSprite.renderer.enabled = false;
         // Setup
         FortressGameManager.Instance.IsReady = false;
         _canStartScrolling = false;
@@ -539,7 +539,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_oliver");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_rifle");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.OliverRifle;
                 _oliverHeroSprite.CurrentWeapon = TowerName.OliverRifle;
@@ -555,7 +555,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_oliver");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_katana");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.OliverKatana;
                 _oliverHeroSprite.CurrentWeapon = TowerName.OliverKatana;
@@ -569,7 +569,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_graham");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_grahamgen");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.GrahamGenerate;
                 _grahamHeroSprite.CurrentWeapon = TowerName.GrahamGenerator;
@@ -583,7 +583,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_graham");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_grahamattack");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                     FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.GrahamAttack;
                     _grahamHeroSprite.CurrentWeapon = TowerName.GrahamAttack;
@@ -597,7 +597,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_astoria");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_viper");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.AstoriaRifle;
                 _astoriaHeroSprite.CurrentWeapon = TowerName.AstoriaRifle;
@@ -611,7 +611,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_astoria");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_icetrap");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.AstoriaTrap;
                 _astoriaHeroSprite.CurrentWeapon = TowerName.AstoriaTrap;
@@ -625,7 +625,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_riggs");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_minigun");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.RiggsMiniGun;
                 _riggsHeroSprite.CurrentWeapon = TowerName.RiggsMiniGun;
@@ -639,7 +639,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_riggs");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_laser");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.RiggsLaser;
                 _riggsHeroSprite.CurrentWeapon = TowerName.RiggsLaser;
@@ -657,7 +657,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_tillman");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_bearzooka");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.TillmanMortar;
                 _tillmanHeroSprite.CurrentWeapon = TowerName.TillmanMortar;
@@ -671,7 +671,7 @@ public class PreGameHeroMenuController : IButtonListener
                 {
                     _heroBox.spriteId = _heroBox.collection.GetSpriteIdByName("hero_box_tillman");
                     _weaponConfirmSprite.spriteId = _weaponConfirmSprite.collection.GetSpriteIdByName("weapon_confirm_phatman");
-                    ((Renderer)_weaponConfirmSprite.renderer).renderer.enabled = true;
+                    _weaponConfirmSprite.renderer.enabled = true;
                 }
                 FortressGameManager.Instance.SelectedHero = FortressGameManager.HeroEnum.TillmanPhatMan;
                 _tillmanHeroSprite.CurrentWeapon = TowerName.TillmanPhatman;
