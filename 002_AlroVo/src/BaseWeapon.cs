@@ -51,11 +51,19 @@ public class BaseWeapon {
 
 	void Awake()
 	{
-		_layerNamesApplied = true;
 		AttackLayerMask = 0;
-		foreach(string layerName in _attackLayerNames)
+		ApplyLayerNames();
+	}
+	
+	void ApplyLayerNames()
+	{
+		_layerNamesApplied = true;
+		if(_attackLayerNames != null)
 		{
-			AddAttackLayer(LayerMask.NameToLayer(layerName));
+			foreach(string layerName in _attackLayerNames)
+			{
+				AddAttackLayer(LayerMask.NameToLayer(layerName));
+			}
 		}
 	}
 	
@@ -84,16 +92,7 @@ public class BaseWeapon {
 		// Unconstrained rays hit the first collider on any layer, which may be neither enemy nor
 		// tower.
 		if(_attackIsConstrainedToLayers && !_layerNamesApplied)
-		{
-			_layerNamesApplied = true;
-			if(_attackLayerNames != null)
-			{
-				foreach(string layerName in _attackLayerNames)
-				{
-					AddAttackLayer(LayerMask.NameToLayer(layerName));
-				}
-			}
-		}
+			ApplyLayerNames();
 		if(_attackIsConstrainedToLayers)
 			successRaycast = Physics.Raycast(ray, out hit, AttackDistance, AttackLayerMask);
 		else

@@ -81,15 +81,9 @@ public class DailyRewardBoxController : MonoBehaviour
                     DataManager.Instance.ConsumableGrenade += _awardAmount;                      
                 }
                 break;  
-
-            // Saving also happens after the switch, so every reward type is persisted.
-            default:
-                {
-                    DataManager.Instance.SaveDataLocally();
-                }
-                break;
         }
 
+        // Saved after the switch, so every reward type is persisted.
         DataManager.Instance.SaveDataLocally();
     }
     #endregion
