@@ -397,11 +397,10 @@ public class MultiplayerSpawner : MonoBehaviour
 			{
 				_currentMaxThreat += _threatIncrement;
 				
-				// This raises _maximumThreat to the growing current value, so the max threat
-				// restored after each wave grows with it.
+				// The growing threat between waves is capped at _maximumThreat.
 				if (_maximumThreat < _currentMaxThreat)
 				{
-					_maximumThreat = _currentMaxThreat;
+					_currentMaxThreat = _maximumThreat;
 				}
 				
 				_currentSpawnRate += _spawnRateIncrement;

@@ -173,6 +173,26 @@ public class VersusMatchTests : FrameLoopTest
     }
 
     [Fact]
+    public void TheThreatBetweenWavesStaysAtTheLevelsMaximumHoweverLongTheMatchRuns()
+    {
+        using (VersusBoard board = new VersusBoard())
+        {
+            FortressGameManager.Instance.IsMultiplayerAIMatch = true;
+            FortressGameManager.Instance.CurrentGameMode = GameMode.Multiplayer;
+            MatchMaking.Instance.SinglePlayerStarted();
+            board.BuildScene();
+            MultiplayerSpawner spawner = (UnityEngine.Object.Instantiate(Resources.Load("Multiplayer/MultiplayerSpawner")) as GameObject).GetComponent<MultiplayerSpawner>();
+
+            // Nothing starts the match, so no enemy comes: only the waves and the rate updates run.
+            // 310 seconds in, the seventh wave has ended, and the updates between waves have
+            // raised the threat to the versus level data's maximum of 20 and no further.
+            Player.RunFrames(15500);
+            Assert.Equal(20, spawner.Area.MaxThreat);
+            Assert.Empty(Player.Exceptions);
+        }
+    }
+
+    [Fact]
     public void ANewPlayerWithoutAnAvatarShowsTheDefaultOneInTheRoomItMakesAndInTheOneItJoins()
     {
         using (VersusBoard board = new VersusBoard())
